@@ -1,0 +1,12 @@
+using UnityEngine;
+using Assets.Scripts;
+
+namespace Assets.Scripts.Controllers
+{
+    public class SoundController
+    {
+        public SoundController()
+        {
+        }
+    }
+}

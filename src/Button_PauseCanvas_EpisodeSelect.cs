@@ -1,0 +1,21 @@
+using Assets.Scripts;
+using Assets.Scripts.Controllers;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Pause-menu episode button; the scroll controller handles the click and gets this instance.
+/// </summary>
+public class Button_PauseCanvas_EpisodeSelect : MonoBehaviour {
+
+    public EpisodeTypes EpisodeType;
+    public Button ButtonEpisodeSelect;
+    public Image ImageEpisode;
+    public Image ImageSelectedBorder;
+    public Text TextLevelName;
+
+	public void EpisodeClicked()
+    {
+        QuadaLia.Instance.UiController.Scroll.ScrollEpisodeClick(this);
+    }
+}

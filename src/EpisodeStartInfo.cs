@@ -1,0 +1,13 @@
+/// <summary>
+/// Kind of info for what episode to open after level menu scene load up.
+/// </summary>
+public enum EpisodeStartInfo : byte
+{
+    /// <summary>
+    /// Members take the values 0 to 3 in this order, so reordering changes them.
+    /// </summary>
+    OpenLastPlayedLevel,
+    OpenFirstLevel,
+    OpenMaxReachedLevel,
+    OpenSelectedLevel
+}
