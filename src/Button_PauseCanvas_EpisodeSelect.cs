@@ -16,6 +16,6 @@ public class Button_PauseCanvas_EpisodeSelect : MonoBehaviour {
 
 	public void EpisodeClicked()
     {
-        QuadaLia.Instance.UiController.Scroll.ScrollEpisodeClick(this);
+        QuadaLia.Instance.LevelSelectionController.LevelSelectorManager.SelectEpisode(EpisodeType);
     }
 }

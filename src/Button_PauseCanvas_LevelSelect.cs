@@ -18,13 +18,13 @@ public class Button_PauseCanvas_LevelSelect : MonoBehaviour {
 	private void Awake () {
         // Registers with the scroll controller in Awake, so UiController.Scroll must already
         // exist.
-        QuadaLia.Instance.UiController.Scroll.RegisterLevelItem(this);
+        // The level list of LevelSelectorManager spawns its own items, so nothing registers here.
 	}
 	
 	public void OpenLevel()
     {
         // The selected item is set before ChangeLevel runs.
-        QuadaLia.Instance.UiController.Scroll.CurrentLevelSelectItem = this;
-        QuadaLia.Instance.UiController.ChangeLevel(this);
+        QuadaLia.Instance.LevelSelectionController.LevelSelectorManager.SelectLevelOfEpisode(LevelIndex, EpisodeType, 0.4f, false);
+        QuadaLia.Instance.UiController.ChangeLevel(LevelIndex, EpisodeType, Panels.Pause);
     }
 }

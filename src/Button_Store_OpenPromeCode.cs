@@ -1,5 +1,6 @@
 using UnityEngine;
 using Assets.Scripts;
+using Assets.Scripts.Helpers;
 
 public class Button_Store_OpenPromeCode : MonoBehaviour {
 

@@ -1,3 +1,4 @@
+using Assets.Scripts.Helpers;
 using ChartboostSDK;
 using UnityEngine;
 

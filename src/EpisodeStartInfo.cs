@@ -9,5 +9,8 @@ public enum EpisodeStartInfo : byte
     OpenLastPlayedLevel,
     OpenFirstLevel,
     OpenMaxReachedLevel,
-    OpenSelectedLevel
+    OpenSelectedLevel,
+    OpenNow,
+    // The entrance scene's start: the saved current level opens, as with OpenNow.
+    Free = OpenNow
 }

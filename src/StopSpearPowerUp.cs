@@ -1,5 +1,5 @@
 using Assets.Scripts.Controllers;
-using i18n = I2.Loc.ScriptLocalization;
+using i18n = Loc;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 /// <summary>

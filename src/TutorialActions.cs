@@ -329,11 +329,11 @@ public sealed class TutorialActions : MonoBehaviour
         if ((int)QuadaLia.Instance.MaxAchievedLevel > 2)
         {
             entry.SetState(TutorialState.Success);
-            level.CurrentLevelData.EnableBananas(false, false);
+            level.CurrentLevelData.EnableBananas(new[] { false, false });
             return;
         }
 
-        level.CurrentLevelData.EnableBananas(true, true);
+        level.CurrentLevelData.EnableBananas(new[] { true, true });
 
         ui.NewTut1Parmak.enabled = true;
         _tut2ParmakMeshRenderer.enabled = true;

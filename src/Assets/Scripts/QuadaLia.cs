@@ -41,6 +41,7 @@ namespace Assets.Scripts
 
         public VideoAdController VideoAdController;
         public MediaPlayerCtrl MediaPlayerCtrl;
+        public GameObject Chartboost;
         #endregion
 
         public readonly int TargetFrameRate = 60;

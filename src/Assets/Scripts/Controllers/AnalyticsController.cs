@@ -247,7 +247,7 @@ namespace Assets.Scripts.Controllers
         private void PaymentCompleted( StoreController.PaymentResult result, string itemId, PaymentCompletedEventArgs paymentCompletedEventArgs )
         {
             // Only succeeded payments are tracked; every other PaymentResult is ignored.
-            if ( result == StoreController.PaymentResult.Succeeded )
+            if ( result == StoreController.PaymentResult.Success )
             {
                 // The price is written out with the invariant culture and parsed back as a float,
                 // so a device locale that uses a comma decimal separator does not change the

@@ -140,7 +140,7 @@ namespace Assets.Scripts.Controllers
                 DeathCount = ObscuredPrefs.GetInt("DeathCount");
             }
 
-            _uiController.SetBananaCountText(_bananaCount);
+            _uiController.SetBananaCountText(_bananaCount, false);
             WelcomeMenu();
         }
 
@@ -153,7 +153,7 @@ namespace Assets.Scripts.Controllers
                 if (_bananaCount == 20)
                 {
                     _bananaCount = Constants.UserInitialBananaCount;
-                    _uiController.SetBananaCountText(_bananaCount);
+                    _uiController.SetBananaCountText(_bananaCount, false);
                     ObscuredPrefs.SetInt("Banana", _bananaCount);
                 }
             }

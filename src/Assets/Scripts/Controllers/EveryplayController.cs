@@ -44,7 +44,7 @@ namespace Assets.Scripts.Controllers
             _uiController = QuadaLia.Instance.UiController;
 
             Everyplay.ReadyForRecording += OnReadyForRecording;
-			QuadaLia.Instance.CharacterController.Died += CharacterDied;
+			CharacterController.Died += CharacterDied;
 
 			// Pausing 
 			_uiController.PanelOpened += PanelOpened;
@@ -61,7 +61,7 @@ namespace Assets.Scripts.Controllers
 		private void OnDisable()
 		{
 			Everyplay.ReadyForRecording -= OnReadyForRecording;
-			QuadaLia.Instance.CharacterController.Died -= CharacterDied;
+			CharacterController.Died -= CharacterDied;
 
 			// Pausing 
 			_uiController.PanelOpened -= PanelOpened;
@@ -161,7 +161,7 @@ namespace Assets.Scripts.Controllers
             Everyplay.SetMetadata("victory", victory);
         }
 
-		private void CharacterDied()
+		private void CharacterDied(DeathReason deathReason, int diedInRegion)
 		{
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
+using UnityEngine.UI;
 using System.Collections.Generic;
 using Assets.Dranolio.PanInAppBilling.Manager.InAppBillingAndroid.ServiceConnection;
 using Assets.Dranolio.PanInAppBilling.Models;
@@ -21,6 +22,11 @@ namespace Assets.Scripts.Controllers
 
         public string IosValidationUrl = "http://validation.example:8083/AppleIAPVerify";
         public string AndroidValidationUrl = "http://validation.example:8083/GoogleIABVerify";
+
+        /// <summary>
+        /// The text of the store's promo-code field.
+        /// </summary>
+        public Text CouponCodeText;
 
         private readonly PanLog _log = new PanLog("StoreController", DebugLevels.Error);
 
@@ -237,6 +243,22 @@ namespace Assets.Scripts.Controllers
         public void CloseBananaOptionsPopUp()
         {
             QuadaLia.Instance.UiController.CloseQuadaLiaPopUp(QuadaLiaInformationPopUpTypes.StoreBananaOptionsPopUp);
+        }
+
+        /// <summary>
+        /// The store's promo-code button: claims the code in CouponCodeText, and CouponCodeController
+        /// credits the bananas and shows the result. With the field empty it asks for a code.
+        /// </summary>
+        public void EnterCouponCode()
+        {
+            var code = (CouponCodeText.text ?? string.Empty).Trim();
+            if (code.Length == 0)
+            {
+                QuadaLia.Instance.UiController.OpenGeneralInformationPopUp(Loc.PromoCode_Title, Loc.PromoCode_Description);
+                return;
+            }
+
+            CouponCodeController.Claim(code, (error, data) => _log.Write("Promo code claimed -> Error: " + error));
         }
     }
 }

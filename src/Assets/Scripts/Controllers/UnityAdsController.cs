@@ -3,6 +3,9 @@ using UnityEngine.Advertisements;
 
 namespace Assets.Scripts.Controllers
 {
+    using Assets.Scripts.Helpers;
+    using Advertisement = UnityEngine.Advertisements.Advertisement;
+
     /// <summary>
     /// Unity Ads implementation of IAdvertisement; listeners get AdStarted before the ad plays and
     /// AdFinished with the banana reward after it ends.

@@ -84,7 +84,7 @@ namespace Assets.Scripts.Managers
 
         public void OnWardrobeClicked()
         {
-            Hide(() => _uiController.WardrobeManager.Show());
+            Hide(() => _uiController.WardrobeManager.Show(true));
         }
 
         public void HideNow()

@@ -144,7 +144,7 @@ namespace Assets.Scripts.Managers.MainMenu
         {
             Hide(onComplete: () =>
             {
-                QuadaLia.Instance.UiController.WardrobeManager.Show(characterType: CostumeTypes.NORMAL);
+                QuadaLia.Instance.UiController.WardrobeManager.Show(true, CostumeTypes.NORMAL);
             });
         }
         public void OnStoryClicked()

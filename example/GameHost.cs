@@ -1,0 +1,183 @@
+// The host's part of the start: what Unity and the game's scenes would give the scripts. It starts the
+// game-server stand-in, builds each scene's root objects as blank objects holding the game's own components,
+// with the inspector values a scene holds, and runs the player loop. The rules are all the scripts'.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Assets.Scripts;
+using Assets.Scripts.Controllers;
+using Assets.Dranolio.PanAdMediation;
+using Assets.Dranolio.PanAnalytics;
+using GameServerStandIn;
+using UnityEngine;
+using UnityEngine.Hosting;
+using UnityStandardAssets.ImageEffects;
+using CharacterController = Assets.Scripts.Controllers.CharacterController;
+using Object = UnityEngine.Object;
+
+public static class GameHost
+{
+	/// <summary>The scenes in build order: the entrance scene first, then the episodes and the free run.</summary>
+	public static readonly string[] Scenes = { "Entrance", "Episode1", "Episode2", "Episode3", "Episode4", "Episode5", "Infinite" };
+
+	/// <summary>Where the player starts every level (CharacterController.InitialStartPosition).</summary>
+	public static readonly Vector3 Start = new Vector3(-28f, -1.6f, 0f);
+
+	public static GameServer Server { get; private set; }
+
+	/// <summary>Adds level content to a level of an episode scene as it is built (tests use it).</summary>
+	public static Action<int, int, GameObject> LevelContent;
+
+	/// <summary>Starts the server stand-in and loads the entrance scene; the game starts on the next frames.</summary>
+	public static void Boot()
+	{
+		Engine.Reset();
+		if (Server == null)
+		{
+			Server = GameServer.Start(Path.Combine(AppContext.BaseDirectory, "GameServerData"));
+		}
+		Engine.GameServer = Server.Address;
+		Engine.SceneNames = new List<string>(Scenes);
+		Engine.SceneBuilder = BuildScene;
+		Engine.LoadScene(Scenes[0]);
+	}
+
+	/// <summary>Runs frames until the condition holds, giving the server time to answer; false when it never did.</summary>
+	public static bool RunUntil(Func<bool> condition, int maxFrames = 3000)
+	{
+		for (int i = 0; i < maxFrames; i++)
+		{
+			if (condition()) return true;
+			Engine.Step();
+			if (i % 10 == 9) Thread.Sleep(1);
+		}
+		return condition();
+	}
+
+	/// <summary>What a wired button does: calls Component.Method on the scene object holding that component.</summary>
+	public static object Press(string componentDotMethod, params object[] args)
+	{
+		int dot = componentDotMethod.LastIndexOf('.');
+		string typeName = componentDotMethod.Substring(0, dot), method = componentDotMethod.Substring(dot + 1);
+		foreach (Component c in Object.FindObjectsOfType<Component>())
+		{
+			if (c.GetType().Name != typeName && c.GetType().FullName != typeName) continue;
+			foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				if (m.Name != method || m.GetParameters().Length != args.Length) continue;
+				object[] values = new object[args.Length];
+				for (int i = 0; i < args.Length; i++)
+				{
+					Type p = m.GetParameters()[i].ParameterType;
+					values[i] = p.IsEnum ? Enum.Parse(p, args[i].ToString()) : Convert.ChangeType(args[i], p);
+				}
+				return m.Invoke(m.IsStatic ? null : c, values);
+			}
+		}
+		throw new ArgumentException("No scene object holds " + componentDotMethod);
+	}
+
+	#region Scenes
+
+	private static void BuildScene(string name)
+	{
+		if (name == Scenes[0]) BuildEntrance();
+		else if (name.StartsWith("Episode")) BuildEpisode(int.Parse(name.Substring("Episode".Length)));
+		else if (name == "Infinite") BuildInfinite();
+	}
+
+	/// <summary>Creates a root object, inactive until the whole scene is there, as a scene load wakes them together.</summary>
+	private static GameObject Root(string name, List<GameObject> scene, bool kept, params Type[] components)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		go.IsBlank = true;
+		if (kept) go.AddComponent<DontDestroy>();
+		foreach (Type t in components) go.AddComponent(t);
+		scene.Add(go);
+		return go;
+	}
+
+	/// <summary>Empties an inspector reference that filling gave a blank object, and removes that object.</summary>
+	private static void Unset(Component owner, string field)
+	{
+		FieldInfo f = owner.GetType().GetField(field);
+		var value = (Component)f.GetValue(owner);
+		if (value != null) Object.DestroyImmediate(value.gameObject);
+		f.SetValue(owner, null);
+	}
+
+	private static void Wake(List<GameObject> scene)
+	{
+		foreach (GameObject go in scene) go.SetActive(true);
+	}
+
+	/// <summary>The entrance scene: the persistent root that every later scene keeps, and EnteranceScene.</summary>
+	private static void BuildEntrance()
+	{
+		var scene = new List<GameObject>();
+		GameObject character = Root("Character", scene, true, typeof(Rigidbody2D), typeof(BoxCollider2D),
+			typeof(CharacterAudioController), typeof(CharacterController));
+		character.tag = "Player";
+		Root("InputController", scene, true, typeof(InputController));
+		Root("PowerUpController", scene, true, typeof(PowerUpController));
+		Root("AdController", scene, true, typeof(PanAdMediation), typeof(AdController));
+		Root("AnalyticsController", scene, true, typeof(PanAnalytics), typeof(AnalyticsController));
+		Root("LevelSelectionController", scene, true, typeof(LevelSelectionController));
+		Root("MediaPlayerCtrl", scene, true, typeof(MediaPlayerCtrl));
+		Root("VideoAdController", scene, true, typeof(VideoAdController));
+		Root("CheatingDetectionController", scene, true, typeof(CheatingDetectionController));
+		Root("UIController", scene, true, typeof(UIController));
+		GameObject root = Root("QuadaLia", scene, true, typeof(QuadaLia), typeof(StoreController), typeof(WardrobeController));
+		QuadaLia quadaLia = root.GetComponent<QuadaLia>();
+		quadaLia.DataFiles = new[] { "clientconstants" };
+		quadaLia.ClientVersionNumber = 1;
+		// The entrance scene leaves these empty: each episode or free-run scene hands in its own.
+		Unset(quadaLia, "LevelController");
+		Unset(quadaLia, "InfiniteRunnerController");
+		Unset(character.GetComponent<CharacterController>(), "Camera");
+		Root("EnteranceScene", scene, false, typeof(EnteranceScene));
+		// QuadaLia wakes first: the others read its data and its Instance.
+		scene.Remove(root);
+		scene.Insert(0, root);
+		Wake(scene);
+	}
+
+	/// <summary>An episode scene: the main camera and the LevelController with its 15 levels.</summary>
+	private static void BuildEpisode(int episode)
+	{
+		var scene = new List<GameObject>();
+		GameObject camera = Root("Main Camera", scene, false, typeof(Camera), typeof(Blur), typeof(Camera2DFollow));
+		camera.tag = "MainCamera";
+		GameObject levels = Root("LevelController", scene, false);
+		var levelTransforms = new Transform[15];
+		for (int i = 0; i < 15; i++)
+		{
+			var level = new GameObject("Level" + (i + 1));
+			level.transform.SetParent(levels.transform, false);
+			level.AddComponent<LevelData>();
+			levelTransforms[i] = level.transform;
+			if (LevelContent != null) LevelContent(episode, i + 1, level);
+		}
+		var levelController = levels.AddComponent<LevelController>();
+		levelController.Episode = (EpisodeTypes)episode;
+		levelController.Levels = levelTransforms;
+		levelController.MainCamera = camera.GetComponent<Camera>();
+		Wake(scene);
+	}
+
+	/// <summary>The free-run scene: the camera and the InfiniteRunnerController.</summary>
+	private static void BuildInfinite()
+	{
+		var scene = new List<GameObject>();
+		GameObject camera = Root("Main Camera", scene, false, typeof(Camera), typeof(Blur), typeof(Camera2DFollow));
+		camera.tag = "MainCamera";
+		GameObject runner = Root("InfiniteRunnerController", scene, false, typeof(InfiniteRunnerController));
+		runner.GetComponent<InfiniteRunnerController>().Camera = camera.GetComponent<Camera>();
+		Wake(scene);
+	}
+
+	#endregion
+}

@@ -1,0 +1,58 @@
+// The start: boots the game from its entrance scene, then reads what a player's device would deliver, a line each:
+//   frames N              run N frames (1/60 s each)
+//   touch down|move|up X Y   a touch at screen point X Y in the next frame
+//   key NAME              press a key (a UnityEngine.KeyCode name, e.g. Escape or Space)
+//   press Component.Method [ARG...]   what a wired button does: call the method on the scene object holding it
+//   quit
+using System;
+using System.Globalization;
+using UnityEngine;
+using UnityEngine.Hosting;
+
+public static class Program
+{
+	public static int Main()
+	{
+		GameHost.Boot();
+		GameHost.RunUntil(() => false, 120);
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#")) continue;
+			try
+			{
+				switch (words[0])
+				{
+					case "frames":
+						GameHost.RunUntil(() => false, int.Parse(words[1]));
+						break;
+					case "touch":
+						var phase = words[1] == "down" ? TouchPhase.Began : words[1] == "up" ? TouchPhase.Ended : TouchPhase.Moved;
+						Engine.Touch(phase, new Vector2(float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture)));
+						Engine.Step();
+						break;
+					case "key":
+						Engine.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+						Engine.Step();
+						break;
+					case "press":
+						GameHost.Press(words[1], words[2..]);
+						Engine.Step();
+						break;
+					case "quit":
+						return 0;
+					default:
+						Console.WriteLine("? " + line);
+						break;
+				}
+			}
+			catch (Exception ex)
+			{
+				Console.WriteLine("! " + (ex.InnerException ?? ex).Message);
+			}
+		}
+		PlayerPrefs.Save();
+		return 0;
+	}
+}

@@ -1,0 +1,8 @@
+namespace Assets.Dranolio.PanAdMediation.Models
+{
+    public enum AdTypes
+    {
+        Interstitial = 0,
+        RewardedVideo = 1
+    }
+}

@@ -1,0 +1,14 @@
+namespace Assets.Dranolio.PanAnalytics.Models
+{
+    public enum LogTypes
+    {
+        SessionStart,
+        SessionEnd,
+        UserStart,
+        UserEvent,
+        Referrer,
+        Progress,
+        Payment,
+        GameEvent
+    }
+}

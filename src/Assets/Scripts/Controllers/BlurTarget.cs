@@ -1,0 +1,8 @@
+namespace Assets.Scripts.Controllers
+{
+    public enum BlurTarget
+    {
+        Game,
+        GUI
+    }
+}

@@ -1,0 +1,8 @@
+namespace Assets.Scripts.Helpers
+{
+    public enum FacebookShareTypes
+    {
+        ShareOnWall,
+        ShareAction
+    }
+}

@@ -1,0 +1,12 @@
+namespace Assets.Scripts.InfiniteRun
+{
+    public enum InfiniteMapObjectType
+    {
+        Block,
+        Background,
+        Tunnel,
+        Water,
+        WaterAnim,
+        Enterance
+    }
+}

@@ -1,0 +1,12 @@
+namespace Assets.Scripts.Tutorial
+{
+    public enum TriggerType
+    {
+        Duration,
+        DurationAndDistance,
+        HorizontalDistance,
+        HorizontalVerticalDistance,
+        DistanceRect,
+        Death
+    }
+}

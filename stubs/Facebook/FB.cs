@@ -1,0 +1,282 @@
+// Stand-in for the Facebook SDK's FB class: init, login as a local user, Graph API answers, share, requests, deep link.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Hosting;
+
+namespace Facebook.Unity
+{
+    public static partial class FB
+    {
+        /// <summary>A share made through ShareLink.</summary>
+        public sealed class SharedLink
+        {
+            public string ContentUrl;
+            public string ContentTitle;
+            public string ContentDescription;
+            public string PhotoUrl;
+            public string PostId;
+        }
+
+        /// <summary>An app request sent through AppRequest.</summary>
+        public sealed class SentAppRequest
+        {
+            public string RequestId;
+            public string Message;
+            public string Title;
+            public string Data;
+            public OGActionType ActionType;
+            public string ObjectId;
+            public List<string> To;
+        }
+
+        // The local user that a login signs in as; a test may change these before logging in.
+        public static string LocalUserId;
+        public static string LocalUserName;
+        public static string LocalUserEmail;
+        public static string LocalUserCurrency;
+        public static string LocalUserThirdPartyId;
+
+        /// <summary>When true, the login dialog is closed without logging in (a cancelled result).</summary>
+        public static bool LoginCancelled;
+
+        /// <summary>The deep link the app was opened with, handed to GetDeepLink callbacks (null: none).</summary>
+        public static string DeepLinkUrl;
+
+        /// <summary>Links shared with ShareLink, in order.</summary>
+        public static readonly List<SharedLink> SharedLinks = new List<SharedLink>();
+
+        /// <summary>App requests sent with AppRequest, in order.</summary>
+        public static readonly List<SentAppRequest> AppRequests = new List<SentAppRequest>();
+
+        /// <summary>Called after every completed login, before the login's own callback.</summary>
+        public static FacebookDelegate<ILoginResult> OnLoginCompleted;
+
+        private static readonly List<string> grantedPermissions = new List<string>();
+        private static HideUnityDelegate hideUnityDelegate;
+        private static int loginCount;
+        private static int idCount;
+
+        static FB()
+        {
+            ResetState();
+            Engine.Resetting += ResetState;
+        }
+
+        public static bool IsInitialized { get; private set; }
+
+        public static bool IsLoggedIn
+        {
+            get { return AccessToken.CurrentAccessToken != null; }
+        }
+
+        private static void ResetState()
+        {
+            LocalUserId = "100000000000001";
+            LocalUserName = "Local Player";
+            LocalUserEmail = "local.player@localhost";
+            LocalUserCurrency = "USD";
+            LocalUserThirdPartyId = "local-third-party-id";
+            LoginCancelled = false;
+            DeepLinkUrl = null;
+            SharedLinks.Clear();
+            AppRequests.Clear();
+            Posts.Clear();
+            OnLoginCompleted = null;
+            grantedPermissions.Clear();
+            hideUnityDelegate = null;
+            loginCount = 0;
+            idCount = 0;
+            IsInitialized = false;
+            AccessToken.CurrentAccessToken = null;
+        }
+
+        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+        {
+            hideUnityDelegate = onHideUnity;
+            IsInitialized = true;
+            if (onInitComplete != null)
+            {
+                onInitComplete();
+            }
+        }
+
+        public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+        {
+            LogIn(permissions, callback);
+        }
+
+        public static void LogInWithPublishPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+        {
+            LogIn(permissions, callback);
+        }
+
+        private static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+        {
+            RequireInit();
+
+            LoginResult result;
+            if (LoginCancelled)
+            {
+                result = new LoginResult(new Dictionary<string, object> { { "cancelled", true } }, null);
+            }
+            else
+            {
+                var asked = permissions == null ? new List<string>() : permissions.ToList();
+                foreach (var permission in new[] { "public_profile" }.Concat(asked))
+                {
+                    if (!grantedPermissions.Contains(permission))
+                    {
+                        grantedPermissions.Add(permission);
+                    }
+                }
+
+                loginCount++;
+                var token = new AccessToken("local-token-" + LocalUserId + "-" + loginCount, LocalUserId, grantedPermissions);
+                AccessToken.CurrentAccessToken = token;
+
+                result = new LoginResult(new Dictionary<string, object>
+                {
+                    { "user_id", token.UserId },
+                    { "access_token", token.TokenString },
+                    { "permissions", string.Join(",", grantedPermissions) },
+                    { "granted_permissions", grantedPermissions.Cast<object>().ToList() },
+                    { "declined_permissions", new List<object>() }
+                }, token);
+            }
+
+            if (OnLoginCompleted != null)
+            {
+                OnLoginCompleted(result);
+            }
+
+            if (callback != null)
+            {
+                callback(result);
+            }
+        }
+
+        public static void LogOut()
+        {
+            AccessToken.CurrentAccessToken = null;
+            grantedPermissions.Clear();
+        }
+
+        public static void GetDeepLink(FacebookDelegate<IGetDeepLinkResult> callback)
+        {
+            RequireInit();
+
+            var body = new Dictionary<string, object>();
+            if (!string.IsNullOrEmpty(DeepLinkUrl))
+            {
+                body["url"] = DeepLinkUrl;
+            }
+
+            if (callback != null)
+            {
+                callback(new GetDeepLinkResult(body, DeepLinkUrl));
+            }
+        }
+
+        public static void ShareLink(string contentURL = "", string contentTitle = "", string contentDescription = "", string photoURL = "", FacebookDelegate<IShareResult> callback = null)
+        {
+            RequireInit();
+
+            var share = new SharedLink
+            {
+                ContentUrl = contentURL,
+                ContentTitle = contentTitle,
+                ContentDescription = contentDescription,
+                PhotoUrl = photoURL,
+                PostId = NextId()
+            };
+            SharedLinks.Add(share);
+
+            if (callback != null)
+            {
+                callback(new ShareResult(new Dictionary<string, object> { { "id", share.PostId } }));
+            }
+        }
+
+        public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
+        {
+            // Without a recipient list the user picks from the friend selector; the local user has no friends.
+            var recipients = to == null ? new List<string>() : to.ToList();
+            if (excludeIds != null)
+            {
+                recipients.RemoveAll(id => excludeIds.Contains(id));
+            }
+
+            if (maxRecipients.HasValue && recipients.Count > maxRecipients.Value)
+            {
+                recipients.RemoveRange(maxRecipients.Value, recipients.Count - maxRecipients.Value);
+            }
+
+            SendAppRequest(message, null, null, recipients, data, title, callback);
+        }
+
+        public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<string> to, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
+        {
+            SendAppRequest(message, actionType, objectId, to == null ? new List<string>() : to.ToList(), data, title, callback);
+        }
+
+        private static void SendAppRequest(string message, OGActionType actionType, string objectId, List<string> to, string data, string title, FacebookDelegate<IAppRequestResult> callback)
+        {
+            RequireInit();
+
+            var request = new SentAppRequest
+            {
+                RequestId = NextId(),
+                Message = message,
+                Title = title,
+                Data = data,
+                ActionType = actionType,
+                ObjectId = objectId,
+                To = to
+            };
+            AppRequests.Add(request);
+
+            if (callback != null)
+            {
+                callback(new AppRequestResult(new Dictionary<string, object>
+                {
+                    { "request", request.RequestId },
+                    { "to", to.Cast<object>().ToList() }
+                }));
+            }
+        }
+
+        private static void RequireInit()
+        {
+            if (!IsInitialized)
+            {
+                throw new InvalidOperationException("FB.Init() has not been called.");
+            }
+        }
+
+        private static string NextId()
+        {
+            idCount++;
+            return LocalUserId + "_" + idCount;
+        }
+
+        public static class Canvas
+        {
+            /// <summary>Canvas payments are never completed here: the order comes back cancelled, unpaid.</summary>
+            public static void Pay(string product, string action = "purchaseitem", int quantity = 1, int? quantityMin = null, int? quantityMax = null, string requestId = null, string pricepointId = null, string testCurrency = null, FacebookDelegate<IPayResult> callback = null)
+            {
+                RequireInit();
+
+                if (callback != null)
+                {
+                    const string message = "User canceled the order.";
+                    callback(new PayResult(new Dictionary<string, object>
+                    {
+                        { "error_code", 1383010 },
+                        { "error_message", message }
+                    }, message));
+                }
+            }
+        }
+    }
+}
