@@ -129,7 +129,10 @@ public static class GameHost
 		Root("MediaPlayerCtrl", scene, true, typeof(MediaPlayerCtrl));
 		Root("VideoAdController", scene, true, typeof(VideoAdController));
 		Root("CheatingDetectionController", scene, true, typeof(CheatingDetectionController));
+		Root("MovingText", scene, true, typeof(MovingText));
 		Root("UIController", scene, true, typeof(UIController));
+		Root("Tutorial", scene, true, typeof(TutorialUI), typeof(TutorialActions));
+		Root("EveryplayController", scene, true, typeof(EveryplayController));
 		GameObject root = Root("QuadaLia", scene, true, typeof(QuadaLia), typeof(StoreController), typeof(WardrobeController));
 		QuadaLia quadaLia = root.GetComponent<QuadaLia>();
 		quadaLia.DataFiles = new[] { "clientconstants" };

@@ -17,8 +17,8 @@ public class StartTests
 		QuadaLia.Instance.CurrentLevel = 2;
 		PlayerPrefs.Save();
 		TestGame.Boot(freshSave: false);
-		Assert.True(GameHost.RunUntil(() => QuadaLia.Instance.LevelController != null && QuadaLia.Instance.LevelController.CurrentLevel != 0));
+		Assert.True(GameHost.RunUntil(() => QuadaLia.Instance.LevelController != null && QuadaLia.Instance.LevelController.CurrentLevel != 0
+			&& TestGame.Logged("LoadGameDataFile > versioning Has Key > True")));
 		Assert.Equal(2, QuadaLia.Instance.LevelController.CurrentLevel);
-		Assert.True(TestGame.Logged("LoadGameDataFile > versioning Has Key > True"));
 	}
 }
