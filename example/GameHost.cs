@@ -51,7 +51,7 @@ public static class GameHost
 		{
 			if (condition()) return true;
 			Engine.Step();
-			if (i % 10 == 9) Thread.Sleep(1);
+			Thread.Sleep(1);
 		}
 		return condition();
 	}

@@ -123,7 +123,7 @@ namespace Assets.Scripts.Managers
         public void OnNoClicked()
         {
             Hide();
-            PlayerPrefs.SetInt("RateUsShown", 1);
+            RateUsShown = 1;
             if (RateUsFeedbackReceived != null) RateUsFeedbackReceived(FeedBackTypes.Negative);
         }
         public void OnRateClicked()
@@ -140,7 +140,7 @@ namespace Assets.Scripts.Managers
             {
                 Debug.LogError("Error. Please check your Android bundle id or Iphone app id fields in prefab and try again.");
             }
-            PlayerPrefs.SetInt("RateUsShown", 1);
+            RateUsShown = 1;
             if (RateUsFeedbackReceived != null) RateUsFeedbackReceived(FeedBackTypes.Rated);
         }
         public void OnNotNowClicked()
@@ -148,12 +148,12 @@ namespace Assets.Scripts.Managers
             Hide();
             PlayerPrefs.SetString("LastRateUsDate", DateTime.Now.ToString());
             _log.Write("RateUsShown: 2");
-            PlayerPrefs.SetInt("RateUsShown", 2);
+            RateUsShown = 2;
         }
         public void OnNeverShowClicked()
         {
             Hide();
-            PlayerPrefs.SetInt("RateUsShown", 1);
+            RateUsShown = 1;
             _log.Write("RateUsShown: 1");
         }
 

@@ -25,6 +25,12 @@ public class TutorialEntry
     /// </summary>
     public float TimeScale = 1f;
 
+    /// <summary>
+    /// The step opens the tutorial panel when it starts: the character stands still and touches go
+    /// to the step's input handler alone. The panel closes at the first touch, or when the step ends.
+    /// </summary>
+    public bool OpenPanel;
+
     public string StartAction;
     public string UpdateAction;
     public string FinishAction;

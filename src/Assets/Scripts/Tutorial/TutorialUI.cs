@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Assets.Scripts;
 using Assets.Scripts.Controllers;
+using Assets.Scripts.Tutorial;
 using UnityEngine;
 using UnityEngine.UI;
 using CharacterController = Assets.Scripts.Controllers.CharacterController;
@@ -12,8 +13,11 @@ using CharacterController = Assets.Scripts.Controllers.CharacterController;
 /// waiting entry of the current episode and level. A triggered entry runs its start action, then
 /// its update action every frame until an action sets Success or Failed, then its finish action.
 /// The trigger gets the character's distance from its start position, the seconds played since
-/// the character (re)started and the fails on the level. When the character restarts, a running
-/// entry ends as failed and failed entries wait again; a level start sets every entry waiting.
+/// the character (re)started and the fails on the level. An entry with OpenPanel opens the tutorial
+/// panel while it starts. When the character restarts, a running entry ends as failed and failed
+/// entries wait again; a level start sets every entry waiting. A step ended by a restart does not
+/// kill the character again (TutorialActions.DoNotCallDie), and a death still pending from a failed
+/// step is cancelled.
 /// </summary>
 public class TutorialUI : MonoBehaviour
 {
@@ -42,13 +46,65 @@ public class TutorialUI : MonoBehaviour
     public Image Background;
 
     /// <summary>
-    /// The tutorial steps, checked in this order. The steps themselves are settings of the scene.
+    /// The tutorial steps, checked in this order: each one's level, trigger, game speed and the
+    /// TutorialActions methods it runs. Distances are from the start position.
     /// </summary>
-    public List<TutorialEntry> Entries = new List<TutorialEntry>();
+    public List<TutorialEntry> Entries = new List<TutorialEntry>
+    {
+        // Level 1: a moment after the start, in slow motion, hold to throw the rope and release.
+        new TutorialEntry
+        {
+            Name = "Tutorial11", Episode = EpisodeTypes.River, Level = 1, TimeScale = 0.3f,
+            Trigger = new Trigger { Type = TriggerType.Duration, Amount1 = 0.5f },
+            StartAction = "Tutorial11Start", UpdateAction = "Tutorial11Update", FinishAction = "Tutorial11Finish"
+        },
+        // Level 1: falling after a jump (10 right of the start and 2 below it), press again.
+        new TutorialEntry
+        {
+            Name = "Tutorial12", Episode = EpisodeTypes.River, Level = 1, TimeScale = 0.3f,
+            Trigger = new Trigger { Type = TriggerType.HorizontalVerticalDistance, Amount1 = 10f, Amount2 = -2f },
+            StartAction = "Tutorial12Start", FinishAction = "Tutorial12Finish"
+        },
+        // Level 2: swing through the tutorial bananas T1 and T2, then release.
+        new TutorialEntry
+        {
+            Name = "NewTut11", Episode = EpisodeTypes.River, Level = 2, OpenPanel = true,
+            Trigger = new Trigger { Type = TriggerType.Duration, Amount1 = 0f },
+            StartAction = "NewTut11Start", UpdateAction = "NewTut11Update", FinishAction = "NewTut11Finish"
+        },
+        // Level 3: the banana bar, until the first rope.
+        new TutorialEntry
+        {
+            Name = "Tutorial3Banana", Episode = EpisodeTypes.River, Level = 3,
+            Trigger = new Trigger { Type = TriggerType.Duration, Amount1 = 0f },
+            StartAction = "Tutorial3BananaStart"
+        },
+        // Level 4: the time bar, until the first rope.
+        new TutorialEntry
+        {
+            Name = "Tutorial4Time", Episode = EpisodeTypes.River, Level = 4,
+            Trigger = new Trigger { Type = TriggerType.Duration, Amount1 = 0f },
+            StartAction = "Tutorial4TimeStart"
+        },
+        // Level 5: swing through the tutorial bananas TU and TB, then release.
+        new TutorialEntry
+        {
+            Name = "NewTut51", Episode = EpisodeTypes.River, Level = 5, OpenPanel = true,
+            Trigger = new Trigger { Type = TriggerType.Duration, Amount1 = 0f },
+            StartAction = "NewTut51Start", UpdateAction = "NewTut51Update", FinishAction = "NewTut51Finish"
+        },
+        // Any level: after three fails, point at a power-up that helps.
+        new TutorialEntry
+        {
+            Name = "PowerUp", Trigger = new Trigger { Type = TriggerType.Death, Amount1 = 3f },
+            StartAction = "TutorialCheckForEveryLevel"
+        }
+    };
 
     private readonly HashSet<TutorialEntry> _started = new HashSet<TutorialEntry>();
     private float _elapsed;
     private bool _timeScaleSet;
+    private TutorialEntry _panelEntry;
 
     private void OnEnable()
     {
@@ -64,6 +120,10 @@ public class TutorialUI : MonoBehaviour
 
     private void Update()
     {
+        // The first touch closes the tutorial panel; the step goes on in play.
+        if (_panelEntry != null && QuadaLia.Instance.InputController.TouchStarted)
+            ClosePanel();
+
         var timeScale = 1f;
         if (IsPlaying())
         {
@@ -132,6 +192,18 @@ public class TutorialUI : MonoBehaviour
         _started.Add(entry);
         if (entry.OnStart != null)
             entry.OnStart(entry);
+
+        if (entry.OpenPanel && entry.State == TutorialState.Running && _panelEntry == null)
+        {
+            _panelEntry = entry;
+            QuadaLia.Instance.UiController.OpenTutorialPanel();
+        }
+    }
+
+    private void ClosePanel()
+    {
+        _panelEntry = null;
+        QuadaLia.Instance.UiController.CloseTutorialPanel();
     }
 
     /// <summary>
@@ -142,6 +214,8 @@ public class TutorialUI : MonoBehaviour
     {
         if (entry.State == TutorialState.Running || !_started.Remove(entry))
             return;
+        if (entry == _panelEntry)
+            ClosePanel();
         if (entry.State != TutorialState.Waiting && entry.OnFinish != null)
             entry.OnFinish(entry.State == TutorialState.Success);
     }
@@ -154,6 +228,8 @@ public class TutorialUI : MonoBehaviour
     private void CharacterRestarted()
     {
         _elapsed = 0f;
+        TutorialActions.DoNotCallDie = true;
+        TutorialActions.StopCallingDie();
         foreach (var entry in Entries)
         {
             if (entry.State == TutorialState.Running)
@@ -167,6 +243,8 @@ public class TutorialUI : MonoBehaviour
     private void LevelStarted(EpisodeTypes episode, int level)
     {
         _elapsed = 0f;
+        TutorialActions.DoNotCallDie = true;
+        TutorialActions.StopCallingDie();
         foreach (var entry in Entries)
         {
             if (entry.State == TutorialState.Running)
