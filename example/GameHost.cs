@@ -8,6 +8,8 @@ using System.Reflection;
 using System.Threading;
 using Assets.Scripts;
 using Assets.Scripts.Controllers;
+using Assets.Scripts.Managers.LevelSelector;
+using Assets.Scripts.Managers.MainMenu;
 using Assets.Dranolio.PanAdMediation;
 using Assets.Dranolio.PanAnalytics;
 using GameServerStandIn;
@@ -34,6 +36,7 @@ public static class GameHost
 	public static void Boot()
 	{
 		Engine.Reset();
+		ClearStaticEvents();
 		if (Server == null)
 		{
 			Server = GameServer.Start(Path.Combine(AppContext.BaseDirectory, "GameServerData"));
@@ -42,6 +45,25 @@ public static class GameHost
 		Engine.SceneNames = new List<string>(Scenes);
 		Engine.SceneBuilder = BuildScene;
 		Engine.LoadScene(Scenes[0]);
+	}
+
+	/// <summary>A boot starts the program afresh: the game's static events drop the handlers of an earlier boot's (destroyed) objects.</summary>
+	private static void ClearStaticEvents()
+	{
+		foreach (Type type in typeof(QuadaLia).Assembly.GetTypes())
+		{
+			foreach (EventInfo e in type.GetEvents(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				FieldInfo field = type.GetField(e.Name, BindingFlags.Static | BindingFlags.NonPublic);
+				var handlers = field == null ? null : (Delegate)field.GetValue(null);
+				if (handlers == null) continue;
+				foreach (Delegate handler in handlers.GetInvocationList())
+				{
+					if (handler.Target is Object) handlers = Delegate.Remove(handlers, handler);
+				}
+				field.SetValue(null, handlers);
+			}
+		}
 	}
 
 	/// <summary>Runs frames until the condition holds, giving the server time to answer; false when it never did.</summary>
@@ -125,7 +147,8 @@ public static class GameHost
 		Root("PowerUpController", scene, true, typeof(PowerUpController));
 		Root("AdController", scene, true, typeof(PanAdMediation), typeof(AdController));
 		Root("AnalyticsController", scene, true, typeof(PanAnalytics), typeof(AnalyticsController));
-		Root("LevelSelectionController", scene, true, typeof(LevelSelectionController));
+		GameObject selection = Root("LevelSelectionController", scene, true, typeof(LevelSelectionController));
+		AddEpisodeItems(selection.GetComponent<LevelSelectionController>().LevelSelectorManager);
 		Root("MediaPlayerCtrl", scene, true, typeof(MediaPlayerCtrl));
 		Root("VideoAdController", scene, true, typeof(VideoAdController));
 		Root("CheatingDetectionController", scene, true, typeof(CheatingDetectionController));
@@ -133,6 +156,8 @@ public static class GameHost
 		Root("UIController", scene, true, typeof(UIController));
 		Root("Tutorial", scene, true, typeof(TutorialUI), typeof(TutorialActions));
 		Root("EveryplayController", scene, true, typeof(EveryplayController));
+		Root("DebugMenu", scene, true, typeof(DebugMenuManager));
+		Root("PanConsole", scene, true, typeof(PanConsole));
 		GameObject root = Root("QuadaLia", scene, true, typeof(QuadaLia), typeof(StoreController), typeof(WardrobeController));
 		QuadaLia quadaLia = root.GetComponent<QuadaLia>();
 		quadaLia.DataFiles = new[] { "clientconstants" };
@@ -146,6 +171,27 @@ public static class GameHost
 		scene.Remove(root);
 		scene.Insert(0, root);
 		Wake(scene);
+	}
+
+	/// <summary>
+	/// The level selector's list: an item per episode of 15 levels, open to a player past the level before its
+	/// first, and the free run, open from level 10; and the level item it spawns, a prefab out of the scene.
+	/// </summary>
+	private static void AddEpisodeItems(LevelSelectorManager selector)
+	{
+		Unset(selector, "ActiveLevelItem");
+		selector.LevelPrefab.gameObject.AddComponent<LevelItem>();
+		selector.LevelPrefab.gameObject.SetActive(false);
+		EpisodeTypes[] episodes = { EpisodeTypes.River, EpisodeTypes.Swamp, EpisodeTypes.Volcano, EpisodeTypes.Horror, EpisodeTypes.Temple, EpisodeTypes.InfiniteRun };
+		foreach (EpisodeTypes episode in episodes)
+		{
+			var go = new GameObject(episode.ToString()) { IsBlank = true };
+			go.transform.SetParent(selector.EpisodeContainer, false);
+			var item = go.AddComponent<EpisodeItem>();
+			item.EpisodeType = episode;
+			item.LevelCount = episode == EpisodeTypes.InfiniteRun ? 0 : 15;
+			item.RequiredLevelAchievement = episode == EpisodeTypes.InfiniteRun ? 9 : LevelController.GetAchievedLevel(0, episode);
+		}
 	}
 
 	/// <summary>An episode scene: the main camera and the LevelController with its 15 levels.</summary>

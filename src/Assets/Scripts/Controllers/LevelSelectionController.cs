@@ -29,7 +29,7 @@ namespace Assets.Scripts.Controllers
     private void LevelControllerOnLevelChanged(int i, int i1)
     {
       // Keeps the picker on the newly loaded level inside the episode it already shows.
-      LevelSelectorManager.SelectLevelOfEpisode(i1, LevelSelectorManager.CurrentEpisode, 0.1f);
+      LevelSelectorManager.SelectLevelOfEpisode(i1, LevelSelectorManager.CurrentEpisode, 0.1f, false);
     }
 
     public void Start()

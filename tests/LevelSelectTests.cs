@@ -1,0 +1,59 @@
+using System.Linq;
+using Assets.Scripts;
+using Assets.Scripts.Controllers;
+using Assets.Scripts.Managers.LevelSelector;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class LevelSelectTests
+{
+	/// <summary>Taps an episode of the level selector.</summary>
+	internal static void Click(EpisodeTypes episode)
+	{
+		Object.FindObjectsOfType<EpisodeItem>().First(e => e.EpisodeType == episode).OnEpisodeClicked();
+		GameHost.RunUntil(() => false, 30);
+	}
+
+	/// <summary>Taps a level of the open episode.</summary>
+	internal static void Click(int level)
+	{
+		Object.FindObjectsOfType<LevelItem>().First(l => l.Level == level).OnLevelClicked();
+	}
+
+	private static bool[] OpenLevels()
+	{
+		return Object.FindObjectsOfType<LevelItem>().OrderBy(l => l.Level).Select(l => l.GetComponent<Button>().interactable).ToArray();
+	}
+
+	[Fact]
+	public void ALevelOfTheSameEpisodeLoadsInPlaceAndOneOfAnotherEpisodeInItsScene()
+	{
+		MenuTests.BootPlayerAt(20);
+		UIController ui = QuadaLia.Instance.UiController;
+		LevelController river = QuadaLia.Instance.LevelController;
+		GameHost.Press("MainMenuManager.OnPlayClicked");
+		Assert.True(GameHost.RunUntil(() => ui.CurrentPanel == Panels.LevelSelect));
+		Assert.Equal(new[] { true, true, false, false, false, true },
+			Object.FindObjectsOfType<EpisodeItem>().OrderBy(e => e.EpisodeType).Select(e => e.GetComponent<Button>().interactable));
+
+		Click(EpisodeTypes.River);
+		Assert.All(OpenLevels(), Assert.True);
+		Click(4);
+		Assert.True(GameHost.RunUntil(() => ui.CurrentPanel == Panels.Game));
+		Assert.Same(river, QuadaLia.Instance.LevelController);
+		Assert.Equal(4, river.CurrentLevel);
+		Assert.False(ui.LevelSelectManager.LevelSelectCanvas.gameObject.activeSelf);
+
+		// From the pause panel: Swamp is open up to its level 5, the player's level 20.
+		GameHost.Press("UIController.PauseButtonPressed");
+		GameHost.RunUntil(() => false, 30);
+		Click(EpisodeTypes.Swamp);
+		Assert.Equal(Enumerable.Range(1, 15).Select(l => l <= 5), OpenLevels());
+		Click(2);
+		Assert.True(GameHost.RunUntil(() => Application.loadedLevelName == "Episode2" && ui.CurrentPanel == Panels.Game));
+		Assert.Equal(EpisodeTypes.Swamp, QuadaLia.Instance.LevelController.Episode);
+		Assert.Equal(2, QuadaLia.Instance.LevelController.CurrentLevel);
+		Assert.False(ui.PauseManager.PauseCanvas.gameObject.activeSelf);
+	}
+}
