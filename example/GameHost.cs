@@ -146,14 +146,25 @@ public static class GameHost
 		Root("InputController", scene, true, typeof(InputController));
 		Root("PowerUpController", scene, true, typeof(PowerUpController));
 		Root("AdController", scene, true, typeof(PanAdMediation), typeof(AdController));
-		Root("AnalyticsController", scene, true, typeof(PanAnalytics), typeof(AnalyticsController));
+		// The inspector values of these fields: their initializers read Constants before the data is loaded.
+		Root("AnalyticsController", scene, true, typeof(PanAnalytics), typeof(AnalyticsController))
+			.GetComponent<PanAnalytics>().AnalyticsServerUrl = "http://analytics.example/analytics";
 		GameObject selection = Root("LevelSelectionController", scene, true, typeof(LevelSelectionController));
 		AddEpisodeItems(selection.GetComponent<LevelSelectionController>().LevelSelectorManager);
-		Root("MediaPlayerCtrl", scene, true, typeof(MediaPlayerCtrl));
-		Root("VideoAdController", scene, true, typeof(VideoAdController));
+		// The promo video plays on the video ad's own surface, which is shown only while the ad is.
+		GameObject videoAd = Root("VideoAdController", scene, true, typeof(VideoAdController));
+		VideoAdController videoAdController = videoAd.GetComponent<VideoAdController>();
+		MediaPlayerCtrl player = videoAdController.RawImage.gameObject.AddComponent<MediaPlayerCtrl>();
+		videoAdController.SlotExtraAd.gameObject.SetActive(false);
 		Root("CheatingDetectionController", scene, true, typeof(CheatingDetectionController));
 		Root("MovingText", scene, true, typeof(MovingText));
-		Root("UIController", scene, true, typeof(UIController));
+		UIController ui = Root("UIController", scene, true, typeof(UIController)).GetComponent<UIController>();
+		ui.ButtonShareOnFacebookWall.FacebookSharePictureRootUrl = "http://share.example/share/";
+		ui.ButtonInfiniteShareOnFacebookWall.FacebookSharePictureRootUrl = "http://share.example/share/";
+		// The general pop-up is its own RectTransform, shown only while open (its OnEnable starts the cool-down countdown).
+		var generalPopUp = ui.WindowPopUpGeneralInformation;
+		Unset(generalPopUp, "RectTransformGeneralInformation");
+		generalPopUp.RectTransformGeneralInformation = generalPopUp.gameObject.AddComponent<RectTransform>();
 		Root("Tutorial", scene, true, typeof(TutorialUI), typeof(TutorialActions));
 		Root("EveryplayController", scene, true, typeof(EveryplayController));
 		Root("DebugMenu", scene, true, typeof(DebugMenuManager));
@@ -166,11 +177,18 @@ public static class GameHost
 		Unset(quadaLia, "LevelController");
 		Unset(quadaLia, "InfiniteRunnerController");
 		Unset(character.GetComponent<CharacterController>(), "Camera");
+		// QuadaLia's own object holds these (Awake takes them with GetComponent); its player is the video ad's.
+		Unset(quadaLia, "StoreController");
+		Unset(quadaLia, "WardrobeController");
+		Unset(quadaLia, "MediaPlayerCtrl");
+		quadaLia.MediaPlayerCtrl = player;
 		Root("EnteranceScene", scene, false, typeof(EnteranceScene));
 		// QuadaLia wakes first: the others read its data and its Instance.
 		scene.Remove(root);
 		scene.Insert(0, root);
 		Wake(scene);
+		videoAd.SetActive(false);
+		generalPopUp.gameObject.SetActive(false);
 	}
 
 	/// <summary>

@@ -33,7 +33,7 @@ public class VideoAdController : MonoBehaviour
         
         // Fraction of playback done. For example, 59 of 60 seconds gives 0.983, which passes the
         // 0.98 threshold and shows the banner.
-        var timePer = (float)(seekPos / dur);
+        var timePer = (float)seekPos / dur;
 
         // The flag keeps the banner to once per showing; ShowVideoAd resets it.
         if (!_isBannerShown && timePer >= 0.98f)

@@ -1,6 +1,7 @@
-// Stand-in for the Facebook SDK's FB class: init, login as a local user, Graph API answers, share, requests, deep link.
+// Stand-in for the Facebook SDK's FB class: init, login as a local user (kept in a token cache), Graph API answers, share, requests, deep link.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine.Hosting;
 
@@ -95,6 +96,13 @@ namespace Facebook.Unity
         {
             hideUnityDelegate = onHideUnity;
             IsInitialized = true;
+            if (AccessToken.CurrentAccessToken == null && File.Exists(TokenCacheFile))
+            {
+                var cached = File.ReadAllLines(TokenCacheFile);
+                LocalUserId = cached[0];
+                grantedPermissions.AddRange(cached.Skip(1));
+                NewToken();
+            }
             if (onInitComplete != null)
             {
                 onInitComplete();
@@ -115,67 +123,88 @@ namespace Facebook.Unity
         {
             RequireInit();
 
-            LoginResult result;
-            if (LoginCancelled)
+            // The login dialog answers on a later frame, as the SDK's does.
+            AdStandIns.AdPlayback.Later(1, () =>
             {
-                result = new LoginResult(new Dictionary<string, object> { { "cancelled", true } }, null);
-            }
-            else
-            {
-                var asked = permissions == null ? new List<string>() : permissions.ToList();
-                foreach (var permission in new[] { "public_profile" }.Concat(asked))
+                LoginResult result;
+                if (LoginCancelled)
                 {
-                    if (!grantedPermissions.Contains(permission))
+                    result = new LoginResult(new Dictionary<string, object> { { "cancelled", true } }, null);
+                }
+                else
+                {
+                    var asked = permissions == null ? new List<string>() : permissions.ToList();
+                    foreach (var permission in new[] { "public_profile" }.Concat(asked))
                     {
-                        grantedPermissions.Add(permission);
+                        if (!grantedPermissions.Contains(permission))
+                        {
+                            grantedPermissions.Add(permission);
+                        }
                     }
+
+                    var token = NewToken();
+                    File.WriteAllLines(TokenCacheFile, new[] { LocalUserId }.Concat(grantedPermissions));
+
+                    result = new LoginResult(new Dictionary<string, object>
+                    {
+                        { "user_id", token.UserId },
+                        { "access_token", token.TokenString },
+                        { "permissions", string.Join(",", grantedPermissions) },
+                        { "granted_permissions", grantedPermissions.Cast<object>().ToList() },
+                        { "declined_permissions", new List<object>() }
+                    }, token);
                 }
 
-                loginCount++;
-                var token = new AccessToken("local-token-" + LocalUserId + "-" + loginCount, LocalUserId, grantedPermissions);
-                AccessToken.CurrentAccessToken = token;
-
-                result = new LoginResult(new Dictionary<string, object>
+                if (OnLoginCompleted != null)
                 {
-                    { "user_id", token.UserId },
-                    { "access_token", token.TokenString },
-                    { "permissions", string.Join(",", grantedPermissions) },
-                    { "granted_permissions", grantedPermissions.Cast<object>().ToList() },
-                    { "declined_permissions", new List<object>() }
-                }, token);
-            }
+                    OnLoginCompleted(result);
+                }
 
-            if (OnLoginCompleted != null)
-            {
-                OnLoginCompleted(result);
-            }
+                if (callback != null)
+                {
+                    callback(result);
+                }
+            });
+        }
 
-            if (callback != null)
-            {
-                callback(result);
-            }
+        /// <summary>The device's token cache, which keeps the login across starts until LogOut.</summary>
+        private static string TokenCacheFile
+        {
+            get { return Path.Combine(UnityEngine.Application.persistentDataPath, "facebook-access-token"); }
+        }
+
+        private static AccessToken NewToken()
+        {
+            loginCount++;
+            AccessToken.CurrentAccessToken = new AccessToken("local-token-" + LocalUserId + "-" + loginCount, LocalUserId, grantedPermissions);
+            return AccessToken.CurrentAccessToken;
         }
 
         public static void LogOut()
         {
             AccessToken.CurrentAccessToken = null;
             grantedPermissions.Clear();
+            File.Delete(TokenCacheFile);
         }
 
         public static void GetDeepLink(FacebookDelegate<IGetDeepLinkResult> callback)
         {
             RequireInit();
 
-            var body = new Dictionary<string, object>();
-            if (!string.IsNullOrEmpty(DeepLinkUrl))
+            // The app link is fetched from the device and answered on a later frame.
+            AdStandIns.AdPlayback.Later(1, () =>
             {
-                body["url"] = DeepLinkUrl;
-            }
+                var body = new Dictionary<string, object>();
+                if (!string.IsNullOrEmpty(DeepLinkUrl))
+                {
+                    body["url"] = DeepLinkUrl;
+                }
 
-            if (callback != null)
-            {
-                callback(new GetDeepLinkResult(body, DeepLinkUrl));
-            }
+                if (callback != null)
+                {
+                    callback(new GetDeepLinkResult(body, DeepLinkUrl));
+                }
+            });
         }
 
         public static void ShareLink(string contentURL = "", string contentTitle = "", string contentDescription = "", string photoURL = "", FacebookDelegate<IShareResult> callback = null)

@@ -1,4 +1,6 @@
-// Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIContent, GUISkin, GUIStyle, GUIStyleState, GUILayoutOption): calls keep the styles and return defaults (no button is ever pressed); a window calls its function.
+// Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIContent, GUISkin, GUIStyle, GUIStyleState, GUILayoutOption): calls keep the styles; a GUI.Button at a given rectangle is pressed by a click (or touch) released inside it, layout buttons are never pressed; a window calls its function; the labels drawn in the frame are kept.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public sealed class GUIStyleState
@@ -63,9 +65,12 @@ namespace UnityEngine
 
         public static Color contentColor { get; set; } = Color.white;
 
+        /// <summary>True in the frame the mouse button (or a touch) is released inside the rectangle; GUI y runs down from the top.</summary>
         public static bool Button(Rect position, string text)
         {
-            return false;
+            if (!Input.GetMouseButtonUp(0)) return false;
+            Vector3 mouse = Input.mousePosition;
+            return position.Contains(new Vector2(mouse.x, Screen.height - mouse.y));
         }
 
         public static void DragWindow(Rect position)
@@ -75,6 +80,24 @@ namespace UnityEngine
 
     public class GUILayout
     {
+        private static readonly List<string> s_Labels = new List<string>();
+        private static int s_LabelFrame = -1;
+
+        static GUILayout()
+        {
+            Hosting.Engine.Resetting += () =>
+            {
+                s_Labels.Clear();
+                s_LabelFrame = -1;
+            };
+        }
+
+        /// <summary>The texts of the labels drawn in this (or the last run) frame.</summary>
+        public static IReadOnlyList<string> Labels
+        {
+            get { return s_LabelFrame == Time.frameCount ? s_Labels : new List<string>(); }
+        }
+
         public static void BeginHorizontal(params GUILayoutOption[] options)
         {
         }
@@ -104,6 +127,12 @@ namespace UnityEngine
 
         public static void Label(string text, params GUILayoutOption[] options)
         {
+            if (s_LabelFrame != Time.frameCount)
+            {
+                s_Labels.Clear();
+                s_LabelFrame = Time.frameCount;
+            }
+            s_Labels.Add(text);
         }
 
         public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, GUIStyle style, params GUILayoutOption[] options)

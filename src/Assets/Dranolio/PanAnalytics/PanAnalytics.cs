@@ -633,6 +633,7 @@ namespace Assets.Dranolio.PanAnalytics
             if(PlayerPrefs.HasKey("OffAnalytics"))
             {
                 var logData = PlayerPrefs.GetString("OffAnalytics");
+                PlayerPrefs.DeleteKey("OffAnalytics");
                 _logPackagesWillBeSent = Json.decode<List<AnalyticsLogPackage>>(logData);
                 if (_logPackagesWillBeSent == null)
                 {

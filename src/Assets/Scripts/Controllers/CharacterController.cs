@@ -924,6 +924,7 @@ namespace Assets.Scripts.Controllers
                 {
                     int index = _levelController.GetBananaIndexOnThisLevel(col2D.transform);
                     _levelController.TakeBanana(index);
+                    _levelController.SetBananaData();
                 }
             }
             else if (col2D.name == "Banana-T1" || col2D.name == "Banana-T2"

@@ -313,7 +313,7 @@ namespace Assets.Scripts.Controllers
                 return;
             }
 
-            FailCount++;
+            if (reason != LevelResults.TimeLimitExceeded) FailCount++;
             
             if (reason == LevelResults.TimeLimitExceeded)
             {

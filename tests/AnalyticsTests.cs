@@ -1,0 +1,103 @@
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Scripts;
+using Facebook.Unity;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.Hosting;
+using Xunit;
+
+public class AnalyticsTests
+{
+	/// <summary>The analytics packages the server stand-in received after the first <paramref name="skip"/>.</summary>
+	private static List<JObject> Packages(int skip)
+	{
+		return GameHost.Server.Received.Skip(skip).Select(JObject.Parse).ToList();
+	}
+
+	private static bool HasLog(JObject package, int type)
+	{
+		return package["Logs"].Any(log => (int)log["Type"] == type);
+	}
+
+	[Fact]
+	public void ASessionAndADeathInALevelReachTheAnalyticsServer()
+	{
+		// Water under the start of level 1: the player falls in.
+		GameHost.LevelContent = (episode, level, go) =>
+		{
+			if (level != 1) return;
+			var water = new GameObject("Water") { tag = "Water" };
+			water.transform.SetParent(go.transform, false);
+			water.transform.position = GameHost.Start + new Vector3(0f, -4f, 0f);
+			water.AddComponent<BoxCollider2D>().size = new Vector2(20f, 1f);
+		};
+		try
+		{
+			TestGame.Boot();
+			int skip = GameHost.Server.Received.Count;
+			Assert.True(GameHost.RunUntil(() => Packages(skip).Any(p => HasLog(p, 0))));
+			Assert.True(GameHost.RunUntil(() => QuadaLia.Instance.LevelController != null && QuadaLia.Instance.LevelController.FailCount == 1));
+
+			// Sending the game to the background ends the session and sends what was logged.
+			Engine.SendToAll("OnApplicationPause", true);
+			Assert.True(GameHost.RunUntil(() => Packages(skip).Any(p => HasLog(p, 1))));
+			JToken death = Packages(skip).SelectMany(p => p["Logs"]).Single(log => (int)log["Type"] == 7);
+			Assert.Equal("561234dcc2f21", (string)death["EventId"]);
+			Assert.Equal(1, (int)death["Parameters"]["Level"]);
+			Assert.Equal("Water", (string)death["Parameters"]["Result"]);
+			Assert.Equal("R0", (string)death["Parameters"]["Region"]);
+		}
+		finally
+		{
+			GameHost.LevelContent = null;
+		}
+	}
+
+	[Fact]
+	public void PackagesKeptWhileTheServerIsAwayAreSentOnceOnTheNextStartAndTheUserIdIsKept()
+	{
+		TestGame.Boot();
+		int skip = GameHost.Server.Received.Count;
+		Engine.GameServer = "127.0.0.1:1";
+		Assert.True(GameHost.RunUntil(() => TestGame.Logged("Starting level 1")));
+		GameHost.RunUntil(() => false, 300);
+		Application.Quit();
+		GameHost.RunUntil(() => false, 60);
+		Assert.Empty(Packages(skip));
+		Assert.True(PlayerPrefs.HasKey("OffAnalytics"));
+
+		// The next start sends the kept packages (marked with the time they were kept); the server gives the user id.
+		TestGame.Boot(freshSave: false);
+		Assert.True(GameHost.RunUntil(() => Packages(skip).Count == 3));
+		List<JObject> kept = Packages(skip).FindAll(p => p["COn"].Type != JTokenType.Null);
+		Assert.Equal(2, kept.Count);
+		Assert.True(HasLog(kept[0], 0));
+		Assert.True(HasLog(kept[1], 1));
+		int userId = PlayerPrefs.GetInt("AnUsId");
+		Assert.True(userId > 0);
+
+		// A start after that sends its session under the kept user id, without device details, and nothing kept again.
+		TestGame.Boot(freshSave: false);
+		skip = GameHost.Server.Received.Count;
+		Assert.True(GameHost.RunUntil(() => Packages(skip).Any(p => HasLog(p, 0))));
+		GameHost.RunUntil(() => false, 60);
+		JObject session = Assert.Single(Packages(skip));
+		Assert.Equal(userId, (int)session["UserId"]);
+		Assert.Equal(JTokenType.Null, session["DeviceInfo"].Type);
+	}
+
+	[Fact]
+	public void ADeepLinkWithABananaRewardCreditsItAndKeepsTheReferrer()
+	{
+		TestGame.Boot();
+		Assert.True(GameHost.RunUntil(() => TestGame.Logged("Starting level 1")));
+		PlayerPrefs.Save();
+		TestGame.Boot(freshSave: false);
+		FB.DeepLinkUrl = "quadalia://install?ref=friend&refSub=wall&reward=40&rewardType=banana";
+		Assert.True(GameHost.RunUntil(() => PlayerPrefs.HasKey("AnRefId")));
+		Assert.Equal(30 + 40, QuadaLia.Instance.CharacterController.BananaCount);
+		Assert.Equal("friend", PlayerPrefs.GetString("AnRefId"));
+		Assert.Equal("wall", PlayerPrefs.GetString("AnRefSubId"));
+	}
+}

@@ -1,0 +1,221 @@
+using Assets.Scripts;
+using Assets.Scripts.Controllers;
+using Assets.Scripts.Managers;
+using CodeStage.AntiCheat.ObscuredTypes;
+using UnityEngine;
+using UnityEngine.Hosting;
+using Xunit;
+using CharacterController = Assets.Scripts.Controllers.CharacterController;
+
+public class PlayTests
+{
+	/// <summary>A blank level object with a box collider at a world point.</summary>
+	internal static GameObject Box(GameObject level, string name, float x, float y, float width, float height, bool trigger, string tag = null)
+	{
+		var go = new GameObject(name);
+		go.IsBlank = true;
+		go.transform.SetParent(level.transform, false);
+		go.transform.position = new Vector3(x, y, 0f);
+		var box = go.AddComponent<BoxCollider2D>();
+		box.size = new Vector2(width, height);
+		box.isTrigger = trigger;
+		if (tag != null) go.tag = tag;
+		return go;
+	}
+
+	/// <summary>Ground and the first shoot area at the start (-28, -1.6), and a block up-right of it that the rope's ray along (1,2) hits.</summary>
+	internal static GameObject StartAndAnchor(GameObject level)
+	{
+		Box(level, "Ground", -28f, -2.6f, 3f, 1f, false);
+		Box(level, "FirstShootArea", -28f, -1.6f, 3f, 3f, true);
+		return Box(level, "Anchor", -24f, 6.4f, 6f, 1f, false);
+	}
+
+	/// <summary>The finish area where the first swing rises, and the end banana the player then walks into.</summary>
+	private static void Finish(GameObject level)
+	{
+		Box(level, "FinishArea", -21.5f, 1.3f, 1f, 2f, true);
+		GameObject end = Box(level, "Banana", -18f, 1.43f, 1f, 1f, true);
+		end.AddComponent<SpriteRenderer>();
+		end.AddComponent<Banana>();
+	}
+
+	private static void Touch(TouchPhase phase, float y = 300f)
+	{
+		Engine.Touch(phase, new Vector2(400f, y));
+		Engine.Step();
+	}
+
+	private static bool RunUntilVictory()
+	{
+		return GameHost.RunUntil(() => QuadaLia.Instance.UiController.CurrentPanel == Panels.Victory);
+	}
+
+	[Fact]
+	public void TouchShootsTheRopeDragShortensItBananasAreSavedAndTheTimerRunsOut()
+	{
+		GameObject anchor = null, banana1 = null;
+		GameHost.LevelContent = (episode, number, level) =>
+		{
+			if (episode != 1 || number != 1) return;
+			anchor = StartAndAnchor(level);
+			banana1 = Box(level, "Banana1", -24.26f, 1.5f, 0.5f, 0.5f, true);
+			banana1.AddComponent<Banana>();
+			GameObject banana2 = Box(level, "Banana2", -14f, 4f, 0.5f, 0.5f, true);
+			banana2.AddComponent<Banana>();
+			level.GetComponent<LevelData>().Banana1Container = new[] { banana1.transform, banana2.transform };
+			Box(level, "Landing", -20f, -3.5f, 8f, 1f, false);
+			Box(level, "Wall", -17f, -2f, 1f, 2f, false);
+		};
+		try
+		{
+			TestGame.Boot();
+			Assert.True(GameHost.RunUntil(() => TestGame.Logged("Starting level 1")));
+			CharacterController player = QuadaLia.Instance.CharacterController;
+			LevelController level = QuadaLia.Instance.LevelController;
+			Transform camera = GameObject.FindWithTag("MainCamera").transform;
+			float cameraX = camera.position.x;
+			int bananas = player.BananaCount;
+
+			Touch(TouchPhase.Began);
+			Engine.Step();
+			var rope = player.Rope.GetComponent<RopeController>();
+			Assert.True(player.OnRope);
+			Assert.Same(anchor.transform, rope.LastChain.parent);
+			Assert.True(player.IsStartedToPlay);
+			var joint = rope.LastChain.GetComponent<DistanceJoint2D>();
+			float length = joint.distance;
+
+			// A drag up by a tenth of the screen height shortens the rope by 2.
+			Touch(TouchPhase.Moved, 372f);
+			Engine.Step(2);
+			Assert.Equal(length - 2f, joint.distance, 3);
+
+			Assert.True(GameHost.RunUntil(() => player.BananaCount > bananas));
+			Assert.Equal(bananas + 1, player.BananaCount);
+			Assert.False(banana1.activeSelf);
+			Assert.Equal(bananas + 1, ObscuredPrefs.GetInt("Banana"));
+			Assert.StartsWith("10;", ObscuredPrefs.GetString("BananaData_1"));
+
+			Touch(TouchPhase.Ended, 372f);
+			Assert.False(player.OnRope);
+			GameHost.RunUntil(() => false, 120);
+			Assert.True(camera.position.x > cameraX + 1f);
+			Assert.Equal(0f, camera.position.y);
+
+			// Level 1 of the river has 28 s from the first rope; away from the start the player dies 2 s later.
+			Assert.True(GameHost.RunUntil(() => TestGame.Logged("Time limit is reached!"), 2400));
+			Assert.InRange(level.GetElapsedTime(), 28f, 28.2f);
+			Touch(TouchPhase.Began);
+			Assert.False(player.OnRope);
+			Touch(TouchPhase.Ended);
+			Assert.True(GameHost.RunUntil(() => level.FailCount > 0));
+			Assert.InRange(level.GetElapsedTime(), 30f, 30.2f);
+			Assert.Equal(DeathReason.Time, player.LastDeathReason);
+			Assert.Equal(1, level.FailCount);
+			Assert.Equal(GameHost.Start, player.transform.position);
+		}
+		finally
+		{
+			GameHost.LevelContent = null;
+		}
+	}
+
+	[Fact]
+	public void FinishingALevelUnlocksTheNextScoresOnceAndOffersNextRestartAndMenu()
+	{
+		GameHost.LevelContent = (episode, number, level) =>
+		{
+			if (episode != 1 || number > 2) return;
+			StartAndAnchor(level);
+			Finish(level);
+		};
+		try
+		{
+			TestGame.Boot();
+			Assert.True(GameHost.RunUntil(() => TestGame.Logged("Starting level 1")));
+			CharacterController player = QuadaLia.Instance.CharacterController;
+			VictoryManager victory = QuadaLia.Instance.UiController.VictoryManager;
+			int bananas = player.BananaCount;
+
+			Touch(TouchPhase.Began);
+			Assert.True(RunUntilVictory());
+			Assert.True(GameHost.RunUntil(() => victory.ScoreText.text != ""));
+			Assert.Equal("0", victory.DeadCountText.text);
+			Assert.Equal("60", victory.ScoreText.text);
+			Assert.Equal("60", victory.HighScoreText.text);
+			Assert.Equal(2, (int)QuadaLia.Instance.MaxAchievedLevel);
+			Assert.Equal(2, ObscuredPrefs.GetInt("MaxAchievedLevel"));
+			Assert.Equal(60, ObscuredPrefs.GetInt("TotalScore"));
+			Assert.InRange(ObscuredPrefs.GetFloat(LevelController.GetLevelSaveName(EpisodeTypes.River, 1)), 0.1f, 27.9f);
+			Assert.Equal(bananas + 1, player.BananaCount);
+
+			// Restart plays level 1 again; its score is already counted in the total.
+			GameHost.Press("VictoryManager.OnRestartClicked");
+			Assert.True(GameHost.RunUntil(() => QuadaLia.Instance.UiController.CurrentPanel == Panels.Game));
+			Assert.Equal(1, QuadaLia.Instance.LevelController.CurrentLevel);
+			Touch(TouchPhase.Began);
+			Assert.True(RunUntilVictory());
+			GameHost.RunUntil(() => false, 60);
+			Assert.Equal("60", victory.HighScoreText.text);
+			Assert.Equal(60, ObscuredPrefs.GetInt("TotalScore"));
+			Assert.Equal(bananas + 1, player.BananaCount);
+
+			GameHost.Press("VictoryManager.OnNextClicked");
+			Assert.True(GameHost.RunUntil(() => TestGame.Logged("Starting level 2")));
+			Assert.Equal(2, ObscuredPrefs.GetInt("CurrentLevel"));
+			Touch(TouchPhase.Began);
+			Assert.True(RunUntilVictory());
+			GameHost.RunUntil(() => false, 60);
+			Assert.Equal("70", victory.ScoreText.text);
+			Assert.Equal(130, ObscuredPrefs.GetInt("TotalScore"));
+			Assert.Equal(3, (int)QuadaLia.Instance.MaxAchievedLevel);
+
+			GameHost.Press("VictoryManager.OnMainMenuClicked");
+			Assert.True(GameHost.RunUntil(() => QuadaLia.Instance.UiController.CurrentPanel == Panels.Welcome));
+		}
+		finally
+		{
+			GameHost.LevelContent = null;
+		}
+	}
+
+	[Fact]
+	public void DyingRestartsThePlayerInTheLevelAndTheFailsCountAtTheFinish()
+	{
+		GameHost.LevelContent = (episode, number, level) =>
+		{
+			if (episode != 1 || number != 1) return;
+			StartAndAnchor(level);
+			Finish(level);
+			Box(level, "Water", -22f, -3.5f, 8f, 1f, false, "Water");
+		};
+		try
+		{
+			TestGame.Boot();
+			Assert.True(GameHost.RunUntil(() => TestGame.Logged("Starting level 1")));
+			CharacterController player = QuadaLia.Instance.CharacterController;
+			LevelController level = QuadaLia.Instance.LevelController;
+
+			Touch(TouchPhase.Began);
+			Assert.True(GameHost.RunUntil(() => player.transform.position.x > -24.5f));
+			Touch(TouchPhase.Ended);
+			Assert.True(GameHost.RunUntil(() => level.FailCount > 0));
+			Assert.Equal(DeathReason.Water, player.LastDeathReason);
+			Assert.Equal(GameHost.Start, player.transform.position);
+			Assert.False(player.OnRope);
+			Assert.False(player.IsStartedToPlay);
+			Assert.Equal(1, level.CurrentLevel);
+
+			Touch(TouchPhase.Began);
+			Assert.True(RunUntilVictory());
+			Assert.True(GameHost.RunUntil(() => QuadaLia.Instance.UiController.VictoryManager.DeadCountText.text != ""));
+			Assert.Equal("1", QuadaLia.Instance.UiController.VictoryManager.DeadCountText.text);
+			Assert.Equal(1, ObscuredPrefs.GetInt("DeathCount"));
+		}
+		finally
+		{
+			GameHost.LevelContent = null;
+		}
+	}
+}
