@@ -101,6 +101,48 @@ public static class GameHost
 		throw new ArgumentException("No scene object holds " + componentDotMethod);
 	}
 
+	#region Level content
+
+	/// <summary>A blank level object with a box collider at a world point.</summary>
+	public static GameObject Box(GameObject level, string name, float x, float y, float width, float height, bool trigger, string tag = null)
+	{
+		var go = new GameObject(name);
+		go.IsBlank = true;
+		go.transform.SetParent(level.transform, false);
+		go.transform.position = new Vector3(x, y, 0f);
+		var box = go.AddComponent<BoxCollider2D>();
+		box.size = new Vector2(width, height);
+		box.isTrigger = trigger;
+		if (tag != null) go.tag = tag;
+		return go;
+	}
+
+	/// <summary>Ground and the first shoot area at the start, and a block up-right of it that the rope's ray along (1,2) hits.</summary>
+	public static GameObject StartAndAnchor(GameObject level)
+	{
+		Box(level, "Ground", Start.x, Start.y - 1f, 3f, 1f, false);
+		Box(level, "FirstShootArea", Start.x, Start.y, 3f, 3f, true);
+		return Box(level, "Anchor", Start.x + 4f, Start.y + 8f, 6f, 1f, false);
+	}
+
+	/// <summary>The finish area where the first swing rises, and the end banana the player then walks into.</summary>
+	public static void Finish(GameObject level)
+	{
+		Box(level, "FinishArea", Start.x + 6.5f, Start.y + 2.9f, 1f, 2f, true);
+		GameObject end = Box(level, "Banana", Start.x + 10f, Start.y + 3.03f, 1f, 1f, true);
+		end.AddComponent<SpriteRenderer>();
+		end.AddComponent<Banana>();
+	}
+
+	/// <summary>The plain level the start gives every level: swing from the anchor into the finish.</summary>
+	public static void PlainLevel(int episode, int number, GameObject level)
+	{
+		StartAndAnchor(level);
+		Finish(level);
+	}
+
+	#endregion
+
 	#region Scenes
 
 	private static void BuildScene(string name)

@@ -13,6 +13,7 @@ public static class Program
 {
 	public static int Main()
 	{
+		GameHost.LevelContent = GameHost.PlainLevel;
 		GameHost.Boot();
 		GameHost.RunUntil(() => false, 120);
 		string line;

@@ -32,7 +32,7 @@ public class HazardTests
 			// A flame that scales in next to the start.
 			("Fire", level =>
 			{
-				GameObject flame = PlayTests.Box(level, "Flame", -26.8f, -1.6f, 2f, 1f, true, "Fire");
+				GameObject flame = GameHost.Box(level, "Flame", -26.8f, -1.6f, 2f, 1f, true, "Fire");
 				flame.transform.localScale = Vector3.zero;
 				flame.AddComponent<Fire>();
 			}, false, DeathReason.Fire),
@@ -49,7 +49,7 @@ public class HazardTests
 			// A pendulum at the bottom of the first swing.
 			("SarkacScript", level =>
 			{
-				PlayTests.Box(level, "Pendulum", -24.3f, -0.8f, 1f, 1f, false, "Pendulum").AddComponent<SarkacScript>();
+				GameHost.Box(level, "Pendulum", -24.3f, -0.8f, 1f, 1f, false, "Pendulum").AddComponent<SarkacScript>();
 			}, true, DeathReason.Pendulum),
 			// A golden jaw above the start that bites down to the player's height.
 			("GoldenMouth", level =>
@@ -65,7 +65,7 @@ public class HazardTests
 			// A spear below the start that moves up into the player.
 			("GoldenSpear", level =>
 			{
-				var spear = PlayTests.Box(level, "Spear", -28f, -6.6f, 0.5f, 2f, false, "Dead").AddComponent<GoldenSpear>();
+				var spear = GameHost.Box(level, "Spear", -28f, -6.6f, 0.5f, 2f, false, "Dead").AddComponent<GoldenSpear>();
 				spear.MovementDistance = 5f;
 				spear.MoveDownward = false;
 				spear.Delay = 0.2f;
@@ -73,8 +73,8 @@ public class HazardTests
 			// A bat trigger at the start that sends the bat flying back through the player.
 			("BatTrigger", level =>
 			{
-				PlayTests.Box(level, "BatTrigger", -28f, -1.6f, 1f, 1f, true).AddComponent<BatTrigger>().BatY = -2;
-				PlayTests.Box(level, "Bat", -60f, -2f, 1f, 1f, false, "Dead").AddComponent<BatController>();
+				GameHost.Box(level, "BatTrigger", -28f, -1.6f, 1f, 1f, true).AddComponent<BatTrigger>().BatY = -2;
+				GameHost.Box(level, "Bat", -60f, -2f, 1f, 1f, false, "Dead").AddComponent<BatController>();
 			}, false, DeathReason.Block),
 		};
 		try
@@ -84,7 +84,7 @@ public class HazardTests
 				GameHost.LevelContent = (episode, number, level) =>
 				{
 					if (episode != 1 || number != 1) return;
-					PlayTests.StartAndAnchor(level);
+					GameHost.StartAndAnchor(level);
 					hazard.build(level);
 				};
 				TestGame.Boot();

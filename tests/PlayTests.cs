@@ -5,41 +5,11 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using UnityEngine.Hosting;
 using Xunit;
+using static GameHost;
 using CharacterController = Assets.Scripts.Controllers.CharacterController;
 
 public class PlayTests
 {
-	/// <summary>A blank level object with a box collider at a world point.</summary>
-	internal static GameObject Box(GameObject level, string name, float x, float y, float width, float height, bool trigger, string tag = null)
-	{
-		var go = new GameObject(name);
-		go.IsBlank = true;
-		go.transform.SetParent(level.transform, false);
-		go.transform.position = new Vector3(x, y, 0f);
-		var box = go.AddComponent<BoxCollider2D>();
-		box.size = new Vector2(width, height);
-		box.isTrigger = trigger;
-		if (tag != null) go.tag = tag;
-		return go;
-	}
-
-	/// <summary>Ground and the first shoot area at the start (-28, -1.6), and a block up-right of it that the rope's ray along (1,2) hits.</summary>
-	internal static GameObject StartAndAnchor(GameObject level)
-	{
-		Box(level, "Ground", -28f, -2.6f, 3f, 1f, false);
-		Box(level, "FirstShootArea", -28f, -1.6f, 3f, 3f, true);
-		return Box(level, "Anchor", -24f, 6.4f, 6f, 1f, false);
-	}
-
-	/// <summary>The finish area where the first swing rises, and the end banana the player then walks into.</summary>
-	private static void Finish(GameObject level)
-	{
-		Box(level, "FinishArea", -21.5f, 1.3f, 1f, 2f, true);
-		GameObject end = Box(level, "Banana", -18f, 1.43f, 1f, 1f, true);
-		end.AddComponent<SpriteRenderer>();
-		end.AddComponent<Banana>();
-	}
-
 	private static void Touch(TouchPhase phase, float y = 300f)
 	{
 		Engine.Touch(phase, new Vector2(400f, y));

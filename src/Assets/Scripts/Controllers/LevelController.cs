@@ -294,7 +294,7 @@ namespace Assets.Scripts.Controllers
                 level = 1;
             }
 
-            QuadaLia.Instance.LevelSelectionController.LevelSelectorManager.SelectLevelOfEpisode(level, episode, 0.1f);
+            QuadaLia.Instance.LevelSelectionController.LevelSelectorManager.SelectLevelOfEpisode(level, episode, 0.1f, false);
             
             _characterController.StopJumping();
             
