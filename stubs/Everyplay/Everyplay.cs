@@ -98,11 +98,6 @@ public class Everyplay : MonoBehaviour
         return true;
     }
 
-    public static bool IsReadyForRecording()
-    {
-        return _ready;
-    }
-
     public static bool IsRecording()
     {
         return _recording;
@@ -238,19 +233,6 @@ public class Everyplay : MonoBehaviour
         if (FaceCamSessionStarted != null)
         {
             FaceCamSessionStarted();
-        }
-    }
-
-    public static void FaceCamStopSession()
-    {
-        if (!_faceCamRunning)
-        {
-            return;
-        }
-        _faceCamRunning = false;
-        if (FaceCamSessionStopped != null)
-        {
-            FaceCamSessionStopped();
         }
     }
 
