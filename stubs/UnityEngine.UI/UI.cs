@@ -1,6 +1,5 @@
-// Stand-in for Unity's UnityEngine.UI components (Graphic, Image, RawImage, Text, Selectable, Button, ScrollRect, layout and scaler components): they keep their state and draw nothing; Button.onClick calls its listeners when invoked.
+// Stand-in for Unity's UnityEngine.UI components (Graphic, Image, RawImage, Text, Selectable, Button, ScrollRect, layout and scaler components): they keep their state and draw nothing.
 using UnityEngine.EventSystems;
-using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
@@ -75,12 +74,6 @@ namespace UnityEngine.UI
 
     public class Button : Selectable
     {
-        public class ButtonClickedEvent : UnityEvent
-        {
-        }
-
-        /// <summary>The listeners a click calls; the host presses the button with onClick.Invoke().</summary>
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
     }
 
     public class ScrollRect : UIBehaviour

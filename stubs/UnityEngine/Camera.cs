@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Camera: an orthographic view looking along +z; converts between screen (Screen.width/height) and world points and keeps its settings; renders nothing.
+// Stand-in for Unity's UnityEngine.Camera: an orthographic view that keeps its settings; renders nothing.
 namespace UnityEngine
 {
     public sealed class Camera : Behaviour
@@ -28,32 +28,6 @@ namespace UnityEngine
         public int cullingMask { get; set; } = -1;
 
         public RenderTexture targetTexture { get; set; }
-
-        /// <summary>World units per screen pixel.</summary>
-        private float UnitsPerPixel
-        {
-            get { return Screen.height > 0 ? 2f * orthographicSize / Screen.height : 0f; }
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            Vector3 eye = transform.position;
-            float k = UnitsPerPixel;
-            return new Vector3(eye.x + (position.x - Screen.width * 0.5f) * k,
-                eye.y + (position.y - Screen.height * 0.5f) * k,
-                eye.z + position.z);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 eye = transform.position;
-            float k = UnitsPerPixel;
-            if (k == 0f)
-                return new Vector3(0f, 0f, position.z - eye.z);
-            return new Vector3((position.x - eye.x) / k + Screen.width * 0.5f,
-                (position.y - eye.y) / k + Screen.height * 0.5f,
-                position.z - eye.z);
-        }
 
         /// <summary>Renders one frame (into targetTexture if set); nothing is drawn here.</summary>
         public void Render()
