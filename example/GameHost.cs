@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Threading;
 using Assets.Scripts;
 using Assets.Scripts.Controllers;
+using Assets.Scripts.InfiniteRun;
 using Assets.Scripts.Managers.LevelSelector;
 using Assets.Scripts.Managers.MainMenu;
 using Assets.Dranolio.PanAdMediation;
@@ -277,15 +278,66 @@ public static class GameHost
 		Wake(scene);
 	}
 
-	/// <summary>The free-run scene: the camera and the InfiniteRunnerController.</summary>
+	/// <summary>
+	/// The free-run scene: the camera and the InfiniteRunnerController. Its map generator takes copies of the scene's
+	/// blocks (InfiniteBlockProvider children "1".."3", a blank block per difficulty with a ceiling to swing from),
+	/// entrance (ground), water and tunnel (roof, FinishArea, HideArea, the prize Banana, TunnelEnd, StopArea).
+	/// </summary>
 	private static void BuildInfinite()
 	{
 		var scene = new List<GameObject>();
 		GameObject camera = Root("Main Camera", scene, false, typeof(Camera), typeof(Blur), typeof(Camera2DFollow));
 		camera.tag = "MainCamera";
 		GameObject runner = Root("InfiniteRunnerController", scene, false, typeof(InfiniteRunnerController));
-		runner.GetComponent<InfiniteRunnerController>().Camera = camera.GetComponent<Camera>();
+		var controller = runner.GetComponent<InfiniteRunnerController>();
+		controller.Camera = camera.GetComponent<Camera>();
+		// The prefabs are the generator's blank children, put out of play.
+		Transform generator = controller.MapGenerator.transform;
+		GameObject entrance = generator.Find("enterancePrefab").gameObject, water = generator.Find("waterPrefab").gameObject;
+		GameObject tunnel = generator.Find("tunnelPrefab").gameObject;
+		entrance.SetActive(false);
+		water.SetActive(false);
+		tunnel.SetActive(false);
+		Box(entrance, "Ground", 0f, -1.4f, 17.3f, 1f, false);
+		// GenerateWater scales the water to its section: the top lies at y -4.
+		Box(water, "Water", 0f, 0f, 1f / 1.995339f, 0.5f, false, "Water");
+		tunnel.AddComponent<InfiniteTunnel>();
+		Transform banana = tunnel.transform.Find("prizeBanana");
+		banana.name = "Banana";
+		banana.gameObject.AddComponent<Banana>();
+		banana.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+		banana.GetComponent<BoxCollider2D>().size = new Vector2(1f, 60f);
+		string[] triggers = { "FinishArea", "HideArea", "TunnelEnd", "StopArea" };
+		float[] at = { -16f, -8f, 8f, 16.5f };
+		for (int i = 0; i < triggers.Length; i++) Box(tunnel, triggers[i], at[i], 0f, 1f, 60f, true);
+		Box(tunnel, "Roof", 0f, 14f, 34.2f, 1f, false);
+		Transform provider = generator.Find("BlockProvider");
+		for (int episode = 1; episode <= 3; episode++)
+		{
+			var container = Child(provider, episode.ToString()).AddComponent<InfiniteBlockContainer>();
+			int difficulty = 0;
+			// Its lists DifficultyZeroBlocks..DifficultyTenBlocks, in order: list i serves difficulty i.
+			foreach (FieldInfo f in typeof(InfiniteBlockContainer).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+			{
+				if (f.FieldType != typeof(List<InfiniteBlock>)) continue;
+				GameObject block = Child(container.transform, "Block");
+				block.SetActive(false);
+				var infiniteBlock = block.AddComponent<InfiniteBlock>();
+				infiniteBlock.Episode = episode;
+				infiniteBlock.Difficulty = difficulty++;
+				infiniteBlock.Length = 1;
+				Box(block, "Ceiling", 0f, 14f, 25f, 1f, false);
+				((List<InfiniteBlock>)f.GetValue(container)).Add(infiniteBlock);
+			}
+		}
 		Wake(scene);
+	}
+
+	private static GameObject Child(Transform parent, string name)
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(parent, false);
+		return go;
 	}
 
 	#endregion

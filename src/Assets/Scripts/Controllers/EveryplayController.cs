@@ -126,7 +126,7 @@ namespace Assets.Scripts.Controllers
 			}
 			else if (panel == Panels.Victory)
 			{
-                SetMetaData(true);
+                if (QuadaLia.Instance.LevelController != null) SetMetaData(true);
                 _log.Write("Victory panel is opened. Recording will be stopped in 1.5 secs.");
 				// The log text says 1.5 seconds but the delay passed is 1.25 seconds.
 				StopRecordLater(1.25f);

@@ -208,7 +208,7 @@ namespace Assets.Scripts.Controllers
 
         private void ResumeTimer()
         {
-            StartCoroutine("TimeTracker");
+            if (timePassed > 0f) StartCoroutine("TimeTracker");
         }
 
         private bool _timerInDanger;
