@@ -8,7 +8,7 @@ using Xunit;
 public class FacebookTests
 {
 	/// <summary>Level content that finishes the level: the finish area where the player starts, the end banana a few steps on.</summary>
-	public static void FinishAtStart(GameObject level)
+	internal static void FinishAtStart(GameObject level)
 	{
 		Trigger(level, "FinishArea", GameHost.Start, new Vector2(4f, 4f));
 		GameObject banana = Trigger(level, "Banana", GameHost.Start + new Vector3(4f, 1.6f, 0f), new Vector2(1f, 10f));

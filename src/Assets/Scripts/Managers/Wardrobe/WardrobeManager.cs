@@ -285,7 +285,7 @@ namespace Assets.Scripts.Managers.Wardrobe
 			// This turns the content x into an index. The list moves left as you scroll right, so
 			// the result is reversed. With 5 items and x = -310 at width 155: round(-2 + 2) = 0,
 			// then 5 - 0 - 1 = 4, the last item. The result is clamped to 0 to count-1.
-			int orderOfItem = (int) Math.Round((position/CostumeItemWidth + ((count - 1)/2f)));
+			int orderOfItem = (int) Math.Round((position/CostumeItemWidth + ((count - 1)/2)));
 			orderOfItem = count - orderOfItem - 1;
 			if (orderOfItem < 0)
 			{
@@ -335,11 +335,11 @@ namespace Assets.Scripts.Managers.Wardrobe
 				position += 1;
 			}
 
-			// The target is clamped to ±(Count-1)/2 using integer division, so with an even count
-			// the range is not symmetric with the item orders set in Initialize.
-			if (position > (_costumeItems.Count - 1)/2)
+			// The target is clamped to the content positions that centre the first and last items,
+			// Count/2 and -(Count-1)/2 using integer division, as Initialize orders them.
+			if (position > _costumeItems.Count/2)
 			{
-				position = (_costumeItems.Count - 1)/2;
+				position = _costumeItems.Count/2;
 			}
 			else if (position < (_costumeItems.Count - 1)/-2)
 			{
@@ -479,9 +479,9 @@ namespace Assets.Scripts.Managers.Wardrobe
 		{
 			int targetIndex = FindIndexOfCostume(costumeType);
 			CostumeOnMiddleChanged(_costumeItems[targetIndex]);
-			// This converts the list index into an Order, offset by (Count-1)/2. An unknown
-			// costume gives an index of -1, and the list lookup above throws.
-			targetIndex -= (_costumeItems.Count - 1)/2;
+			// This converts the list index into an Order, offset by Count/2 as in Initialize. An
+			// unknown costume gives an index of -1, and the list lookup above throws.
+			targetIndex -= _costumeItems.Count/2;
 			ContentRectTransform.localPosition = new Vector3(-targetIndex * CostumeItemWidth,
 				ContentRectTransform.localPosition.y, ContentRectTransform.localPosition.z);
 			// The velocity is cleared so the jump is not carried on by leftover inertia.

@@ -1,0 +1,168 @@
+using System.Collections.Generic;
+using Assets.Scripts;
+using Assets.Scripts.Controllers;
+using Assets.Scripts.EpisodeMechanics;
+using Assets.Scripts.Helpers;
+using Assets.Scripts.PowerUp;
+using CodeStage.AntiCheat.ObscuredTypes;
+using UnityEngine;
+using UnityEngine.Hosting;
+using Xunit;
+
+public class PowerUpTests
+{
+	/// <summary>The right-most power-up cell of the game panel's bottom-right row, as a finger taps it.</summary>
+	private static readonly Vector2 LastCell = new Vector2(Screen.width - 96f, 50f);
+	private static readonly Vector2 CellBeforeLast = new Vector2(Screen.width - 240f, 50f);
+
+	private static BoxCollider2D _fire;
+
+	/// <summary>Level 1 of River offers head start and stop fire, has a fire jet and water far below the start.</summary>
+	private static void Level(int episode, int level, GameObject go)
+	{
+		if (episode != 1 || level != 1) return;
+		var data = go.GetComponent<LevelData>();
+		data.IsTutanBirdEnabled = true;
+		data.IsStopFireEnabled = true;
+		data.HeadStartTarget = new GameObject("HeadStartTarget").transform;
+		data.HeadStartTarget.SetParent(go.transform, false);
+		data.HeadStartTarget.position = new Vector3(10f, 0f, 0f);
+		var jet = new GameObject("Fire") { IsBlank = true };
+		jet.transform.SetParent(go.transform, false);
+		_fire = jet.AddComponent<Puskurme>().FireCollision.GetComponent<BoxCollider2D>();
+		var water = new GameObject("Water") { tag = "Water" };
+		water.transform.SetParent(go.transform, false);
+		water.transform.position = new Vector3(0f, -60f, 0f);
+		water.AddComponent<BoxCollider2D>().size = new Vector2(300f, 2f);
+	}
+
+	/// <summary>The power-up cells of the game panel's row, one per type, as the entrance scene holds them.</summary>
+	private static void AddCells()
+	{
+		foreach (PowerUpTypes type in new[] { PowerUpTypes.StopFire, PowerUpTypes.StopSwing, PowerUpTypes.TutanBird,
+			PowerUpTypes.ExtraTime, PowerUpTypes.JawStopper, PowerUpTypes.NoBats })
+		{
+			var entry = new GameObject(type.ToString()) { IsBlank = true }.AddComponent<PowerUpEntry>();
+			entry.Type = type;
+			QuadaLia.Instance.PowerUpController.PowerUpEntries.Add(entry);
+		}
+	}
+
+	private static void Tap(Vector2 position)
+	{
+		Engine.Touch(TouchPhase.Began, position);
+		Engine.Step();
+		Engine.Touch(TouchPhase.Ended, position);
+		Engine.Step();
+	}
+
+	/// <summary>Runs until the pop-up has scaled in, when its buttons take presses.</summary>
+	private static bool PopUpOpen(QuadaLiaInformationPopUpTypes type, RectTransform window)
+	{
+		UIController ui = QuadaLia.Instance.UiController;
+		return GameHost.RunUntil(() => ui.CurrentQuadaLiaInformationPopUpType == type && window.localScale == Vector3.one);
+	}
+
+	private static void StartLevelOneWithProgress(int bananas)
+	{
+		TestGame.Boot();
+		Assert.True(GameHost.RunUntil(() => TestGame.Logged("Starting level 1") && QuadaLia.Instance.UiController.CurrentPanel == Panels.Game));
+		QuadaLia.Instance.MaxAchievedLevel = 7;
+		QuadaLia.Instance.CharacterController.SetBananaCount(bananas);
+		AddCells();
+	}
+
+	[Fact]
+	public void PowerUpsAreTriedFreeOnceThenPaidWithBananasAndStayForTheLevelAfterADeath()
+	{
+		GameHost.LevelContent = Level;
+		try
+		{
+			StartLevelOneWithProgress(100);
+			new TutanBirdPowerUp().IsTrialUsed = true;
+			UIController ui = QuadaLia.Instance.UiController;
+			PowerUp_PopUp popUp = QuadaLia.Instance.PowerUpController.PowerUpPopUp;
+			CharacterController player = QuadaLia.Instance.CharacterController;
+			Assert.True(ui.ArePowerupsVisible);
+			Assert.Equal(new List<PowerUpTypes> { PowerUpTypes.TutanBird, PowerUpTypes.StopFire }, QuadaLia.Instance.InputController.PowerUpsInThisLevel);
+
+			// Stop fire: the one free trial.
+			Tap(LastCell);
+			Assert.True(PopUpOpen(QuadaLiaInformationPopUpTypes.PowerUpPopUp, ui.PowerUpPopUpTransform));
+			Assert.Equal(Loc.PowerUp_StopFire, popUp.PowerUpName.text);
+			Assert.Equal("0", popUp.PowerUpPrice.text);
+			Assert.Equal(Loc.PowerUp_Try, popUp.BuyText.text);
+			GameHost.Press("PowerUpController.UsePowerUp");
+			Assert.True(GameHost.RunUntil(() => !_fire.enabled));
+			Assert.Equal(100, player.BananaCount);
+			Assert.True(new StopFirePowerUp().IsTrialUsed);
+
+			// Head start: its trial is gone, so 25 bananas × episode 1; the bird carries the player to the target.
+			Assert.Equal(new List<PowerUpTypes> { PowerUpTypes.TutanBird }, QuadaLia.Instance.InputController.PowerUpsInThisLevel);
+			Tap(LastCell);
+			Assert.True(PopUpOpen(QuadaLiaInformationPopUpTypes.PowerUpPopUp, ui.PowerUpPopUpTransform));
+			Assert.Equal((Constants.PowerUpFees[PowerUpTypes.TutanBird] * 1).ToString(), popUp.PowerUpPrice.text);
+			Assert.Equal(Loc.PowerUp_Use, popUp.BuyText.text);
+			GameHost.Press("PowerUpController.UsePowerUp");
+			Assert.True(GameHost.RunUntil(() => player.IsQuadaliaFlying));
+			Assert.True(GameHost.RunUntil(() => !player.IsQuadaliaFlying));
+			Assert.Equal(75, player.BananaCount);
+			Assert.Equal(10f, player.transform.position.x, 2);
+			Assert.Equal(0.6f, ui.TimeBar.fillAmount, 2);
+			Assert.False(ui.ArePowerupsVisible);
+
+			// A death keeps both for this level: the fire stays off and the player starts at the target.
+			Assert.True(GameHost.RunUntil(() => QuadaLia.Instance.LevelController.FailCount == 1, 1200));
+			Assert.False(_fire.enabled);
+			Assert.Equal(10f, player.transform.position.x, 2);
+			Assert.True(ObscuredPrefs.GetBool("ERiverL1SF") && ObscuredPrefs.GetBool("ERiverL1TB"));
+			Assert.Equal(75, ObscuredPrefs.GetInt("Banana"));
+		}
+		finally
+		{
+			GameHost.LevelContent = null;
+		}
+	}
+
+	[Fact]
+	public void TooFewBananasTurnThePowerUpPopUpIntoOffersOfARewardedVideoOrTheStore()
+	{
+		GameHost.LevelContent = Level;
+		try
+		{
+			StartLevelOneWithProgress(0);
+			new StopFirePowerUp().IsTrialUsed = true;
+			new TutanBirdPowerUp().IsTrialUsed = true;
+			UIController ui = QuadaLia.Instance.UiController;
+			CharacterController player = QuadaLia.Instance.CharacterController;
+			Tap(LastCell);
+			Assert.True(PopUpOpen(QuadaLiaInformationPopUpTypes.PowerUpPopUp, ui.PowerUpPopUpTransform));
+			GameHost.Press("PowerUpController.UsePowerUp");
+			Assert.True(PopUpOpen(QuadaLiaInformationPopUpTypes.NotEnoughBananaPopUp, ui.BananaWarningRectTransform));
+			Assert.True(_fire.enabled);
+			Assert.False(ObscuredPrefs.GetBool("ERiverL1SF"));
+
+			// The video button: a rewarded video earns bananas, then the earned-bananas window leads back to the game.
+			GameHost.Press("UIController.ShowRewardedVideoFromPowerup");
+			Assert.True(GameHost.RunUntil(() => player.BananaCount == Constants.AdvertisementRewardBananaCount));
+			Assert.True(PopUpOpen(QuadaLiaInformationPopUpTypes.GeneralInformationPopUp, ui.WindowPopUpGeneralInformation.RectTransformGeneralInformation));
+			GameHost.Press("UIController.CloseCurrentQuadaLiaPopUp");
+			Assert.True(GameHost.RunUntil(() => ui.CurrentPanel == Panels.Game && ui.ArePowerupsVisible));
+
+			// Still too few for the head start (25): the store button opens the store.
+			Tap(CellBeforeLast);
+			Assert.True(PopUpOpen(QuadaLiaInformationPopUpTypes.PowerUpPopUp, ui.PowerUpPopUpTransform));
+			Assert.Equal(Loc.PowerUp_HeadStart, QuadaLia.Instance.PowerUpController.PowerUpPopUp.PowerUpName.text);
+			GameHost.Press("PowerUpController.UsePowerUp");
+			Assert.True(PopUpOpen(QuadaLiaInformationPopUpTypes.NotEnoughBananaPopUp, ui.BananaWarningRectTransform));
+			GameHost.Press("UIController.OpenStoreFromNotEnoughBananas");
+			Assert.True(GameHost.RunUntil(() => ui.StoreManager.StoreCanvas.gameObject.activeSelf && ui.CurrentPanel == Panels.Store));
+			Assert.Equal(Constants.AdvertisementRewardBananaCount, player.BananaCount);
+			Assert.False(ObscuredPrefs.GetBool("ERiverL1TB"));
+		}
+		finally
+		{
+			GameHost.LevelContent = null;
+		}
+	}
+}
