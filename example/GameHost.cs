@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Threading;
 using Assets.Scripts;
 using Assets.Scripts.Controllers;
+using Assets.Scripts.PowerUp;
 using Assets.Scripts.InfiniteRun;
 using Assets.Scripts.Managers.LevelSelector;
 using Assets.Scripts.Managers.MainMenu;
@@ -187,7 +188,16 @@ public static class GameHost
 			typeof(CharacterAudioController), typeof(CharacterController));
 		character.tag = "Player";
 		Root("InputController", scene, true, typeof(InputController));
-		Root("PowerUpController", scene, true, typeof(PowerUpController));
+		var powerUps = Root("PowerUpController", scene, true, typeof(PowerUpController)).GetComponent<PowerUpController>();
+		// A power-up cell per type, as the play canvas holds them.
+		foreach (PowerUpTypes type in new[] { PowerUpTypes.StopFire, PowerUpTypes.StopSwing, PowerUpTypes.TutanBird,
+			PowerUpTypes.ExtraTime, PowerUpTypes.JawStopper, PowerUpTypes.NoBats })
+		{
+			var cell = new GameObject(type.ToString()) { IsBlank = true };
+			cell.transform.SetParent(powerUps.transform, false);
+			cell.AddComponent<PowerUpEntry>().Type = type;
+			powerUps.PowerUpEntries.Add(cell.GetComponent<PowerUpEntry>());
+		}
 		Root("AdController", scene, true, typeof(PanAdMediation), typeof(AdController));
 		// The inspector values of these fields: their initializers read Constants before the data is loaded.
 		Root("AnalyticsController", scene, true, typeof(PanAnalytics), typeof(AnalyticsController))

@@ -58,10 +58,11 @@ public class AnalyticsTests
 	public void PackagesKeptWhileTheServerIsAwayAreSentOnceOnTheNextStartAndTheUserIdIsKept()
 	{
 		TestGame.Boot();
-		int skip = GameHost.Server.Received.Count;
 		Engine.GameServer = "127.0.0.1:1";
 		Assert.True(GameHost.RunUntil(() => TestGame.Logged("Starting level 1")));
 		GameHost.RunUntil(() => false, 300);
+		// Counted once what earlier tests still had on the way has arrived.
+		int skip = GameHost.Server.Received.Count;
 		Application.Quit();
 		GameHost.RunUntil(() => false, 60);
 		Assert.Empty(Packages(skip));

@@ -37,17 +37,6 @@ public class PowerUpTests
 	}
 
 	/// <summary>The power-up cells of the game panel's row, one per type, as the entrance scene holds them.</summary>
-	private static void AddCells()
-	{
-		foreach (PowerUpTypes type in new[] { PowerUpTypes.StopFire, PowerUpTypes.StopSwing, PowerUpTypes.TutanBird,
-			PowerUpTypes.ExtraTime, PowerUpTypes.JawStopper, PowerUpTypes.NoBats })
-		{
-			var entry = new GameObject(type.ToString()) { IsBlank = true }.AddComponent<PowerUpEntry>();
-			entry.Type = type;
-			QuadaLia.Instance.PowerUpController.PowerUpEntries.Add(entry);
-		}
-	}
-
 	private static void Tap(Vector2 position)
 	{
 		Engine.Touch(TouchPhase.Began, position);
@@ -69,7 +58,6 @@ public class PowerUpTests
 		Assert.True(GameHost.RunUntil(() => TestGame.Logged("Starting level 1") && QuadaLia.Instance.UiController.CurrentPanel == Panels.Game));
 		QuadaLia.Instance.MaxAchievedLevel = 7;
 		QuadaLia.Instance.CharacterController.SetBananaCount(bananas);
-		AddCells();
 	}
 
 	[Fact]

@@ -140,9 +140,6 @@ public class TutorialTests
 		Assert.True(q.InputController.HasCustomHandler);
 
 		// Falling into the water at level 7: at the third fail the finger points at the bird's button.
-		var birdButton = new GameObject("TutanBirdButton").AddComponent<PowerUpEntry>();
-		birdButton.Type = PowerUpTypes.TutanBird;
-		q.PowerUpController.PowerUpEntries.Add(birdButton);
 		q.MaxAchievedLevel = 7;
 		GameHost.Press("LevelController.LoadLevel", 7);
 		Assert.True(GameHost.RunUntil(() => q.LevelController.FailCount == 2, 600));
