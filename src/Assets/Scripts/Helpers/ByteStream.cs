@@ -23,13 +23,11 @@ namespace Assets.Scripts.Helpers
         }
 
         /// <summary>
-        /// Wraps existing bytes. With readMode the Get* calls read them from the start; without it
-        /// they are kept and Add* appends after them.
+        /// Wraps existing bytes for the Get* calls to read from the start (the game always passes readMode true).
         /// </summary>
         public ByteStream(byte[] buffer, bool readMode)
         {
             _buffer = new List<byte>(buffer);
-            _position = readMode ? 0 : _buffer.Count;
         }
         #endregion
 

@@ -10,8 +10,6 @@ using Assets.Scripts.Tutorial;
 [Serializable]
 public class TutorialEntry
 {
-    public string Name;
-
     /// <summary>
     /// The episode and level the step belongs to; None and 0 mean any.
     /// </summary>

@@ -54,49 +54,49 @@ public class TutorialUI : MonoBehaviour
         // Level 1: a moment after the start, in slow motion, hold to throw the rope and release.
         new TutorialEntry
         {
-            Name = "Tutorial11", Episode = EpisodeTypes.River, Level = 1, TimeScale = 0.3f,
+            Episode = EpisodeTypes.River, Level = 1, TimeScale = 0.3f,
             Trigger = new Trigger { Type = TriggerType.Duration, Amount1 = 0.5f },
             StartAction = "Tutorial11Start", UpdateAction = "Tutorial11Update", FinishAction = "Tutorial11Finish"
         },
         // Level 1: falling after a jump (10 right of the start and 2 below it), press again.
         new TutorialEntry
         {
-            Name = "Tutorial12", Episode = EpisodeTypes.River, Level = 1, TimeScale = 0.3f,
+            Episode = EpisodeTypes.River, Level = 1, TimeScale = 0.3f,
             Trigger = new Trigger { Type = TriggerType.HorizontalVerticalDistance, Amount1 = 10f, Amount2 = -2f },
             StartAction = "Tutorial12Start", FinishAction = "Tutorial12Finish"
         },
         // Level 2: swing through the tutorial bananas T1 and T2, then release.
         new TutorialEntry
         {
-            Name = "NewTut11", Episode = EpisodeTypes.River, Level = 2, OpenPanel = true,
+            Episode = EpisodeTypes.River, Level = 2, OpenPanel = true,
             Trigger = new Trigger { Type = TriggerType.Duration, Amount1 = 0f },
             StartAction = "NewTut11Start", UpdateAction = "NewTut11Update", FinishAction = "NewTut11Finish"
         },
         // Level 3: the banana bar, until the first rope.
         new TutorialEntry
         {
-            Name = "Tutorial3Banana", Episode = EpisodeTypes.River, Level = 3,
+            Episode = EpisodeTypes.River, Level = 3,
             Trigger = new Trigger { Type = TriggerType.Duration, Amount1 = 0f },
             StartAction = "Tutorial3BananaStart"
         },
         // Level 4: the time bar, until the first rope.
         new TutorialEntry
         {
-            Name = "Tutorial4Time", Episode = EpisodeTypes.River, Level = 4,
+            Episode = EpisodeTypes.River, Level = 4,
             Trigger = new Trigger { Type = TriggerType.Duration, Amount1 = 0f },
             StartAction = "Tutorial4TimeStart"
         },
         // Level 5: swing through the tutorial bananas TU and TB, then release.
         new TutorialEntry
         {
-            Name = "NewTut51", Episode = EpisodeTypes.River, Level = 5, OpenPanel = true,
+            Episode = EpisodeTypes.River, Level = 5, OpenPanel = true,
             Trigger = new Trigger { Type = TriggerType.Duration, Amount1 = 0f },
             StartAction = "NewTut51Start", UpdateAction = "NewTut51Update", FinishAction = "NewTut51Finish"
         },
         // Any level: after three fails, point at a power-up that helps.
         new TutorialEntry
         {
-            Name = "PowerUp", Trigger = new Trigger { Type = TriggerType.Death, Amount1 = 3f },
+            Trigger = new Trigger { Type = TriggerType.Death, Amount1 = 3f },
             StartAction = "TutorialCheckForEveryLevel"
         }
     };

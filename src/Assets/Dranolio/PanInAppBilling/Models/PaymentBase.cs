@@ -76,7 +76,6 @@ namespace Assets.Dranolio.PanInAppBilling.Models
             {
                 productList[product.ProductId] = new ProductInfo
                 {
-                    productId = product.ProductId,
                     price = product.Price,
                     priceAmount = product.PriceAmount,
                     currencyCode = product.CurrencyCode

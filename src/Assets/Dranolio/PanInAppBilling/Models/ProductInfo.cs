@@ -5,7 +5,6 @@ namespace Assets.Dranolio.PanInAppBilling.Models
     /// </summary>
     public class ProductInfo
     {
-        public string productId;
         public string price;
         public decimal priceAmount;
         public string currencyCode;
