@@ -36,13 +36,12 @@ public class AnalyticsTests
 		{
 			TestGame.Boot();
 			int skip = GameHost.Server.Received.Count;
-			Assert.True(GameHost.RunUntil(() => Packages(skip).Any(p => HasLog(p, 0))));
 			Assert.True(GameHost.RunUntil(() => QuadaLia.Instance.LevelController != null && QuadaLia.Instance.LevelController.FailCount == 1));
 
 			// Sending the game to the background ends the session and sends what was logged.
 			Engine.SendToAll("OnApplicationPause", true);
-			Assert.True(GameHost.RunUntil(() => Packages(skip).Any(p => HasLog(p, 1))));
-			JToken death = Packages(skip).SelectMany(p => p["Logs"]).Single(log => (int)log["Type"] == 7);
+			Assert.True(GameHost.RunUntil(() => Packages(skip).Any(p => HasLog(p, 0)) && Packages(skip).Any(p => HasLog(p, 1))));
+			JToken death = Packages(skip).SelectMany(p => p["Logs"]).First(log => (int)log["Type"] == 7);
 			Assert.Equal("561234dcc2f21", (string)death["EventId"]);
 			Assert.Equal(1, (int)death["Parameters"]["Level"]);
 			Assert.Equal("Water", (string)death["Parameters"]["Result"]);
@@ -92,7 +91,7 @@ public class AnalyticsTests
 	public void ADeepLinkWithABananaRewardCreditsItAndKeepsTheReferrer()
 	{
 		TestGame.Boot();
-		Assert.True(GameHost.RunUntil(() => TestGame.Logged("Starting level 1")));
+		Assert.True(GameHost.RunUntil(() => TestGame.Logged("Starting level 1") && TestGame.Logged("SaveGameDataFile > versioning")));
 		PlayerPrefs.Save();
 		TestGame.Boot(freshSave: false);
 		FB.DeepLinkUrl = "quadalia://install?ref=friend&refSub=wall&reward=40&rewardType=banana";

@@ -14,21 +14,8 @@ namespace Facebook.Unity
         {
             public string ContentUrl;
             public string ContentTitle;
-            public string ContentDescription;
             public string PhotoUrl;
             public string PostId;
-        }
-
-        /// <summary>An app request sent through AppRequest.</summary>
-        public sealed class SentAppRequest
-        {
-            public string RequestId;
-            public string Message;
-            public string Title;
-            public string Data;
-            public OGActionType ActionType;
-            public string ObjectId;
-            public List<string> To;
         }
 
         // The local user that a login signs in as; a test may change these before logging in.
@@ -46,9 +33,6 @@ namespace Facebook.Unity
 
         /// <summary>Links shared with ShareLink, in order.</summary>
         public static readonly List<SharedLink> SharedLinks = new List<SharedLink>();
-
-        /// <summary>App requests sent with AppRequest, in order.</summary>
-        public static readonly List<SentAppRequest> AppRequests = new List<SentAppRequest>();
 
         /// <summary>Called after every completed login, before the login's own callback.</summary>
         public static FacebookDelegate<ILoginResult> OnLoginCompleted;
@@ -81,7 +65,6 @@ namespace Facebook.Unity
             LoginCancelled = false;
             DeepLinkUrl = null;
             SharedLinks.Clear();
-            AppRequests.Clear();
             Posts.Clear();
             OnLoginCompleted = null;
             grantedPermissions.Clear();
@@ -215,7 +198,6 @@ namespace Facebook.Unity
             {
                 ContentUrl = contentURL,
                 ContentTitle = contentTitle,
-                ContentDescription = contentDescription,
                 PhotoUrl = photoURL,
                 PostId = NextId()
             };
@@ -253,23 +235,13 @@ namespace Facebook.Unity
         {
             RequireInit();
 
-            var request = new SentAppRequest
-            {
-                RequestId = NextId(),
-                Message = message,
-                Title = title,
-                Data = data,
-                ActionType = actionType,
-                ObjectId = objectId,
-                To = to
-            };
-            AppRequests.Add(request);
+            string requestId = NextId();
 
             if (callback != null)
             {
                 callback(new AppRequestResult(new Dictionary<string, object>
                 {
-                    { "request", request.RequestId },
+                    { "request", requestId },
                     { "to", to.Cast<object>().ToList() }
                 }));
             }

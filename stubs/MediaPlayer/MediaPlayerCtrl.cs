@@ -1,4 +1,4 @@
-// Stand-in for Easy Movie Texture's MediaPlayerCtrl: a video player component (load, play, pause, stop, seek, callbacks); nothing is decoded, so every loaded video lasts 10 s.
+// Stand-in for Easy Movie Texture's MediaPlayerCtrl: a video player component (load, play, pause, stop, seek position, callbacks); nothing is decoded, so every loaded video lasts 10 s.
 using System.Collections;
 using System.IO;
 using UnityEngine;
@@ -184,14 +184,6 @@ public class MediaPlayerCtrl : MonoBehaviour
     public int GetSeekPosition()
     {
         return HasVideo() ? (int)_positionMs : 0;
-    }
-
-    public void SeekTo(int iSeek)
-    {
-        if (HasVideo())
-        {
-            _positionMs = System.Math.Clamp(iSeek, 0, FixedDurationMs);
-        }
     }
 
     /// <summary>Length in milliseconds, or -1 when no video is loaded.</summary>

@@ -76,15 +76,6 @@ namespace Spine
             return trackIndex >= 0 && trackIndex < _tracks.Count ? _tracks[trackIndex] : null;
         }
 
-        public void ClearTracks()
-        {
-            for (var i = 0; i < _tracks.Count; i++)
-            {
-                ClearTrack(i);
-            }
-            _tracks.Clear();
-        }
-
         public void ClearTrack(int trackIndex)
         {
             var current = GetCurrent(trackIndex);

@@ -13,32 +13,6 @@ public class SkeletonAnimation : SkeletonRenderer
     [SerializeField]
     private string _animationName;
 
-    /// <summary>Name of the animation on track 0; setting it plays that animation with <see cref="loop"/>.</summary>
-    public string AnimationName
-    {
-        get
-        {
-            var entry = state.GetCurrent(0);
-            return entry != null ? entry.ToString() : null;
-        }
-        set
-        {
-            _animationName = value;
-            if (value == AnimationName)
-            {
-                return;
-            }
-            if (string.IsNullOrEmpty(value))
-            {
-                state.ClearTrack(0);
-            }
-            else
-            {
-                state.SetAnimation(0, value, loop);
-            }
-        }
-    }
-
     private void Awake()
     {
         if (!string.IsNullOrEmpty(_animationName) && state.GetCurrent(0) == null)

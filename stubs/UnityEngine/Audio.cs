@@ -44,12 +44,6 @@ namespace UnityEngine
             set { _volume = Mathf.Clamp01(value); }
         }
 
-        public float pitch
-        {
-            get { return _pitch; }
-            set { _pitch = value; }
-        }
-
         private static float Now
         {
             get { return Time.unscaledTime; }

@@ -8,20 +8,6 @@ namespace UnityEngine
             Live<Camera>.Add(this);
         }
 
-        /// <summary>The first enabled camera on an active object tagged "MainCamera", or null.</summary>
-        public static Camera main
-        {
-            get
-            {
-                foreach (var camera in Live<Camera>.All())
-                {
-                    if (camera.enabled && camera.gameObject.activeInHierarchy && camera.gameObject.tag == "MainCamera")
-                        return camera;
-                }
-                return null;
-            }
-        }
-
         /// <summary>Half the view's height in world units.</summary>
         public float orthographicSize { get; set; } = 5f;
 

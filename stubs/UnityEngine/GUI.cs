@@ -31,12 +31,9 @@ namespace UnityEngine
         public GUIContent(string text, string tooltip)
         {
             this.text = text;
-            this.tooltip = tooltip;
         }
 
         public string text { get; set; }
-
-        public string tooltip { get; set; }
     }
 
     public sealed class GUILayoutOption

@@ -150,11 +150,6 @@ namespace UnityEngine
             set { _colors32 = value == null ? new Color32[0] : (Color32[])value.Clone(); }
         }
 
-        public Vector3[] normals
-        {
-            get { return (Vector3[])_normals.Clone(); }
-        }
-
         public void Clear()
         {
             _vertices = new Vector3[0];
@@ -251,11 +246,6 @@ namespace UnityEngine
                 return;
             }
             _positions[index] = position;
-        }
-
-        public Vector3 GetPosition(int index)
-        {
-            return _positions[index];
         }
     }
 

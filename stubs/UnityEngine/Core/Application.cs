@@ -26,8 +26,6 @@ namespace UnityEngine
         }
 
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return true; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static SystemLanguage systemLanguage { get { return Engine.Language; } }
         public static int targetFrameRate { get; set; } = -1;
@@ -52,7 +50,6 @@ namespace UnityEngine
 
         public static int loadedLevel { get { return Engine.s_LoadedLevel; } }
         public static string loadedLevelName { get { return Engine.s_LoadedLevelName; } }
-        public static int levelCount { get { return Engine.SceneNames.Count; } }
 
         public static void LoadLevel(int index)
         {
@@ -113,27 +110,11 @@ namespace UnityEngine
 
     public static class Screen
     {
-        private static int s_Width = 1280;
-        private static int s_Height = 720;
-
-        public static int width { get { return s_Width; } }
-        public static int height { get { return s_Height; } }
-        public static bool fullScreen { get; set; } = true;
-        public static float dpi { get { return 320f; } }
+        public static int width { get { return 1280; } }
+        public static int height { get { return 720; } }
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
         public static bool autorotateToLandscapeLeft { get; set; } = true;
         public static bool autorotateToLandscapeRight { get; set; } = true;
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static int sleepTimeout { get; set; }
-
-        /// <summary>Sets the screen size (the host may call it; default 1280 x 720).</summary>
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            s_Width = width;
-            s_Height = height;
-            fullScreen = fullscreen;
-        }
     }
 
     public sealed class SystemInfo
@@ -163,11 +144,6 @@ namespace UnityEngine
                 return s_DeviceId;
             }
         }
-
-        public static string deviceModel { get { return "Stand-in Device"; } }
-        public static string deviceName { get { return Environment.MachineName; } }
-        public static string operatingSystem { get { return "Android OS (stand-in on " + Environment.OSVersion.VersionString + ")"; } }
-        public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
     }
 
     public class Handheld

@@ -43,10 +43,6 @@ namespace UnityEngine
         public bool isDone { get { return m_IsDone; } }
 
         public float progress { get { return m_IsDone ? 1f : 0f; } }
-
-        public bool allowSceneActivation { get; set; } = true;
-
-        public int priority { get; set; }
     }
 
     /// <summary>A running coroutine: a stack of iterators (nested IEnumerators run inside it) and what it waits on.</summary>

@@ -7,8 +7,6 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
-
         private static string Text(object message)
         {
             if (message == null) return "Null";
@@ -22,9 +20,7 @@ namespace UnityEngine
         public static void LogError(object message) { Engine.Log(Text(message), Environment.StackTrace, LogType.Error); }
         public static void LogError(object message, Object context) { LogError(message); }
 
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 
         public static void LogException(Exception exception)
         {

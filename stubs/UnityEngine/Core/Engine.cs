@@ -591,15 +591,6 @@ namespace UnityEngine.Hosting
             }
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (InvokeEntry e in s_Invokes)
-            {
-                if (!e.Cancelled && ReferenceEquals(e.Owner, owner) && (method == null || e.Method == method)) return true;
-            }
-            return false;
-        }
-
         #endregion
 
         #region Scenes

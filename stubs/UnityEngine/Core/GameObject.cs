@@ -70,11 +70,6 @@ namespace UnityEngine
             else if (was && !now) Engine.Deactivate(this);
         }
 
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
-        }
-
         #region Components
 
         public T AddComponent<T>() where T : Component
@@ -193,50 +188,6 @@ namespace UnityEngine
             return c;
         }
 
-        public T[] GetComponents<T>()
-        {
-            var result = new List<T>();
-            foreach (Component c in m_Components.ToArray())
-            {
-                if (!c.m_Destroyed && c is T t) result.Add(t);
-            }
-            return result.ToArray();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            var result = new List<Component>();
-            foreach (Component c in m_Components.ToArray())
-            {
-                if (!c.m_Destroyed && type.IsInstanceOfType(c)) result.Add(c);
-            }
-            return result.ToArray();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return GetComponentInChildren<T>(false);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default(T);
-        }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            return GetComponentsInChildren<T>(false);
-        }
-
-        /// <summary>This object's components and its descendants', depth first.</summary>
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            var result = new List<T>();
-            CollectInChildren(this, includeInactive, result);
-            return result.ToArray();
-        }
-
         private static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> result)
         {
             if (!includeInactive && !go.activeInHierarchy) return;
@@ -246,19 +197,6 @@ namespace UnityEngine
             }
             foreach (Transform child in go.m_Transform.m_Children.ToArray())
                 CollectInChildren(child.gameObject, includeInactive, result);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
-            {
-                if (!t.gameObject.activeInHierarchy) continue;
-                foreach (Component c in t.gameObject.m_Components)
-                {
-                    if (!c.m_Destroyed && c is T found) return found;
-                }
-            }
-            return default(T);
         }
 
         #endregion
@@ -363,16 +301,6 @@ namespace UnityEngine
                 if (go.tag == tag && go.activeInHierarchy) return go;
             }
             return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var result = new List<GameObject>();
-            foreach (GameObject go in Engine.LiveGameObjects())
-            {
-                if (go.tag == tag && go.activeInHierarchy) result.Add(go);
-            }
-            return result.ToArray();
         }
 
         #endregion

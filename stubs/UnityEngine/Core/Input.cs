@@ -7,10 +7,7 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -35,38 +32,19 @@ namespace UnityEngine
         private static bool s_MouseDown, s_MouseHeld, s_MouseUp;
         private static Vector3 s_MousePosition;
 
-        public static bool multiTouchEnabled { get; set; } = true;
-
-        public static bool touchSupported { get { return true; } }
-
         public static int touchCount { get { return s_Touches.Count; } }
 
         public static Touch GetTouch(int index) { return s_Touches[index]; }
 
-        public static Touch[] touches { get { return s_Touches.ToArray(); } }
-
         public static Vector3 mousePosition { get { return s_MousePosition; } }
 
-        public static bool GetMouseButton(int button) { return button == 0 && s_MouseHeld; }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && s_MouseDown; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && s_MouseUp; }
 
-        public static bool GetKey(KeyCode key) { return s_KeysHeld.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return s_KeysUp.Contains(key); }
-
-        public static bool anyKey { get { return s_KeysHeld.Count > 0 || s_MouseHeld; } }
-        public static bool anyKeyDown { get { return s_KeysDown.Count > 0 || s_MouseDown; } }
 
         public static float GetAxis(string axisName)
         {
             return s_Axes.TryGetValue(axisName, out float v) ? v : 0f;
-        }
-
-        public static float GetAxisRaw(string axisName)
-        {
-            float v = GetAxis(axisName);
-            return v > 0f ? 1f : v < 0f ? -1f : 0f;
         }
 
         internal static void QueueTouch(TouchPhase phase, Vector2 position, int fingerId)
@@ -89,9 +67,9 @@ namespace UnityEngine
                 Vector2 previous = held.TryGetValue(q.FingerId, out Vector2 p) ? p : q.Position;
                 s_Touches.Add(new Touch
                 {
-                    fingerId = q.FingerId, position = q.Position, rawPosition = q.Position,
+                    fingerId = q.FingerId, position = q.Position,
                     deltaPosition = q.Phase == TouchPhase.Began ? Vector2.zero : q.Position - previous,
-                    deltaTime = Time.unscaledDeltaTime, tapCount = 1, phase = q.Phase
+                    phase = q.Phase
                 });
                 if (q.Phase == TouchPhase.Ended || q.Phase == TouchPhase.Canceled) s_HeldFingers.Remove(q.FingerId);
                 else s_HeldFingers[q.FingerId] = q.Position;
@@ -104,8 +82,8 @@ namespace UnityEngine
                 if (reported.Contains(f.Key)) continue;
                 s_Touches.Add(new Touch
                 {
-                    fingerId = f.Key, position = f.Value, rawPosition = f.Value, deltaPosition = Vector2.zero,
-                    deltaTime = Time.unscaledDeltaTime, tapCount = 1, phase = TouchPhase.Stationary
+                    fingerId = f.Key, position = f.Value, deltaPosition = Vector2.zero,
+                    phase = TouchPhase.Stationary
                 });
             }
             s_Touches.Sort((a, b) => a.fingerId.CompareTo(b.fingerId));
@@ -159,7 +137,6 @@ namespace UnityEngine
             s_Axes.Clear();
             s_MouseDown = s_MouseHeld = s_MouseUp = false;
             s_MousePosition = Vector3.zero;
-            multiTouchEnabled = true;
         }
     }
 }

@@ -7,8 +7,6 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
-
         /// <summary>Runs the routine at once up to its first yield, then once a frame as its yields allow.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -81,46 +79,10 @@ namespace UnityEngine
             }
         }
 
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine co in Engine.CoroutinesOf(this)) co.Stop();
-        }
-
         /// <summary>Calls the named method after time seconds (scaled time).</summary>
         public void Invoke(string methodName, float time)
         {
             Engine.AddInvoke(this, methodName, time, 0f);
-        }
-
-        /// <summary>Calls the named method after time seconds, then every repeatRate seconds.</summary>
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Engine.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            Engine.CancelInvokes(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Engine.CancelInvokes(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return Engine.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.IsInvoking(this, methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 }

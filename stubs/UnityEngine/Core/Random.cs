@@ -28,15 +28,5 @@ namespace UnityEngine
         }
 
         public static float value { get { return (float)s_Rng.NextDouble(); } }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                double angle = s_Rng.NextDouble() * 2.0 * Math.PI;
-                double radius = Math.Sqrt(s_Rng.NextDouble());
-                return new Vector2((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
-            }
-        }
     }
 }

@@ -27,13 +27,6 @@ namespace UnityEngine
 
         public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
 
-        /// <summary>Simulated too: the unscaled time of the frames run so far.</summary>
-        public static float realtimeSinceStartup { get { return (float)s_UnscaledTime; } }
-
-        public static float fixedTime { get { return (float)s_FixedTime; } }
-
-        public static float timeSinceLevelLoad { get { return (float)(s_Time - s_LevelLoadTime); } }
-
         public static int frameCount { get { return s_FrameCount; } }
 
         public static float timeScale
@@ -47,8 +40,6 @@ namespace UnityEngine
             get { return s_FixedDeltaTime; }
             set { s_FixedDeltaTime = value; }
         }
-
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
         internal static void BeginFrame(float frameTime)
         {

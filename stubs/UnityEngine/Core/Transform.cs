@@ -31,12 +31,6 @@ namespace UnityEngine
             set { m_LocalScale = value; }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return m_LocalRotation.eulerAngles; }
-            set { m_LocalRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 position
         {
             get { return (object)m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
@@ -91,9 +85,6 @@ namespace UnityEngine
 
         public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 
-        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-
         private static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
         /// <summary>Moves along the object's own axes.</summary>
@@ -123,8 +114,6 @@ namespace UnityEngine
         }
 
         public int childCount { get { return m_Children.Count; } }
-
-        public Transform GetChild(int index) { return m_Children[index]; }
 
         public void SetParent(Transform parent) { SetParent(parent, true); }
 
@@ -181,39 +170,6 @@ namespace UnityEngine
             }
             return current;
         }
-
-        public Transform FindChild(string name) { return Find(name); }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; (object)t != null; t = t.m_Parent)
-            {
-                if (ReferenceEquals(t, parent)) return true;
-            }
-            return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in m_Children.ToArray()) child.SetParent(null, true);
-        }
-
-        public int GetSiblingIndex()
-        {
-            return (object)m_Parent == null ? 0 : m_Parent.m_Children.FindIndex(x => ReferenceEquals(x, this));
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            if ((object)m_Parent == null) return;
-            List<Transform> list = m_Parent.m_Children;
-            list.RemoveAll(x => ReferenceEquals(x, this));
-            list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-        }
-
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
         /// <summary>Enumerates the direct children (a snapshot, so the loop may reparent or destroy them).</summary>
         public IEnumerator GetEnumerator()
