@@ -68,14 +68,17 @@ public static class GameHost
 		}
 	}
 
-	/// <summary>Runs frames until the condition holds, giving the server time to answer; false when it never did.</summary>
+	/// <summary>
+	/// Runs frames until the condition holds; false when it never did. The server answers between frames, as a
+	/// network would next to simulated time, so a run goes the same way however fast the machine is.
+	/// </summary>
 	public static bool RunUntil(Func<bool> condition, int maxFrames = 3000)
 	{
 		for (int i = 0; i < maxFrames; i++)
 		{
 			if (condition()) return true;
 			Engine.Step();
-			Thread.Sleep(1);
+			for (int wait = 0; Engine.RequestsInFlight && wait < 5000; wait++) Thread.Sleep(1);
 		}
 		return condition();
 	}

@@ -35,6 +35,9 @@ namespace UnityEngine.Hosting
         /// <summary>"127.0.0.1:PORT" that WWW sends *.example hosts to (from GAME_SERVER).</summary>
         public static string GameServer = Environment.GetEnvironmentVariable("GAME_SERVER");
 
+        /// <summary>True while a WWW request is on its way to the server.</summary>
+        public static bool RequestsInFlight { get { return WWW.s_InFlight > 0; } }
+
         /// <summary>Every log message: condition, stack trace, type.</summary>
         public static event Action<string, string, LogType> Logged;
 
