@@ -26,7 +26,7 @@ public class AdTests
 		GameHost.Press("UIController.ShowRewardedVideoFromStore");
 
 		// 10 bananas from the data file, times 1.5 in the first episode.
-		Assert.Equal(string.Format(Loc.Earned_Banana, 15), PopUpText(ui));
+		Assert.Equal(string.Format(Loc.Earned_Banana, 15), TestGame.PopUpText(ui));
 		Assert.Equal(bananas + 15, QuadaLia.Instance.CharacterController.BananaCount);
 		Assert.Equal(new[] { "quadaLiaRewardedVideo" }, Advertisement.ShownPlacements);
 		Assert.Equal(1f, ui.UiAudioController.BackgroundAudioSource.volume);
@@ -42,16 +42,16 @@ public class AdTests
 		Advertisement.AdsAvailable = false;
 		GameHost.Press("UIController.ShowRewardedVideoFromStore");
 		GameHost.Press("UIController.ShowRewardedVideoFromStore");
-		Assert.Equal(string.Format(Loc.Earned_Banana, 15), PopUpText(ui));
+		Assert.Equal(string.Format(Loc.Earned_Banana, 15), TestGame.PopUpText(ui));
 		Assert.Single(AdColony.ShownZones);
 		Assert.Equal(bananas + 15, QuadaLia.Instance.CharacterController.BananaCount);
-		ClosePopUp();
+		TestGame.ClosePopUp();
 
 		// Neither has one: Chartboost shows one.
 		CoolDownPassed();
 		AdColony.VideosAvailable = false;
 		GameHost.Press("UIController.ShowRewardedVideoFromStore");
-		Assert.Equal(string.Format(Loc.Earned_Banana, 15), PopUpText(ui));
+		Assert.Equal(string.Format(Loc.Earned_Banana, 15), TestGame.PopUpText(ui));
 		Assert.Single(Chartboost.ShownRewardedVideos);
 		Assert.Single(AdColony.ShownZones);
 		Assert.Empty(Advertisement.ShownPlacements);
@@ -75,18 +75,18 @@ public class AdTests
 		Assert.Equal(bananas, QuadaLia.Instance.CharacterController.BananaCount);
 		Advertisement.AdsAvailable = true;
 		Assert.True(GameHost.RunUntil(() => QuadaLia.Instance.CharacterController.BananaCount == bananas + 15));
-		Assert.Equal(string.Format(Loc.Earned_Banana, 15), PopUpText(ui));
-		ClosePopUp();
+		Assert.Equal(string.Format(Loc.Earned_Banana, 15), TestGame.PopUpText(ui));
+		TestGame.ClosePopUp();
 
 		GameHost.Press("UIController.ShowRewardedVideoFromStore");
-		Assert.Matches("01:5[0-9]", PopUpText(ui));
+		Assert.Matches("01:5[0-9]", TestGame.PopUpText(ui));
 		Assert.Equal(QuadaliaGeneralInformationSubTypes.Time, ui.CurrentQuadaliaGeneralInformationSubType);
-		ClosePopUp();
+		TestGame.ClosePopUp();
 
 		CoolDownPassed();
 		Engine.InternetReachable = false;
 		GameHost.Press("UIController.ShowRewardedVideoFromPowerup");
-		Assert.Equal(Loc.Error_InternetConnection, PopUpText(ui));
+		Assert.Equal(Loc.Error_InternetConnection, TestGame.PopUpText(ui));
 		Assert.Equal(bananas + 15, QuadaLia.Instance.CharacterController.BananaCount);
 	}
 
@@ -127,14 +127,14 @@ public class AdTests
 
 		GameHost.Press("MainMenuManager.OnFreeBananaClicked");
 		Assert.False(menu.FreeBananaButton.interactable);
-		Assert.Equal(string.Format(Loc.Earned_Banana, 25), PopUpText(ui));
+		Assert.Equal(string.Format(Loc.Earned_Banana, 25), TestGame.PopUpText(ui));
 		Assert.Equal(bananas + 25, QuadaLia.Instance.CharacterController.BananaCount);
 		Assert.True(ObscuredPrefs.HasKey("LastFreeBanana"));
 		Dictionary<string, object> push = Assert.Single(OneSignal.PostedNotifications);
 		Assert.Equal("25 free bananas are ready to pick up!", ((Dictionary<string, string>)push["contents"])["en"]);
 		DateTime sendAfter = DateTime.Parse((string)push["send_after"], CultureInfo.CurrentCulture);
 		Assert.InRange((sendAfter - DateTime.UtcNow).TotalMinutes, 59, 61);
-		ClosePopUp();
+		TestGame.ClosePopUp();
 		Assert.StartsWith("59:", menu.FreeBananaText.text);
 
 		// Asked again at once: the server time is not past the wait.
@@ -227,19 +227,5 @@ public class AdTests
 		Assert.True(GameHost.RunUntil(() => ui.VictoryManager.VictoryCounter == victory && ui.CurrentPanel == Panels.Victory));
 		Assert.Equal(victory, (int)QuadaLia.Instance.CurrentLevel);
 		GameHost.Press("VictoryManager.OnNextClicked");
-	}
-
-	private static string PopUpText(UIController ui)
-	{
-		Assert.True(GameHost.RunUntil(() => ui.CurrentQuadaLiaInformationPopUpType == QuadaLiaInformationPopUpTypes.GeneralInformationPopUp));
-		return ui.WindowPopUpGeneralInformation.TextGeneralInformationDescription.text;
-	}
-
-	/// <summary>Read, then closed: the close button works once the pop-up has opened.</summary>
-	private static void ClosePopUp()
-	{
-		Engine.RunSeconds(1f);
-		GameHost.Press("UIController.CloseCurrentQuadaLiaPopUp");
-		Engine.RunSeconds(0.5f);
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Assets.Scripts.Controllers;
 using UnityEngine;
 using UnityEngine.Hosting;
 using Xunit;
@@ -28,6 +29,21 @@ public static class TestGame
 		}
 		Log.Clear();
 		GameHost.Boot();
+	}
+
+	/// <summary>The text of the general information pop-up, once it is open.</summary>
+	public static string PopUpText(UIController ui)
+	{
+		Assert.True(GameHost.RunUntil(() => ui.CurrentQuadaLiaInformationPopUpType == QuadaLiaInformationPopUpTypes.GeneralInformationPopUp));
+		return ui.WindowPopUpGeneralInformation.TextGeneralInformationDescription.text;
+	}
+
+	/// <summary>Read, then closed: the close button works once the pop-up has opened.</summary>
+	public static void ClosePopUp()
+	{
+		Engine.RunSeconds(1f);
+		GameHost.Press("UIController.CloseCurrentQuadaLiaPopUp");
+		Engine.RunSeconds(0.5f);
 	}
 
 	public static bool Logged(string text)

@@ -19,7 +19,7 @@ public class PromoCodeTests
 
 		Claim("BANANA100");
 
-		Assert.Equal(string.Format(Loc.EarnedBanana, 100), PopUpText(ui));
+		Assert.Equal(string.Format(Loc.EarnedBanana, 100), TestGame.PopUpText(ui));
 		Assert.Equal(bananas + 100, QuadaLia.Instance.CharacterController.BananaCount);
 	}
 
@@ -35,8 +35,8 @@ public class PromoCodeTests
 			{
 				ClaimOnAnotherDevice(server, "FIRSTONLY");
 				Claim("BANANA100");
-				PopUpText(ui);
-				ClosePopUp();
+				TestGame.PopUpText(ui);
+				TestGame.ClosePopUp();
 				int bananas = QuadaLia.Instance.CharacterController.BananaCount;
 
 				var answers = new[]
@@ -50,8 +50,8 @@ public class PromoCodeTests
 				foreach (KeyValuePair<string, string> answer in answers)
 				{
 					Claim(answer.Key);
-					Assert.Equal(answer.Value, PopUpText(ui));
-					ClosePopUp();
+					Assert.Equal(answer.Value, TestGame.PopUpText(ui));
+					TestGame.ClosePopUp();
 				}
 				Assert.Equal(bananas, QuadaLia.Instance.CharacterController.BananaCount);
 			}
@@ -90,19 +90,5 @@ public class PromoCodeTests
 			var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "promo", code }, { "userID", "another-device" } });
 			client.PostAsync("http://" + server.Address + new Uri(CouponCodeController.Url).AbsolutePath, form).Result.EnsureSuccessStatusCode();
 		}
-	}
-
-	private static string PopUpText(UIController ui)
-	{
-		Assert.True(GameHost.RunUntil(() => ui.CurrentQuadaLiaInformationPopUpType == QuadaLiaInformationPopUpTypes.GeneralInformationPopUp));
-		return ui.WindowPopUpGeneralInformation.TextGeneralInformationDescription.text;
-	}
-
-	/// <summary>Read, then closed: the close button works once the pop-up has opened.</summary>
-	private static void ClosePopUp()
-	{
-		Engine.RunSeconds(1f);
-		GameHost.Press("UIController.CloseCurrentQuadaLiaPopUp");
-		Engine.RunSeconds(0.5f);
 	}
 }

@@ -227,20 +227,16 @@ public class TutorialUI : MonoBehaviour
 
     private void CharacterRestarted()
     {
-        _elapsed = 0f;
-        TutorialActions.DoNotCallDie = true;
-        TutorialActions.StopCallingDie();
-        foreach (var entry in Entries)
-        {
-            if (entry.State == TutorialState.Running)
-                entry.SetState(TutorialState.Failed);
-            End(entry);
-            if (entry.State == TutorialState.Failed)
-                entry.SetState(TutorialState.Waiting);
-        }
+        StopSteps(false);
     }
 
     private void LevelStarted(EpisodeTypes episode, int level)
+    {
+        StopSteps(true);
+    }
+
+    /// <summary>A running step ends as failed; failed steps (on a level start, all steps) wait again.</summary>
+    private void StopSteps(bool all)
     {
         _elapsed = 0f;
         TutorialActions.DoNotCallDie = true;
@@ -250,7 +246,8 @@ public class TutorialUI : MonoBehaviour
             if (entry.State == TutorialState.Running)
                 entry.SetState(TutorialState.Failed);
             End(entry);
-            entry.SetState(TutorialState.Waiting);
+            if (all || entry.State == TutorialState.Failed)
+                entry.SetState(TutorialState.Waiting);
         }
     }
 
