@@ -23,7 +23,7 @@ namespace GameServerStandIn
     ///   POST /GoogleIABVerify                      receipt validation: {"err":0,"data":{"ProductID":...}} or err 1..4
     ///   POST /selfclaim/claimPromoCode/{game}      form promo, userID: err 0 / 100 / 101 / 102 / 103
     ///   GET  any other path                        the file at www/{path} in the data folder (404 if none)
-    /// Data folder: www/ (data/android/{version}/*.bytes, videos/, share/) and promocodes.json.
+    /// Data folder: www/ (data/android/{version}/*.bytes, videos/) and promocodes.json.
     /// Writable state (analytics.jsonl, analytics-users.json): env GAME_SERVER_STATE, else a new temp folder.
     /// </summary>
     public sealed class GameServer : IDisposable
