@@ -3,7 +3,9 @@ using Assets.Scripts.Controllers;
 using CodeStage.AntiCheat.ObscuredTypes;
 using GooglePlayGames;
 using UnityEngine;
+using UnityEngine.Hosting;
 using Xunit;
+using static GameHost;
 
 public class LeaderboardTests
 {
@@ -37,6 +39,46 @@ public class LeaderboardTests
 
 			GameHost.Press("MainMenuManager.OnRankingClicked");
 			Assert.Equal(new[] { GameServiceController.SkorLeaderboardID }, PlayGamesPlatform.ShownLeaderboards);
+		}
+		finally
+		{
+			GameHost.LevelContent = null;
+		}
+	}
+
+	[Fact]
+	public void AReleaseThatFliesMoreThanTwentyUnitsToTheFinishIsReportedAsTheLongestJumpAtTheWin()
+	{
+		GameHost.LevelContent = (episode, number, level) =>
+		{
+			if (episode != 1 || number != 1) return;
+			StartAndAnchor(level);
+			// Far below and to the right of the release: the landing, the finish over it, the end banana beyond.
+			Box(level, "Landing", 5f, -6f, 8f, 1f, false);
+			Box(level, "FinishArea", 4f, -0.5f, 1f, 10f, true);
+			GameObject end = Box(level, "Banana", 7f, Start.y + 3.03f, 1f, 1f, true);
+			end.AddComponent<SpriteRenderer>();
+			end.AddComponent<Banana>();
+		};
+		try
+		{
+			TestGame.Boot();
+			Assert.True(GameHost.RunUntil(() => TestGame.Logged("Starting level 1")));
+			Transform player = QuadaLia.Instance.CharacterController.transform;
+
+			// Shoot the rope, drag right for a strong swing, and let go on the way down to the right.
+			Engine.Touch(TouchPhase.Began, new Vector2(400f, 300f));
+			Engine.Step(2);
+			Engine.Touch(TouchPhase.Moved, new Vector2(1000f, 300f));
+			Assert.True(GameHost.RunUntil(() => player.position.x > -22.5f));
+			Engine.Touch(TouchPhase.Ended, new Vector2(1000f, 300f));
+			Engine.Step();
+			Assert.False(QuadaLia.Instance.CharacterController.OnRope);
+
+			Assert.True(GameHost.RunUntil(FacebookTests.VictoryShown));
+			long jump = Assert.Single(PlayGamesPlatform.ReportedScores[GameServiceController.JumpLeaderboardID]);
+			Assert.True(jump > 89, "20 units give 20^1.5 = 89; got " + jump);
+			Assert.Equal(-1f, QuadaLia.Instance.UiController.MaxJumpScore);
 		}
 		finally
 		{
