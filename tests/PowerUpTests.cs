@@ -153,4 +153,73 @@ public class PowerUpTests
 			GameHost.LevelContent = null;
 		}
 	}
+
+	[Fact]
+	public void ExtraTimeStopSwingJawStopperAndNoBatsEachApplyTheirEffect()
+	{
+		GameObject pendulum = null, upperChin = null, bat = null;
+		GameHost.LevelContent = (episode, number, level) =>
+		{
+			if (episode != 1 || number != 1) return;
+			var data = level.GetComponent<LevelData>();
+			data.IsExtraTimeEnabled = data.IsStopSwingsEnabled = data.IsStopSpearEnabled = data.IsStopBatEnabled = true;
+			GameHost.StartAndAnchor(level);
+			// A pendulum and a golden jaw far from the swing; a bat trigger where the first swing passes, its bat waiting off the level.
+			pendulum = GameHost.Box(level, "Pendulum", 20f, 0f, 1f, 1f, true);
+			pendulum.AddComponent<SarkacScript>();
+			var mouth = GameHost.Box(level, "GoldenMouth", 40f, 0f, 1f, 1f, true).AddComponent<GoldenMouth>();
+			mouth.WaitAsOpenedDuration = 0.5f;
+			var fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+			((Transform)typeof(GoldenMouth).GetField("lowerChin", fields).GetValue(mouth)).position = new Vector3(40f, -10f, 0f);
+			upperChin = (GameObject)typeof(GoldenMouth).GetField("upperChin", fields).GetValue(mouth);
+			GameHost.Box(level, "BatTrigger", -24.3f, -0.8f, 1f, 1f, true).AddComponent<BatTrigger>();
+			bat = GameHost.Box(level, "Bat", -60f, -2f, 1f, 1f, false, "Dead");
+			bat.AddComponent<BatController>();
+		};
+		try
+		{
+			StartLevelOneWithProgress(0);
+			PowerUpController powerUps = QuadaLia.Instance.PowerUpController;
+			LevelController level = QuadaLia.Instance.LevelController;
+			Assert.Equal(new List<PowerUpTypes> { PowerUpTypes.ExtraTime, PowerUpTypes.StopSwing, PowerUpTypes.JawStopper, PowerUpTypes.NoBats },
+				QuadaLia.Instance.InputController.PowerUpsInThisLevel);
+			Quaternion swinging = pendulum.transform.localRotation;
+			Vector3 chin = upperChin.transform.position;
+			Engine.RunSeconds(1f);
+			Assert.NotEqual(swinging, pendulum.transform.localRotation);
+			Assert.NotEqual(chin, upperChin.transform.position);
+
+			// Each one's free trial, as the player picks it from its cell and presses the pop-up's use button.
+			foreach (PowerUpTypes type in new[] { PowerUpTypes.ExtraTime, PowerUpTypes.StopSwing, PowerUpTypes.JawStopper, PowerUpTypes.NoBats })
+			{
+				GameHost.Press("PowerUpController.Activate", type);
+				Assert.True(PopUpOpen(QuadaLiaInformationPopUpTypes.PowerUpPopUp, QuadaLia.Instance.UiController.PowerUpPopUpTransform));
+				GameHost.Press("PowerUpController.UsePowerUp");
+				Assert.True(GameHost.RunUntil(() => powerUps.IsPowerUpUsed(type)), type.ToString());
+			}
+			Assert.Empty(QuadaLia.Instance.InputController.PowerUpsInThisLevel);
+
+			// The pendulum hangs still and the jaw stays open.
+			swinging = pendulum.transform.localRotation;
+			chin = upperChin.transform.position;
+			Engine.RunSeconds(3f);
+			Assert.Equal(swinging, pendulum.transform.localRotation);
+			Assert.Equal(chin, upperChin.transform.position);
+
+			// Holding the first rope: the swing passes the bat trigger, but the bat stays put; the time runs out 5 s late.
+			bool batTriggered = false;
+			Vector3 batAt = bat.transform.position;
+			level.BatTriggered += (x, y) => batTriggered = true;
+			Engine.Touch(TouchPhase.Began, new Vector2(400f, 300f));
+			Assert.True(GameHost.RunUntil(() => batTriggered, 600));
+			Assert.False(GameHost.RunUntil(() => bat.transform.position != batAt, 60));
+			int limit = Constants.LevelTimes[1];
+			Assert.True(GameHost.RunUntil(() => TestGame.Logged("Time limit is reached!"), (limit + 10) * 60));
+			Assert.InRange(level.GetElapsedTime(), limit + 5f, limit + 5.2f);
+		}
+		finally
+		{
+			GameHost.LevelContent = null;
+		}
+	}
 }

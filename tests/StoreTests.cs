@@ -28,7 +28,7 @@ public class StoreTests
 
 			Engine.InternetReachable = false;
 			GameHost.Press("Button_Store_BuyItem.BuyBanana");
-			Assert.Equal(Loc.Error_InternetConnection, PopUpText(ui));
+			Assert.Equal(Loc.Error_InternetConnection, TestGame.PopUpText(ui));
 			Engine.InternetReachable = true;
 			GameHost.Press("UIController.CloseCurrentQuadaLiaPopUp");
 			Engine.Step(30);
@@ -73,13 +73,13 @@ public class StoreTests
 		try
 		{
 			GameHost.Press("Button_Store_BuyItem.BuyBanana");
+			Assert.Equal(Loc.Common_Error, TestGame.PopUpText(ui));
 		}
 		finally
 		{
 			Environment.SetEnvironmentVariable("BILLING_SIGNING_KEY", null);
 		}
 
-		Assert.Equal(Loc.Common_Error, PopUpText(ui));
 		Assert.Equal(bananas, QuadaLia.Instance.CharacterController.BananaCount);
 		Assert.False(QuadaLia.Instance.IsPaidUser);
 	}
@@ -105,12 +105,5 @@ public class StoreTests
 		button.Index = pack;
 		go.SetActive(true);
 		return button;
-	}
-
-	/// <summary>The text of the general pop-up once it has opened.</summary>
-	private static string PopUpText(UIController ui)
-	{
-		Assert.True(GameHost.RunUntil(() => ui.CurrentQuadaLiaInformationPopUpType == QuadaLiaInformationPopUpTypes.GeneralInformationPopUp));
-		return ui.WindowPopUpGeneralInformation.TextGeneralInformationDescription.text;
 	}
 }

@@ -41,6 +41,9 @@ namespace GameServerStandIn
         private readonly Dictionary<string, HashSet<string>> _promoUses = new Dictionary<string, HashSet<string>>(StringComparer.OrdinalIgnoreCase);
         private readonly HashSet<string> _validatedReceipts = new HashSet<string>();
 
+        /// <summary>The key shared with the billing service, read once when the server starts.</summary>
+        private readonly string _signingKey = SigningKey();
+
         public int Port { get; }
         public string Address { get { return "127.0.0.1:" + Port; } }
         public string StateFolder { get; }
@@ -273,12 +276,16 @@ namespace GameServerStandIn
             Reply(response, 200, "application/json", body);
         }
 
-        private static bool SignatureMatches(string receipt, string signature)
+        private static string SigningKey()
+        {
+            var key = Environment.GetEnvironmentVariable("BILLING_SIGNING_KEY");
+            return string.IsNullOrEmpty(key) ? "local-billing-stand-in" : key;
+        }
+
+        private bool SignatureMatches(string receipt, string signature)
         {
             if (string.IsNullOrEmpty(receipt) || string.IsNullOrEmpty(signature)) return false;
-            var key = Environment.GetEnvironmentVariable("BILLING_SIGNING_KEY");
-            if (string.IsNullOrEmpty(key)) key = "local-billing-stand-in";
-            var expected = Convert.ToBase64String(HMACSHA256.HashData(Encoding.UTF8.GetBytes(key), Encoding.UTF8.GetBytes(receipt)));
+            var expected = Convert.ToBase64String(HMACSHA256.HashData(Encoding.UTF8.GetBytes(_signingKey), Encoding.UTF8.GetBytes(receipt)));
             return CryptographicOperations.FixedTimeEquals(Encoding.UTF8.GetBytes(expected), Encoding.UTF8.GetBytes(signature));
         }
 
