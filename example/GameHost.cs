@@ -130,20 +130,55 @@ public static class GameHost
 		return Box(level, "Anchor", Start.x + 4f, Start.y + 8f, 6f, 1f, false);
 	}
 
-	/// <summary>The finish area where the first swing rises, and the end banana the player then walks into.</summary>
-	public static void Finish(GameObject level)
+	/// <summary>
+	/// The finish area where the first swing rises, reaching down to catch a jump let go on that swing, and the end
+	/// banana where the player then walks: at the height CharacterController walks at, lower on River's first four levels.
+	/// </summary>
+	public static void Finish(GameObject level, int episode, int number)
 	{
-		Box(level, "FinishArea", Start.x + 6.5f, Start.y + 2.9f, 1f, 2f, true);
-		GameObject end = Box(level, "Banana", Start.x + 10f, Start.y + 3.03f, 1f, 1f, true);
+		Box(level, "FinishArea", Start.x + 6.5f, Start.y + 0.9f, 1f, 6f, true);
+		float walkHeight = episode == (int)EpisodeTypes.River && number < 5 ? 1.43f : 2.81f;
+		GameObject end = Box(level, "Banana", Start.x + 10f, walkHeight, 1f, 1f, true);
 		end.AddComponent<SpriteRenderer>();
 		end.AddComponent<Banana>();
 	}
 
-	/// <summary>The plain level the start gives every level: swing from the anchor into the finish.</summary>
+	/// <summary>
+	/// The plain level the start gives every level: swing from the anchor into the finish. River's levels 2 and 5
+	/// hold their tutorial bananas on that swing, and each level offers the power-ups a scene would (the rule
+	/// PowerUpController applies to levels other than the current one) with a head-start target near the anchor.
+	/// </summary>
 	public static void PlainLevel(int episode, int number, GameObject level)
 	{
 		StartAndAnchor(level);
-		Finish(level);
+		Finish(level, episode, number);
+		if (episode == (int)EpisodeTypes.River && (number == 2 || number == 5)) TutorialBananas(level, number);
+		var data = level.GetComponent<LevelData>();
+		data.IsTutanBirdEnabled = data.IsExtraTimeEnabled = episode > (int)EpisodeTypes.River || number >= 7;
+		data.IsStopSwingsEnabled = episode == (int)EpisodeTypes.Swamp;
+		data.IsStopFireEnabled = episode == (int)EpisodeTypes.Volcano;
+		data.IsStopBatEnabled = episode == (int)EpisodeTypes.Horror;
+		data.IsStopSpearEnabled = episode == (int)EpisodeTypes.Temple;
+		data.HeadStartTarget = Child(level.transform, "HeadStartTarget").transform;
+		data.HeadStartTarget.position = new Vector3(Start.x + 1.5f, Start.y, 0f);
+	}
+
+	/// <summary>
+	/// The tutorial bananas on the first swing, each in its banana container: T1 and T2 on level 2, TU and TB on
+	/// level 5, where TutorialActions counts them as the level's bananas 5 and 6 (its first five containers empty).
+	/// </summary>
+	private static void TutorialBananas(GameObject level, int number)
+	{
+		string[] names = number == 2 ? new[] { "Banana-T1", "Banana-T2" } : new[] { "Banana-TU", "Banana-TB" };
+		var containers = new List<Transform>();
+		while (number == 5 && containers.Count < 5) containers.Add(Child(level.transform, "Bananas").transform);
+		for (int i = 0; i < names.Length; i++)
+		{
+			Transform container = Child(level.transform, "Bananas").transform;
+			Box(container.gameObject, names[i], Start.x + 3f + 1.5f * i, Start.y + 1.1f, 1f, 1f, true).AddComponent<Banana>();
+			containers.Add(container);
+		}
+		level.GetComponent<LevelData>().Banana1Container = containers.ToArray();
 	}
 
 	#endregion

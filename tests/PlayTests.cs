@@ -7,12 +7,13 @@ using UnityEngine.Hosting;
 using Xunit;
 using static GameHost;
 using CharacterController = Assets.Scripts.Controllers.CharacterController;
+using Object = UnityEngine.Object;
 
 public class PlayTests
 {
-	private static void Touch(TouchPhase phase, float y = 300f)
+	private static void Touch(TouchPhase phase, float y = 300f, float x = 400f)
 	{
-		Engine.Touch(phase, new Vector2(400f, y));
+		Engine.Touch(phase, new Vector2(x, y));
 		Engine.Step();
 	}
 
@@ -98,7 +99,7 @@ public class PlayTests
 		{
 			if (episode != 1 || number > 2) return;
 			StartAndAnchor(level);
-			Finish(level);
+			Finish(level, episode, number);
 		};
 		try
 		{
@@ -150,6 +151,61 @@ public class PlayTests
 		}
 	}
 
+	/// <summary>
+	/// River from level 1 to 15 and Swamp's first level by touch, on the start's plain levels: the tutorial steps of levels
+	/// 2 and 5 are passed by taking their bananas and letting go, the bird carries the player to the head-start target on
+	/// level 7, and the pop-ups that wins bring up (a costume, the free run, rate us) are closed as a player would.
+	/// </summary>
+	[Fact]
+	public void EveryRiverLevelIsWonByTouchThenSwampBegins()
+	{
+		GameHost.LevelContent = PlainLevel;
+		try
+		{
+			TestGame.Boot();
+			UIController ui = QuadaLia.Instance.UiController;
+			var tutorial = Object.FindObjectOfType<TutorialUI>();
+			for (int number = 1; number <= 16; number++)
+			{
+				Assert.True(GameHost.RunUntil(() => TestGame.Log.FindAll(line => line.Contains("Starting level")).Count == number));
+				Engine.Step(60);
+				if (ui.CurrentPanel == Panels.Rate) GameHost.Press("RateUsManager.OnNotNowClicked");
+				else if (ui.CurrentPanel == Panels.Info) TestGame.ClosePopUp();
+				Assert.True(GameHost.RunUntil(() => !QuadaLia.Instance.CharacterController.IsInputBlocked));
+				LevelData level = QuadaLia.Instance.LevelController.CurrentLevelData;
+				CharacterController player = QuadaLia.Instance.CharacterController;
+				if (number == 7)
+				{
+					Touch(TouchPhase.Began, 50f, Screen.width - 240f);
+					Touch(TouchPhase.Ended, 50f, Screen.width - 240f);
+					Assert.True(GameHost.RunUntil(() => ui.CurrentQuadaLiaInformationPopUpType == QuadaLiaInformationPopUpTypes.PowerUpPopUp && ui.PowerUpPopUpTransform.localScale == Vector3.one));
+					GameHost.Press("PowerUpController.UsePowerUp");
+					Assert.True(GameHost.RunUntil(() => player.IsQuadaliaFlying));
+					Assert.True(GameHost.RunUntil(() => !player.IsQuadaliaFlying));
+					Assert.Equal(level.HeadStartTarget.position.x, player.transform.position.x, 2);
+				}
+				Touch(TouchPhase.Began);
+				if (number == 2 || number == 5)
+				{
+					Assert.True(GameHost.RunUntil(() => !level.Banana1Container[level.Banana1Container.Length - 1].gameObject.activeSelf, 300));
+					Touch(TouchPhase.Ended);
+					Assert.Equal(TutorialState.Success, tutorial.Entries.Find(e => e.Level == number && e.OpenPanel).State);
+				}
+				Assert.True(RunUntilVictory(), "level " + number);
+				Assert.Equal(0, QuadaLia.Instance.LevelController.FailCount);
+				Assert.Equal(number + 1, (int)QuadaLia.Instance.MaxAchievedLevel);
+				if (number == 10) Assert.True(TestGame.Logged("Unlock episode InfiniteRun"));
+				GameHost.Press("VictoryManager.OnNextClicked");
+				if (number == 6) GameHost.Press("VideoAdController.HideVideoAd");
+			}
+			Assert.Equal(EpisodeTypes.Swamp, QuadaLia.Instance.LevelController.Episode);
+		}
+		finally
+		{
+			GameHost.LevelContent = null;
+		}
+	}
+
 	[Fact]
 	public void DyingRestartsThePlayerInTheLevelAndTheFailsCountAtTheFinish()
 	{
@@ -157,7 +213,7 @@ public class PlayTests
 		{
 			if (episode != 1 || number != 1) return;
 			StartAndAnchor(level);
-			Finish(level);
+			Finish(level, episode, number);
 			Box(level, "Water", -22f, -3.5f, 8f, 1f, false, "Water");
 		};
 		try
@@ -168,7 +224,7 @@ public class PlayTests
 			LevelController level = QuadaLia.Instance.LevelController;
 
 			Touch(TouchPhase.Began);
-			Assert.True(GameHost.RunUntil(() => player.transform.position.x > -24.5f));
+			Assert.True(GameHost.RunUntil(() => player.transform.position.x > -26f));
 			Touch(TouchPhase.Ended);
 			Assert.True(GameHost.RunUntil(() => level.FailCount > 0));
 			Assert.Equal(DeathReason.Water, player.LastDeathReason);
