@@ -17,6 +17,7 @@ using Assets.Dranolio.PanAnalytics;
 using GameServerStandIn;
 using UnityEngine;
 using UnityEngine.Hosting;
+using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
 using CharacterController = Assets.Scripts.Controllers.CharacterController;
 using Object = UnityEngine.Object;
@@ -83,27 +84,54 @@ public static class GameHost
 		return condition();
 	}
 
-	/// <summary>What a wired button does: calls Component.Method on the scene object holding that component.</summary>
+	/// <summary>
+	/// What a wired button does: calls a public method, Component.Method, on the scene object holding that component;
+	/// OBJECT/Component.Method names the object where several hold it.
+	/// </summary>
 	public static object Press(string componentDotMethod, params object[] args)
 	{
 		int dot = componentDotMethod.LastIndexOf('.');
-		string typeName = componentDotMethod.Substring(0, dot), method = componentDotMethod.Substring(dot + 1);
-		foreach (Component c in Object.FindObjectsOfType<Component>())
+		string method = componentDotMethod.Substring(dot + 1);
+		foreach (Component c in Holding(componentDotMethod.Substring(0, dot)))
 		{
-			if (c.GetType().Name != typeName && c.GetType().FullName != typeName) continue;
-			foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
 			{
-				if (m.Name != method || m.GetParameters().Length != args.Length) continue;
+				if (m.Name != method || m.IsSpecialName || m.GetParameters().Length != args.Length) continue;
 				object[] values = new object[args.Length];
 				for (int i = 0; i < args.Length; i++)
 				{
 					Type p = m.GetParameters()[i].ParameterType;
 					values[i] = p.IsEnum ? Enum.Parse(p, args[i].ToString()) : Convert.ChangeType(args[i], p);
 				}
-				return m.Invoke(m.IsStatic ? null : c, values);
+				return m.Invoke(c, values);
 			}
 		}
 		throw new ArgumentException("No scene object holds " + componentDotMethod);
+	}
+
+	/// <summary>What the device keyboard does to an input field: puts the text into the UI Text field Component.Field.</summary>
+	public static void Type(string componentDotField, string text)
+	{
+		int dot = componentDotField.LastIndexOf('.');
+		foreach (Component c in Holding(componentDotField.Substring(0, dot)))
+		{
+			FieldInfo field = c.GetType().GetField(componentDotField.Substring(dot + 1));
+			if (field == null || field.FieldType != typeof(Text)) continue;
+			((Text)field.GetValue(c)).text = text;
+			return;
+		}
+		throw new ArgumentException("No scene object holds the text " + componentDotField);
+	}
+
+	/// <summary>The active scene objects' components of the type Component names, or of OBJECT/Component, on the object so named.</summary>
+	private static IEnumerable<Component> Holding(string component)
+	{
+		int slash = component.IndexOf('/');
+		string objectName = slash < 0 ? null : component.Substring(0, slash), typeName = component.Substring(slash + 1);
+		foreach (Component c in Object.FindObjectsOfType<Component>())
+		{
+			if ((c.GetType().Name == typeName || c.GetType().FullName == typeName) && (objectName == null || c.name == objectName)) yield return c;
+		}
 	}
 
 	#region Level content
@@ -253,6 +281,14 @@ public static class GameHost
 		ui.ButtonShareOnFacebookWall.FacebookSharePictureRootUrl = "http://share.example/share/";
 		ui.ButtonInfiniteShareOnFacebookWall.FacebookSharePictureRootUrl = "http://share.example/share/";
 		// The general pop-up is its own RectTransform, shown only while open (its OnEnable starts the cool-down countdown).
+		// The store's canvas, shown while the store is, holds a buy button per pack and the promo-code button.
+		Transform store = ui.StoreManager.StoreCanvas.transform;
+		foreach (StorePackItemTypes pack in Enum.GetValues(typeof(StorePackItemTypes)))
+		{
+			Child(store, pack.ToString()).AddComponent<Button_Store_BuyItem>().Index = pack;
+		}
+		Child(store, "PromoCode").AddComponent<Button_Store_OpenPromeCode>();
+		store.gameObject.SetActive(false);
 		var generalPopUp = ui.WindowPopUpGeneralInformation;
 		Unset(generalPopUp, "RectTransformGeneralInformation");
 		generalPopUp.RectTransformGeneralInformation = generalPopUp.gameObject.AddComponent<RectTransform>();

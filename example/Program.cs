@@ -2,7 +2,9 @@
 //   frames N              run N frames (1/60 s each)
 //   touch down|move|up X Y   a touch at screen point X Y in the next frame
 //   key NAME              press a key (a UnityEngine.KeyCode name, e.g. Escape or Space)
-//   press Component.Method [ARG...]   what a wired button does: call the method on the scene object holding it
+//   press [OBJECT/]Component.Method [ARG...]   what a wired button does: call the public method on the scene object
+//                         holding the component (the one named OBJECT, where several hold it)
+//   type [OBJECT/]Component.Field [TEXT]   what the keyboard does to an input field: put TEXT into that UI Text
 //   quit
 using System;
 using System.Globalization;
@@ -39,6 +41,10 @@ public static class Program
 						break;
 					case "press":
 						GameHost.Press(words[1], words[2..]);
+						Engine.Step();
+						break;
+					case "type":
+						GameHost.Type(words[1], string.Join(" ", words[2..]));
 						Engine.Step();
 						break;
 					case "quit":

@@ -62,24 +62,20 @@ public class PromoCodeTests
 		}
 	}
 
-	/// <summary>A first start that has started level 1, then the store opened, with its promo-code button.</summary>
+	/// <summary>A first start that has started level 1, then the store opened.</summary>
 	private static UIController BootAndOpenStore()
 	{
 		TestGame.Boot();
 		Assert.True(GameHost.RunUntil(() => TestGame.Logged("SaveGameDataFile > versioning") && TestGame.Logged("Starting level 1")));
 		GameHost.Press("UIController.OpenStore");
 		Engine.Step(60);
-		var button = new GameObject("Button_Store_OpenPromeCode");
-		button.transform.SetParent(QuadaLia.Instance.UiController.StoreManager.StoreCanvas.transform, false);
-		button.AddComponent<Button_Store_OpenPromeCode>();
-		Assert.True(button.activeSelf);
 		return QuadaLia.Instance.UiController;
 	}
 
 	/// <summary>Types the code into the store's promo-code field and presses the promo button.</summary>
 	private static void Claim(string code)
 	{
-		QuadaLia.Instance.StoreController.CouponCodeText.text = code;
+		GameHost.Type("StoreController.CouponCodeText", code);
 		GameHost.Press("Button_Store_OpenPromeCode.OpenPromotionCodePopUp");
 	}
 

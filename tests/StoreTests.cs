@@ -8,6 +8,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using UnityEngine.Hosting;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class StoreTests
 {
@@ -20,29 +21,32 @@ public class StoreTests
 		try
 		{
 			UIController ui = BootAndOpenStore();
-			Button_Store_BuyItem pack = AddPackButton(StorePackItemTypes.banana_pack_2);
+			Assert.Equal(4, Object.FindObjectsOfType<Button_Store_BuyItem>().Length);
+			var pack = GameObject.Find("banana_pack_2").GetComponent<Button_Store_BuyItem>();
 			int bananas = QuadaLia.Instance.CharacterController.BananaCount;
 			Assert.Equal("+15", ui.StoreManager.BananaRewardAmount.text);
 			Assert.Equal("300", pack.TextBananaAmount.text);
 			Assert.Equal("$1.99", pack.TextBananaPrice.text);
 
 			Engine.InternetReachable = false;
-			GameHost.Press("Button_Store_BuyItem.BuyBanana");
+			GameHost.Press("banana_pack_2/Button_Store_BuyItem.BuyBanana");
 			Assert.Equal(Loc.Error_InternetConnection, TestGame.PopUpText(ui));
 			Engine.InternetReachable = true;
 			GameHost.Press("UIController.CloseCurrentQuadaLiaPopUp");
 			Engine.Step(30);
 
 			// The billing stand-in answers unpaid.
-			GameHost.Press("Button_Store_BuyItem.BuyBanana");
+			GameHost.Press("banana_pack_2/Button_Store_BuyItem.BuyBanana");
 			Engine.Step(30);
 			Assert.Equal(new[] { StoreController.PaymentResult.Cancel }, results);
 			Assert.False(ui.IsLoadingScreenOpen);
 			Assert.Equal(bananas, QuadaLia.Instance.CharacterController.BananaCount);
 			Assert.False(QuadaLia.Instance.IsPaidUser);
+			// A button calls public methods only: no property setter makes a paid user.
+			Assert.Throws<ArgumentException>(() => GameHost.Press("QuadaLia.set_IsPaidUser", "True"));
 
 			BillingService.PayNextPurchase();
-			GameHost.Press("Button_Store_BuyItem.BuyBanana");
+			GameHost.Press("banana_pack_2/Button_Store_BuyItem.BuyBanana");
 			Assert.True(ui.IsLoadingScreenOpen);
 			Assert.True(GameHost.RunUntil(() => results.Count == 2));
 			GameHost.RunUntil(() => false, 120);
@@ -64,7 +68,6 @@ public class StoreTests
 	public void AReceiptTheValidationServerRejectsCreditsNothingAndShowsTheError()
 	{
 		UIController ui = BootAndOpenStore();
-		AddPackButton(StorePackItemTypes.banana_pack_1);
 		int bananas = QuadaLia.Instance.CharacterController.BananaCount;
 
 		// A paid purchase whose receipt is signed with a key the validation server does not know.
@@ -72,7 +75,7 @@ public class StoreTests
 		Environment.SetEnvironmentVariable("BILLING_SIGNING_KEY", "forged-key");
 		try
 		{
-			GameHost.Press("Button_Store_BuyItem.BuyBanana");
+			GameHost.Press("banana_pack_2/Button_Store_BuyItem.BuyBanana");
 			Assert.Equal(Loc.Common_Error, TestGame.PopUpText(ui));
 		}
 		finally
@@ -93,17 +96,5 @@ public class StoreTests
 		Engine.Step(60);
 		Assert.Equal(Panels.Store, QuadaLia.Instance.UiController.CurrentPanel);
 		return QuadaLia.Instance.UiController;
-	}
-
-	/// <summary>A pack's buy button on the store panel, as the store scene holds one per pack.</summary>
-	private static Button_Store_BuyItem AddPackButton(StorePackItemTypes pack)
-	{
-		var go = new GameObject("Button_Store_BuyItem");
-		go.SetActive(false);
-		go.transform.SetParent(QuadaLia.Instance.UiController.StoreManager.StoreCanvas.transform, false);
-		var button = go.AddComponent<Button_Store_BuyItem>();
-		button.Index = pack;
-		go.SetActive(true);
-		return button;
 	}
 }
