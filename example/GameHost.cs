@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Threading;
 using Assets.Scripts;
 using Assets.Scripts.Controllers;
+using Assets.Scripts.Helpers;
 using Assets.Scripts.PowerUp;
 using Assets.Scripts.InfiniteRun;
 using Assets.Scripts.Managers.LevelSelector;
@@ -281,6 +282,7 @@ public static class GameHost
 		ui.ButtonShareOnFacebookWall.FacebookSharePictureRootUrl = "http://share.example/share/";
 		ui.ButtonInfiniteShareOnFacebookWall.FacebookSharePictureRootUrl = "http://share.example/share/";
 		// The general pop-up is its own RectTransform, shown only while open (its OnEnable starts the cool-down countdown).
+		Label(ui.MainMenuManager.FreeBananaText, "FREE_BANANAS");
 		// The store's canvas, shown while the store is, holds a buy button per pack and the promo-code button.
 		Transform store = ui.StoreManager.StoreCanvas.transform;
 		foreach (StorePackItemTypes pack in Enum.GetValues(typeof(StorePackItemTypes)))
@@ -336,7 +338,15 @@ public static class GameHost
 			item.EpisodeType = episode;
 			item.LevelCount = episode == EpisodeTypes.InfiniteRun ? 0 : 15;
 			item.RequiredLevelAchievement = episode == EpisodeTypes.InfiniteRun ? 9 : LevelController.GetAchievedLevel(0, episode);
+			Label(item.Name, episode == EpisodeTypes.InfiniteRun ? "Episode_Infinite" : "Episode_" + (int)episode);
 		}
+	}
+
+	/// <summary>A fixed label of the scene that holds a term of the language file: its font fits the language, its text is the term's.</summary>
+	private static void Label(Text text, string term)
+	{
+		text.gameObject.AddComponent<LocalizationHelper>();
+		text.gameObject.AddComponent<PanUILocalize>().Term = term;
 	}
 
 	/// <summary>An episode scene: the main camera and the LevelController with its 15 levels.</summary>

@@ -5,8 +5,11 @@
 //   press [OBJECT/]Component.Method [ARG...]   what a wired button does: call the public method on the scene object
 //                         holding the component (the one named OBJECT, where several hold it)
 //   type [OBJECT/]Component.Field [TEXT]   what the keyboard does to an input field: put TEXT into that UI Text
+//   gui LABEL             click the IMGUI button with that label (the debug console's)
+//   push KEY=VALUE...     a push arriving with that additional data
 //   quit
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 using UnityEngine.Hosting;
@@ -45,6 +48,16 @@ public static class Program
 						break;
 					case "type":
 						GameHost.Type(words[1], string.Join(" ", words[2..]));
+						Engine.Step();
+						break;
+					case "gui":
+						Engine.GuiClick(string.Join(" ", words[1..]));
+						Engine.Step();
+						break;
+					case "push":
+						var data = new Dictionary<string, object>();
+						foreach (string pair in words[1..]) data[pair.Substring(0, pair.IndexOf('='))] = pair.Substring(pair.IndexOf('=') + 1);
+						OneSignal.Deliver("", data, true);
 						Engine.Step();
 						break;
 					case "quit":

@@ -29,6 +29,13 @@ public class DebugTests
 		Engine.Touch(TouchPhase.Ended, new Vector2(Screen.width - 10f, 10f));
 		Engine.Step(2);
 		Assert.Contains(GUILayout.Labels, label => label.Contains("MaxAchievedLevel: 75"));
+		// Its Clear button empties it, its Close button closes the window.
+		Engine.GuiClick("Clear");
+		Engine.Step(2);
+		Assert.DoesNotContain(GUILayout.Labels, label => label.Contains("MaxAchievedLevel: 75"));
+		Engine.GuiClick("Close");
+		Engine.Step(2);
+		Assert.Empty(GUILayout.Labels);
 
 		GameHost.Press("DebugMenuManager.OnResetPressed");
 		Assert.False(ObscuredPrefs.HasKey("MaxAchievedLevel"));

@@ -1,11 +1,13 @@
 using System;
 using System.Reflection;
 using Assets.Scripts;
-using Assets.Scripts.Helpers;
+using Assets.Scripts.Controllers;
+using Assets.Scripts.Managers.LevelSelector;
 using UnityEngine;
 using UnityEngine.Hosting;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class LocalizationTests
 {
@@ -35,19 +37,18 @@ public class LocalizationTests
 		// There is no Turkish file: the choice is saved, and every term shows as itself.
 		Assert.Equal("tr", PlayerPrefs.GetString("Language"));
 		Assert.True(TestGame.Logged("Language file Languages/Localization-tr.po.txt could not found"));
-		var label = new GameObject("LoginLabel");
-		Text text = label.AddComponent<Text>();
-		text.fontSize = 50;
-		label.AddComponent<LocalizationHelper>();
-		label.AddComponent<PanUILocalize>().Term = "Login";
-		Engine.Step();
-		Assert.Equal("Login", text.text);
-		Assert.Equal(46, text.fontSize);
-		Assert.Same(QuadaLia.MoonBold, text.font);
+		// The scene's fixed labels: the level selector's episode names and the main menu's free-banana label.
+		Text river = Array.Find(Object.FindObjectsOfType<EpisodeItem>(), item => item.EpisodeType == EpisodeTypes.River).Name;
+		Text freeBananas = QuadaLia.Instance.UiController.MainMenuManager.FreeBananaText;
+		Assert.Equal("Episode_1", river.text);
+		Assert.Equal("FREE_BANANAS", freeBananas.text);
+		Assert.Equal(14 * 92 / 100, river.fontSize);
+		Assert.Same(QuadaLia.MoonBold, river.font);
 
 		// Choosing English loads its file and relabels the shown labels; the choice is saved.
 		PanLocManager.Instance.CurrentLanguage = "en-US";
-		Assert.Equal("Log in", text.text);
+		Assert.Equal("River", river.text);
+		Assert.Equal("Free bananas", freeBananas.text);
 		Assert.Equal("en-US", PlayerPrefs.GetString("Language"));
 		Assert.Equal("NoSuchTerm", Loc.Get("NoSuchTerm"));
 

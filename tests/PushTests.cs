@@ -38,5 +38,9 @@ public class PushTests
 		Assert.Equal(bananas + 40, QuadaLia.Instance.CharacterController.BananaCount);
 		Assert.True(GameHost.RunUntil(() => QuadaLia.Instance.UiController.CurrentPanel == Panels.Info));
 		Assert.Equal(QuadaliaGeneralInformationSubTypes.BananaEarned, QuadaLia.Instance.UiController.CurrentQuadaliaGeneralInformationSubType);
+
+		// A "Banana" that is no number is ignored.
+		OneSignal.Deliver("Bananas for you", new Dictionary<string, object> { { "Banana", "many" } }, true);
+		Assert.Equal(bananas + 40, QuadaLia.Instance.CharacterController.BananaCount);
 	}
 }

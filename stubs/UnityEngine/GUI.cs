@@ -1,4 +1,4 @@
-// Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIContent, GUISkin, GUIStyle, GUIStyleState, GUILayoutOption): calls keep the styles; a GUI.Button at a given rectangle is pressed by a click (or touch) released inside it, layout buttons are never pressed; a window calls its function; the labels drawn in the frame are kept.
+// Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIContent, GUISkin, GUIStyle, GUIStyleState, GUILayoutOption): calls keep the styles; a GUI.Button at a given rectangle is pressed by a click (or touch) released inside it, and any button by the host's click on its label; a window calls its function; the labels drawn in the frame are kept.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -65,6 +65,7 @@ namespace UnityEngine
         /// <summary>True in the frame the mouse button (or a touch) is released inside the rectangle; GUI y runs down from the top.</summary>
         public static bool Button(Rect position, string text)
         {
+            if (GUILayout.Clicked(text)) return true;
             if (!Input.GetMouseButtonUp(0)) return false;
             Vector3 mouse = Input.mousePosition;
             return position.Contains(new Vector2(mouse.x, Screen.height - mouse.y));
@@ -79,6 +80,7 @@ namespace UnityEngine
     {
         private static readonly List<string> s_Labels = new List<string>();
         private static int s_LabelFrame = -1;
+        internal static string s_Click;
 
         static GUILayout()
         {
@@ -86,7 +88,16 @@ namespace UnityEngine
             {
                 s_Labels.Clear();
                 s_LabelFrame = -1;
+                s_Click = null;
             };
+        }
+
+        /// <summary>True once, for the button whose label the host clicked.</summary>
+        internal static bool Clicked(string text)
+        {
+            if (s_Click == null || s_Click != text) return false;
+            s_Click = null;
+            return true;
         }
 
         /// <summary>The texts of the labels drawn in this (or the last run) frame.</summary>
@@ -114,12 +125,12 @@ namespace UnityEngine
 
         public static bool Button(string text, params GUILayoutOption[] options)
         {
-            return false;
+            return Clicked(text);
         }
 
         public static bool Button(GUIContent content, params GUILayoutOption[] options)
         {
-            return false;
+            return Clicked(content.text);
         }
 
         public static void Label(string text, params GUILayoutOption[] options)

@@ -112,6 +112,12 @@ namespace UnityEngine.Hosting
             Input.QueueKey(key);
         }
 
+        /// <summary>A click on an IMGUI button by its label: the next GUI.Button or GUILayout.Button drawn with it returns true, once.</summary>
+        public static void GuiClick(string label)
+        {
+            GUILayout.s_Click = label;
+        }
+
         /// <summary>Sets an axis value that Input.GetAxis returns until it is set again.</summary>
         public static void SetAxis(string axisName, float value)
         {
