@@ -28,6 +28,8 @@ public static class TestGame
 				Path.Combine(Path.GetTempPath(), "rope-tests", Guid.NewGuid().ToString("N")));
 		}
 		Log.Clear();
+		// What a new process starts with: an earlier test's win into the next episode leaves this static changed.
+		EnteranceScene.StartInfo = EpisodeStartInfo.Free;
 		GameHost.Boot();
 	}
 
