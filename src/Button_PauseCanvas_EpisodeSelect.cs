@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Pause-menu episode button; the scroll controller handles the click and gets this instance.
+/// Pause-menu episode button; the click selects its episode in the level selector.
 /// </summary>
 public class Button_PauseCanvas_EpisodeSelect : MonoBehaviour {
 

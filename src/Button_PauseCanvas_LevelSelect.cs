@@ -16,14 +16,12 @@ public class Button_PauseCanvas_LevelSelect : MonoBehaviour {
     public Text TextLevel;
 
 	private void Awake () {
-        // Registers with the scroll controller in Awake, so UiController.Scroll must already
-        // exist.
         // The level list of LevelSelectorManager spawns its own items, so nothing registers here.
 	}
 	
 	public void OpenLevel()
     {
-        // The selected item is set before ChangeLevel runs.
+        // The level is selected in the level selector before ChangeLevel runs.
         QuadaLia.Instance.LevelSelectionController.LevelSelectorManager.SelectLevelOfEpisode(LevelIndex, EpisodeType, 0.4f, false);
         QuadaLia.Instance.UiController.ChangeLevel(LevelIndex, EpisodeType, Panels.Pause);
     }

@@ -4,7 +4,7 @@
 public enum EpisodeStartInfo : byte
 {
     /// <summary>
-    /// Members take the values 0 to 3 in this order, so reordering changes them.
+    /// Members take the values 0 to 4 in this order (Free is OpenNow), so reordering changes them.
     /// </summary>
     OpenLastPlayedLevel,
     OpenFirstLevel,

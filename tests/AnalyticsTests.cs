@@ -56,9 +56,14 @@ public class AnalyticsTests
 	[Fact]
 	public void PackagesKeptWhileTheServerIsAwayAreSentOnceOnTheNextStartAndTheUserIdIsKept()
 	{
+		GameHost.LevelContent = GameHost.PlainLevel;
 		TestGame.Boot();
 		Engine.GameServer = "127.0.0.1:1";
 		Assert.True(GameHost.RunUntil(() => TestGame.Logged("Starting level 1")));
+		// Level 1 won while the server is away.
+		Engine.Touch(TouchPhase.Began, new Vector2(640f, 360f));
+		Assert.True(GameHost.RunUntil(() => QuadaLia.Instance.MaxAchievedLevel == 2));
+		GameHost.LevelContent = null;
 		GameHost.RunUntil(() => false, 300);
 		// Counted once what earlier tests still had on the way has arrived.
 		int skip = GameHost.Server.Received.Count;
@@ -74,6 +79,9 @@ public class AnalyticsTests
 		Assert.Equal(2, kept.Count);
 		Assert.True(HasLog(kept[0], 0));
 		Assert.True(HasLog(kept[1], 1));
+		// The kept logs keep their own fields: the win's progress and game event.
+		Assert.Equal(2, (int)kept[1]["Logs"].First(log => (int)log["Type"] == 5)["Progress"]);
+		Assert.Equal("561234dcc2f21", (string)kept[1]["Logs"].First(log => (int)log["Type"] == 7)["EventId"]);
 		int userId = PlayerPrefs.GetInt("AnUsId");
 		Assert.True(userId > 0);
 

@@ -105,13 +105,9 @@ public class MediaPlayerCtrl : MonoBehaviour
     /// <summary>Opens a video: a local path (or file:// URL) must exist, a streaming URL is taken as is.</summary>
     public void Load(string strFileName)
     {
-        if (_state != MEDIAPLAYER_STATE.NOT_READY)
-        {
-            UnLoad();
-        }
-
         m_strFileName = strFileName;
         _positionMs = 0f;
+        _readyPending = false;
         _firstFrameReported = false;
 
         var path = strFileName ?? string.Empty;
@@ -132,14 +128,6 @@ public class MediaPlayerCtrl : MonoBehaviour
 
         _state = MEDIAPLAYER_STATE.READY;
         _readyPending = true;
-    }
-
-    public void UnLoad()
-    {
-        _state = MEDIAPLAYER_STATE.NOT_READY;
-        _positionMs = 0f;
-        _readyPending = false;
-        _firstFrameReported = false;
     }
 
     public void Play()

@@ -76,20 +76,6 @@ namespace Spine
             return trackIndex >= 0 && trackIndex < _tracks.Count ? _tracks[trackIndex] : null;
         }
 
-        public void ClearTrack(int trackIndex)
-        {
-            var current = GetCurrent(trackIndex);
-            if (current == null)
-            {
-                return;
-            }
-            _tracks[trackIndex] = null;
-            if (End != null)
-            {
-                End(this, trackIndex);
-            }
-        }
-
         public void Update(float delta)
         {
             delta *= TimeScale;
@@ -139,7 +125,11 @@ namespace Spine
                 }
                 else if (!current.Loop && current.lastTime >= endTime)
                 {
-                    ClearTrack(i);
+                    _tracks[i] = null;
+                    if (End != null)
+                    {
+                        End(this, i);
+                    }
                 }
 
                 current.lastTime = current.Time;

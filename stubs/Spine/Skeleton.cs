@@ -31,12 +31,7 @@ namespace Spine
         /// <summary>Bones and slots back to the setup pose; with no skeleton data there is nothing to reset.</summary>
         public void SetToSetupPose()
         {
-            SetBonesToSetupPose();
             SetSlotsToSetupPose();
-        }
-
-        public void SetBonesToSetupPose()
-        {
         }
 
         public void SetSlotsToSetupPose()

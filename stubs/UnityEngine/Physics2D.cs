@@ -360,9 +360,9 @@ namespace UnityEngine
         /// <summary>A kinematic body ignores gravity, forces, joints and contacts, and moves only by its velocity.</summary>
         public bool isKinematic { get; set; }
 
-        public float mass { get; set; } = 1f;
+        public float mass { get; } = 1f;
 
-        public float gravityScale { get; set; } = 1f;
+        public float gravityScale { get; } = 1f;
 
         /// <summary>A continuous force (newtons) for the next fixed step.</summary>
         public void AddForce(Vector2 force)
@@ -411,7 +411,7 @@ namespace UnityEngine
 
         public bool isTrigger { get; set; }
 
-        public Vector2 offset { get; set; }
+        public Vector2 offset { get; }
 
         /// <summary>The shape's corners in the object's local space (before offset).</summary>
         internal virtual Vector2[] LocalCorners()
@@ -485,7 +485,7 @@ namespace UnityEngine
         public float distance { get; set; } = 1f;
 
         /// <summary>Offset from the connected body's position, or a world point when there is no connected body.</summary>
-        public Vector2 connectedAnchor { get; set; }
+        public Vector2 connectedAnchor { get; }
 
         internal override void Solve(Rigidbody2D ownBody)
         {

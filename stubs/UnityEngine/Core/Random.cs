@@ -11,9 +11,7 @@ namespace UnityEngine
         {
         }
 
-        public static void InitState(int seed) { s_Rng = new System.Random(seed); }
-
-        internal static void ResetState() { InitState(0); }
+        internal static void ResetState() { s_Rng = new System.Random(0); }
 
         /// <summary>An int in [min, max) (min when max &lt;= min).</summary>
         public static int Range(int min, int max)

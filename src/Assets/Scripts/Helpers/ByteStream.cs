@@ -66,11 +66,6 @@ namespace Assets.Scripts.Helpers
             _buffer.Add((byte)(value >> 24));
         }
 
-        public void AddFloat(float value)
-        {
-            AddInt32(BitConverter.SingleToInt32Bits(value));
-        }
-
         public void AddString(string value)
         {
             if (value == null)
@@ -118,11 +113,6 @@ namespace Assets.Scripts.Helpers
             int b2 = Next();
             int b3 = Next();
             return b0 | (b1 << 8) | (b2 << 16) | (b3 << 24);
-        }
-
-        public float GetFloat()
-        {
-            return BitConverter.Int32BitsToSingle(GetInt32());
         }
 
         public string GetString()
