@@ -175,7 +175,7 @@ public static class GameHost
 	/// <summary>
 	/// The plain level the start gives every level: swing from the anchor into the finish. River's levels 2 and 5
 	/// hold their tutorial bananas on that swing, and each level offers the power-ups a scene would (the rule
-	/// PowerUpController applies to levels other than the current one) with a head-start target near the anchor.
+	/// PowerUpController applies to levels other than the current one) with a head-start target on the ground a little way on.
 	/// </summary>
 	public static void PlainLevel(int episode, int number, GameObject level)
 	{
@@ -281,7 +281,6 @@ public static class GameHost
 		UIController ui = Root("UIController", scene, true, typeof(UIController)).GetComponent<UIController>();
 		ui.ButtonShareOnFacebookWall.FacebookSharePictureRootUrl = "http://share.example/share/";
 		ui.ButtonInfiniteShareOnFacebookWall.FacebookSharePictureRootUrl = "http://share.example/share/";
-		// The general pop-up is its own RectTransform, shown only while open (its OnEnable starts the cool-down countdown).
 		Label(ui.MainMenuManager.FreeBananaText, "FREE_BANANAS");
 		// The store's canvas, shown while the store is, holds a buy button per pack and the promo-code button.
 		Transform store = ui.StoreManager.StoreCanvas.transform;
@@ -291,6 +290,7 @@ public static class GameHost
 		}
 		Child(store, "PromoCode").AddComponent<Button_Store_OpenPromeCode>();
 		store.gameObject.SetActive(false);
+		// The general pop-up is its own RectTransform, shown only while open (its OnEnable starts the cool-down countdown).
 		var generalPopUp = ui.WindowPopUpGeneralInformation;
 		Unset(generalPopUp, "RectTransformGeneralInformation");
 		generalPopUp.RectTransformGeneralInformation = generalPopUp.gameObject.AddComponent<RectTransform>();
