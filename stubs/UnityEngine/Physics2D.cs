@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     /// <summary>
-    /// Each fixed step (after FixedUpdate): dynamic bodies integrate gravity × gravityScale, forces and velocity
+    /// Each fixed step (after FixedUpdate): dynamic bodies (mass 1) integrate gravity, forces and velocity
     /// (kinematic bodies only move by their velocity), distance joints pull their bodies back within distance,
     /// non-trigger boxes push dynamic bodies out of each other, and the pairs that overlap get
     /// OnTriggerEnter2D/Stay2D/Exit2D(Collider2D) or OnCollisionEnter2D/Exit2D(Collision2D) through SendMessage.
@@ -360,10 +360,6 @@ namespace UnityEngine
         /// <summary>A kinematic body ignores gravity, forces, joints and contacts, and moves only by its velocity.</summary>
         public bool isKinematic { get; set; }
 
-        public float mass { get; } = 1f;
-
-        public float gravityScale { get; } = 1f;
-
         /// <summary>A continuous force (newtons) for the next fixed step.</summary>
         public void AddForce(Vector2 force)
         {
@@ -376,8 +372,7 @@ namespace UnityEngine
             if (!isKinematic)
             {
                 Vector2 g = Physics2D.gravity;
-                float m = mass > 0f ? mass : 1f;
-                v = new Vector2(v.x + (g.x * gravityScale + _force.x / m) * dt, v.y + (g.y * gravityScale + _force.y / m) * dt);
+                v = new Vector2(v.x + (g.x + _force.x) * dt, v.y + (g.y + _force.y) * dt);
                 velocity = v;
             }
             _force = Vector2.zero;
@@ -411,22 +406,19 @@ namespace UnityEngine
 
         public bool isTrigger { get; set; }
 
-        public Vector2 offset { get; }
-
-        /// <summary>The shape's corners in the object's local space (before offset).</summary>
+        /// <summary>The shape's corners in the object's local space.</summary>
         internal virtual Vector2[] LocalCorners()
         {
             return new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
         }
 
-        /// <summary>The axis-aligned box around the shape's corners, moved by offset and placed by the transform.</summary>
+        /// <summary>The axis-aligned box around the shape's corners, placed by the transform.</summary>
         internal Box WorldBox()
         {
             var box = new Box { MinX = float.PositiveInfinity, MinY = float.PositiveInfinity, MaxX = float.NegativeInfinity, MaxY = float.NegativeInfinity };
-            Vector2 off = offset;
             foreach (Vector2 corner in LocalCorners())
             {
-                Vector3 w = transform.TransformPoint(new Vector3(corner.x + off.x, corner.y + off.y, 0f));
+                Vector3 w = transform.TransformPoint(new Vector3(corner.x, corner.y, 0f));
                 box.MinX = Math.Min(box.MinX, w.x);
                 box.MinY = Math.Min(box.MinY, w.y);
                 box.MaxX = Math.Max(box.MaxX, w.x);
@@ -471,7 +463,7 @@ namespace UnityEngine
             Live<Joint2D>.Add(this);
         }
 
-        /// <summary>The body at the other end; null joins this one to the world point connectedAnchor.</summary>
+        /// <summary>The body at the other end; null joins this one to the world origin.</summary>
         public Rigidbody2D connectedBody { get; set; }
 
         internal virtual void Solve(Rigidbody2D ownBody)
@@ -484,9 +476,6 @@ namespace UnityEngine
     {
         public float distance { get; set; } = 1f;
 
-        /// <summary>Offset from the connected body's position, or a world point when there is no connected body.</summary>
-        public Vector2 connectedAnchor { get; }
-
         internal override void Solve(Rigidbody2D ownBody)
         {
             Rigidbody2D other = connectedBody;
@@ -498,10 +487,8 @@ namespace UnityEngine
                 return;
 
             Vector3 a = transform.position;
-            Vector2 anchor = connectedAnchor;
             Vector3 b = other != null ? other.transform.position : Vector3.zero;
-            float bx = b.x + anchor.x, by = b.y + anchor.y;
-            float dx = bx - a.x, dy = by - a.y;
+            float dx = b.x - a.x, dy = b.y - a.y;
             float length = (float)Math.Sqrt(dx * dx + dy * dy);
             if (length <= distance || length < 1e-6f)
                 return;
