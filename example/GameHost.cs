@@ -87,7 +87,7 @@ public static class GameHost
 
 	/// <summary>
 	/// What a wired button does: calls a public method, Component.Method, on the scene object holding that component;
-	/// OBJECT/Component.Method names the object where several hold it.
+	/// OBJECT/Component.Method names the object where several hold it. A button that is not interactable ignores the tap.
 	/// </summary>
 	public static object Press(string componentDotMethod, params object[] args)
 	{
@@ -95,6 +95,10 @@ public static class GameHost
 		string method = componentDotMethod.Substring(dot + 1);
 		foreach (Component c in Holding(componentDotMethod.Substring(0, dot)))
 		{
+			foreach (Button button in Object.FindObjectsOfType<Button>())
+			{
+				if (button.gameObject == c.gameObject && !button.interactable) throw new InvalidOperationException(c.name + "'s button is not interactable: the tap does nothing");
+			}
 			foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
 			{
 				if (m.Name != method || m.IsSpecialName || m.GetParameters().Length != args.Length) continue;
@@ -124,15 +128,28 @@ public static class GameHost
 		throw new ArgumentException("No scene object holds the text " + componentDotField);
 	}
 
-	/// <summary>The active scene objects' components of the type Component names, or of OBJECT/Component, on the object so named.</summary>
+	/// <summary>
+	/// The active scene objects' components of the type Component names, or of OBJECT/Component, on the object named
+	/// OBJECT or showing OBJECT on a label of its own (a level item its number).
+	/// </summary>
 	private static IEnumerable<Component> Holding(string component)
 	{
 		int slash = component.IndexOf('/');
 		string objectName = slash < 0 ? null : component.Substring(0, slash), typeName = component.Substring(slash + 1);
 		foreach (Component c in Object.FindObjectsOfType<Component>())
 		{
-			if ((c.GetType().Name == typeName || c.GetType().FullName == typeName) && (objectName == null || c.name == objectName)) yield return c;
+			if ((c.GetType().Name == typeName || c.GetType().FullName == typeName) && (objectName == null || c.name == objectName || Shows(c, objectName))) yield return c;
 		}
+	}
+
+	/// <summary>Whether a label that is a child of the component's object shows the text.</summary>
+	private static bool Shows(Component c, string text)
+	{
+		foreach (Text label in Object.FindObjectsOfType<Text>())
+		{
+			if (label.transform.parent == c.transform && label.text == text) return true;
+		}
+		return false;
 	}
 
 	#region Level content

@@ -3,7 +3,8 @@
 //   touch down|move|up X Y   a touch at screen point X Y in the next frame
 //   key NAME              press a key (a UnityEngine.KeyCode name, e.g. Escape or Space)
 //   press [OBJECT/]Component.Method [ARG...]   what a wired button does: call the public method on the scene object
-//                         holding the component (the one named OBJECT, where several hold it)
+//                         holding the component (the one named OBJECT or whose label shows OBJECT, where several hold
+//                         it); a button that is not interactable ignores it
 //   type [OBJECT/]Component.Field [TEXT]   what the keyboard does to an input field: put TEXT into that UI Text
 //   gui LABEL             click the IMGUI button with that label (the debug console's)
 //   push KEY=VALUE...     a push arriving with that additional data

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Reflection;
 using Assets.Scripts;
 using Assets.Scripts.Controllers;
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -62,6 +64,8 @@ public class EveryplayTests
 		Assert.True(GameHost.RunUntil(() => q.UiController.CurrentPanel == Panels.Victory, 600));
 		Assert.True(Everyplay.IsRecording());
 		Assert.True(GameHost.RunUntil(() => !Everyplay.IsRecording(), 120));
+		var metadata = (Dictionary<string, object>)typeof(Everyplay).GetField("Metadata", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		Assert.Equal("River", metadata["episode"]);
 		GameHost.LevelContent = null;
 	}
 }

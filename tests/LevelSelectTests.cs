@@ -11,14 +11,14 @@ public class LevelSelectTests
 	/// <summary>Taps an episode of the level selector.</summary>
 	internal static void Click(EpisodeTypes episode)
 	{
-		Object.FindObjectsOfType<EpisodeItem>().First(e => e.EpisodeType == episode).OnEpisodeClicked();
+		GameHost.Press(episode + "/EpisodeItem.OnEpisodeClicked");
 		GameHost.RunUntil(() => false, 30);
 	}
 
-	/// <summary>Taps a level of the open episode.</summary>
+	/// <summary>Taps a level of the open episode, by the number it shows.</summary>
 	internal static void Click(int level)
 	{
-		Object.FindObjectsOfType<LevelItem>().First(l => l.Level == level).OnLevelClicked();
+		GameHost.Press(level + "/LevelItem.OnLevelClicked");
 	}
 
 	private static bool[] OpenLevels()
@@ -50,6 +50,8 @@ public class LevelSelectTests
 		GameHost.RunUntil(() => false, 30);
 		Click(EpisodeTypes.Swamp);
 		Assert.Equal(Enumerable.Range(1, 15).Select(l => l <= 5), OpenLevels());
+		Assert.Throws<System.InvalidOperationException>(() => Click(6));
+		Assert.False(GameHost.RunUntil(() => ui.CurrentPanel == Panels.Game, 60));
 		Click(2);
 		Assert.True(GameHost.RunUntil(() => Application.loadedLevelName == "Episode2" && ui.CurrentPanel == Panels.Game));
 		Assert.Equal(EpisodeTypes.Swamp, QuadaLia.Instance.LevelController.Episode);

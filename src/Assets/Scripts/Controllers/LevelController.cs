@@ -879,9 +879,8 @@ namespace Assets.Scripts.Controllers
 
         public string GetEpisodeTitle()
         {
-            // Episode numbers appear to start at 1, so subtracting 1 picks the enum name used as
-            // the title.
-            return ((EpisodeTypes)((int)Episode - 1)).ToString();
+            // The enum name of the episode being played is used as the title.
+            return Episode.ToString();
         }
         #endregion
     }
