@@ -41,15 +41,6 @@ public class Everyplay : MonoBehaviour
     private static bool _hasRecording;
     private static bool _faceCamRunning;
     private static bool _viewerOpen;
-    private static string _viewerPath;
-    private static bool _disableSingleCoreDevices;
-    private static bool _lowMemoryDevice;
-    private static FaceCamPreviewOrigin _faceCamOrigin;
-    private static int _faceCamSideWidth;
-    private static bool _faceCamScaleRetina;
-    private static Color _faceCamBorderColor;
-    private static int _faceCamX;
-    private static int _faceCamY;
     private static readonly Dictionary<string, object> Metadata = new Dictionary<string, object>();
 
     static Everyplay()
@@ -64,11 +55,6 @@ public class Everyplay : MonoBehaviour
             FaceCamSessionStarted = null;
             FaceCamSessionStopped = null;
             _ready = _recording = _paused = _hasRecording = _faceCamRunning = _viewerOpen = false;
-            _viewerPath = null;
-            _disableSingleCoreDevices = _lowMemoryDevice = _faceCamScaleRetina = false;
-            _faceCamOrigin = FaceCamPreviewOrigin.TopLeft;
-            _faceCamSideWidth = _faceCamX = _faceCamY = 0;
-            _faceCamBorderColor = new Color(0f, 0f, 0f, 0f);
             Metadata.Clear();
         };
     }
@@ -111,13 +97,11 @@ public class Everyplay : MonoBehaviour
     public static void SetDisableSingleCoreDevices(bool state)
     {
         EnsureInstance();
-        _disableSingleCoreDevices = state;
     }
 
     public static void SetLowMemoryDevice(bool state)
     {
         EnsureInstance();
-        _lowMemoryDevice = state;
     }
 
     /// <summary>Attaches a value to the current recording (cleared when a new recording starts).</summary>
@@ -178,44 +162,39 @@ public class Everyplay : MonoBehaviour
     {
         if (_hasRecording)
         {
-            OpenViewer("recording");
+            OpenViewer();
         }
     }
 
     /// <summary>Opens the viewer on a page of the Everyplay site, e.g. "/feed/game".</summary>
     public static void ShowWithPath(string path)
     {
-        OpenViewer(path);
+        OpenViewer();
     }
 
+    // The face-cam preview is drawn on the device's screen, so its settings change nothing here.
     public static void FaceCamSetPreviewOrigin(FaceCamPreviewOrigin origin)
     {
-        _faceCamOrigin = origin;
     }
 
     public static void FaceCamSetPreviewSideWidth(int width)
     {
-        _faceCamSideWidth = width;
     }
 
     public static void FaceCamSetPreviewScaleRetina(bool autoScale)
     {
-        _faceCamScaleRetina = autoScale;
     }
 
     public static void FaceCamSetPreviewBorderColor(float r, float g, float b, float a)
     {
-        _faceCamBorderColor = new Color(r, g, b, a);
     }
 
     public static void FaceCamSetPreviewPositionX(int x)
     {
-        _faceCamX = x;
     }
 
     public static void FaceCamSetPreviewPositionY(int y)
     {
-        _faceCamY = y;
     }
 
     public static bool FaceCamIsSessionRunning()
@@ -236,11 +215,10 @@ public class Everyplay : MonoBehaviour
         }
     }
 
-    private static void OpenViewer(string path)
+    private static void OpenViewer()
     {
         EnsureInstance();
         _viewerOpen = true;
-        _viewerPath = path;
     }
 
     private static void EnsureInstance()
@@ -272,7 +250,6 @@ public class Everyplay : MonoBehaviour
         if (_viewerOpen)
         {
             _viewerOpen = false;
-            _viewerPath = null;
             if (WasClosed != null)
             {
                 WasClosed();

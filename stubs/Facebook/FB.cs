@@ -38,7 +38,6 @@ namespace Facebook.Unity
         public static FacebookDelegate<ILoginResult> OnLoginCompleted;
 
         private static readonly List<string> grantedPermissions = new List<string>();
-        private static HideUnityDelegate hideUnityDelegate;
         private static int loginCount;
         private static int idCount;
 
@@ -68,7 +67,6 @@ namespace Facebook.Unity
             Posts.Clear();
             OnLoginCompleted = null;
             grantedPermissions.Clear();
-            hideUnityDelegate = null;
             loginCount = 0;
             idCount = 0;
             IsInitialized = false;
@@ -77,7 +75,6 @@ namespace Facebook.Unity
 
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
         {
-            hideUnityDelegate = onHideUnity;
             IsInitialized = true;
             if (AccessToken.CurrentAccessToken == null && File.Exists(TokenCacheFile))
             {

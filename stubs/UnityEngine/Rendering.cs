@@ -32,23 +32,19 @@ namespace UnityEngine
 
     public sealed class Texture2D : Texture
     {
-        private Color[] _pixels;
-
         public Texture2D(int width, int height)
         {
             this.width = width;
             this.height = height;
-            _pixels = new Color[width * height];
         }
 
+        /// <summary>The pixels would go to the graphics card; here only their count is checked.</summary>
         public void SetPixels(Color[] colors)
         {
             if (colors == null || colors.Length != width * height)
             {
                 Debug.LogError("Texture2D.SetPixels: the array has " + (colors == null ? 0 : colors.Length) + " pixels, the texture " + width * height);
-                return;
             }
-            _pixels = (Color[])colors.Clone();
         }
 
         public void Apply()
@@ -124,7 +120,6 @@ namespace UnityEngine
         private Vector2[] _uv = new Vector2[0];
         private int[] _triangles = new int[0];
         private Color32[] _colors32 = new Color32[0];
-        private Vector3[] _normals = new Vector3[0];
 
         public Vector3[] vertices
         {
@@ -156,24 +151,11 @@ namespace UnityEngine
             _uv = new Vector2[0];
             _triangles = new int[0];
             _colors32 = new Color32[0];
-            _normals = new Vector3[0];
         }
 
-        /// <summary>Normals from the triangles: each vertex gets the normalised sum of its faces' normals.</summary>
+        /// <summary>Normals light the mesh where a renderer draws it; nothing draws here.</summary>
         public void RecalculateNormals()
         {
-            var sums = new Vector3[_vertices.Length];
-            for (int i = 0; i + 2 < _triangles.Length; i += 3)
-            {
-                Vector3 a = _vertices[_triangles[i]], b = _vertices[_triangles[i + 1]], c = _vertices[_triangles[i + 2]];
-                Vector3 n = Vector3.Cross(b - a, c - a);
-                sums[_triangles[i]] += n;
-                sums[_triangles[i + 1]] += n;
-                sums[_triangles[i + 2]] += n;
-            }
-            for (int i = 0; i < sums.Length; i++)
-                sums[i] = sums[i].normalized;
-            _normals = sums;
         }
     }
 

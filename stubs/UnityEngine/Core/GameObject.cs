@@ -188,17 +188,6 @@ namespace UnityEngine
             return c;
         }
 
-        private static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> result)
-        {
-            if (!includeInactive && !go.activeInHierarchy) return;
-            foreach (Component c in go.m_Components)
-            {
-                if (!c.m_Destroyed && c is T t) result.Add(t);
-            }
-            foreach (Transform child in go.m_Transform.m_Children.ToArray())
-                CollectInChildren(child.gameObject, includeInactive, result);
-        }
-
         #endregion
 
         #region Messages

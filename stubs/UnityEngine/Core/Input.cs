@@ -29,7 +29,7 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> s_KeysUp = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> s_LastPressed = new HashSet<KeyCode>();
         private static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
-        private static bool s_MouseDown, s_MouseHeld, s_MouseUp;
+        private static bool s_MouseHeld, s_MouseUp;
         private static Vector3 s_MousePosition;
 
         public static int touchCount { get { return s_Touches.Count; } }
@@ -88,12 +88,11 @@ namespace UnityEngine
             }
             s_Touches.Sort((a, b) => a.fingerId.CompareTo(b.fingerId));
 
-            s_MouseDown = s_MouseUp = false;
+            s_MouseUp = false;
             if (s_Touches.Count > 0)
             {
                 Touch first = s_Touches[0];
                 s_MousePosition = first.position;
-                if (first.phase == TouchPhase.Began) s_MouseDown = true;
                 if (first.phase == TouchPhase.Ended || first.phase == TouchPhase.Canceled)
                 {
                     s_MouseUp = s_MouseHeld;
@@ -118,7 +117,7 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             s_Touches.Clear();
-            s_MouseDown = s_MouseUp = false;
+            s_MouseUp = false;
             s_KeysDown.Clear();
             s_KeysHeld.Clear();
             s_KeysUp.Clear();
@@ -135,7 +134,7 @@ namespace UnityEngine
             s_KeysUp.Clear();
             s_LastPressed.Clear();
             s_Axes.Clear();
-            s_MouseDown = s_MouseHeld = s_MouseUp = false;
+            s_MouseHeld = s_MouseUp = false;
             s_MousePosition = Vector3.zero;
         }
     }
