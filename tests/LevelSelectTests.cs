@@ -37,6 +37,12 @@ public class LevelSelectTests
 		Assert.Equal(new[] { true, true, false, false, false, true },
 			Object.FindObjectsOfType<EpisodeItem>().OrderBy(e => e.EpisodeType).Select(e => e.GetComponent<Button>().interactable));
 
+		// Opening an episode by its type (as a win into the next episode does) completes once, when its levels are there.
+		var completed = new System.Collections.Generic.List<int>();
+		QuadaLia.Instance.LevelSelectionController.LevelSelectorManager.SelectEpisode(EpisodeTypes.Swamp, 0.4f, false, () => completed.Add(OpenLevels().Length));
+		GameHost.RunUntil(() => false, 60);
+		Assert.Equal(new[] { 15 }, completed);
+
 		Click(EpisodeTypes.River);
 		Assert.All(OpenLevels(), Assert.True);
 		Click(4);
@@ -45,11 +51,12 @@ public class LevelSelectTests
 		Assert.Equal(4, river.CurrentLevel);
 		Assert.False(ui.LevelSelectManager.LevelSelectCanvas.gameObject.activeSelf);
 
-		// From the pause panel: Swamp is open up to its level 5, the player's level 20.
+		// From the pause panel: Swamp is open up to its level 5, the player's level 20, which it shows selected.
 		GameHost.Press("UIController.PauseButtonPressed");
 		GameHost.RunUntil(() => false, 30);
 		Click(EpisodeTypes.Swamp);
 		Assert.Equal(Enumerable.Range(1, 15).Select(l => l <= 5), OpenLevels());
+		Assert.Equal(new[] { 5 }, Object.FindObjectsOfType<LevelItem>().Where(l => l.IsSelected).Select(l => l.Level));
 		Assert.Throws<System.InvalidOperationException>(() => Click(6));
 		Assert.False(GameHost.RunUntil(() => ui.CurrentPanel == Panels.Game, 60));
 		Click(2);

@@ -26,6 +26,16 @@ namespace Assets.Scripts.Controllers
       LevelController.LevelChanged += LevelControllerOnLevelChanged;
     }
 
+    public void OnDestroy()
+    {
+      LevelSelectorManager.ChosenEpisodeIsChanged -= LevelSelectorManager_ChosenEpisodeIsChanged;
+      LevelSelectorManager.ChosenLevelIsChanged -= LevelSelectorManager_ChosenLevelIsChanged;
+      LevelSelectorManager.CurrentEpisodeIsSelected -= LevelSelectorManager_CurrentEpisodeIsSelected;
+      QuadaLia.MaxAchievedLevelChanged -= QuadaLia_MaxAchievedLevelChanged;
+      LevelController.LevelCompleted -= LevelController_LevelCompleted;
+      LevelController.LevelChanged -= LevelControllerOnLevelChanged;
+    }
+
     private void LevelControllerOnLevelChanged(int i, int i1)
     {
       // Keeps the picker on the newly loaded level inside the episode it already shows.

@@ -270,8 +270,9 @@ namespace Assets.Scripts.Managers.LevelSelector
                 {
                     if (episode.EpisodeType == targetEpisodeType)
                     {
+                        // onComplete runs once the episode's levels are there.
                         SelectEpisode(episode, animationDuration, fireEvent, onComplete);
-                        break;
+                        return;
                     }
                 }
             }
@@ -332,6 +333,8 @@ namespace Assets.Scripts.Managers.LevelSelector
             _activeEpisodeItem.LayoutElement.preferredHeight = EpisodeItemHeight;
             _activeEpisodeItem.IsSelected = false;
             _activeEpisodeItem = null;
+            // The selected level's item has been recycled with the episode's other levels.
+            ActiveLevelItem = null;
             if (onComplete != null) onComplete();
         }
 
