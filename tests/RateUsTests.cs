@@ -60,10 +60,12 @@ public class RateUsTests
 		PlayerPrefs.SetString("LastRateUsDate", DateTime.Now.AddDays(-3).ToString());
 		GameHost.Press("RateUsManager.Show");
 		Assert.Equal(Panels.Rate, q.UiController.CurrentPanel);
+		int textSize = rateUs.RateText.fontSize;
 
-		// "Never" this time: it is not asked again in this session either.
+		// "Never" this time: it is not asked again in this session either; the question keeps its text size.
 		GameHost.Press("RateUsManager.OnNeverShowClicked");
 		Assert.True(GameHost.RunUntil(() => q.UiController.CurrentPanel == Panels.Game, 120));
+		Assert.Equal(textSize, rateUs.RateText.fontSize);
 		GameHost.Press("RateUsManager.Show");
 		Engine.Step(60);
 		Assert.NotEqual(Panels.Rate, q.UiController.CurrentPanel);

@@ -108,7 +108,8 @@ namespace Assets.Scripts.Managers
             RateUsRectTransform.gameObject.SetActive(false);
             RateUsYesNoButtons.gameObject.SetActive(false);
             RateUsPositiveButtons.gameObject.SetActive(false);
-            RateText.fontSize = _rateTextSize;
+            // Only Yes shrinks the text and keeps its size to restore.
+            if (_rateTextSize > 0) RateText.fontSize = _rateTextSize;
             _uiController.OpenGamePanel();
         }
         public void RateUsYesClicked()
