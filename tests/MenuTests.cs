@@ -66,6 +66,7 @@ public class MenuTests
 		Assert.Equal(Panels.Pause, Ui.CurrentPanel);
 		Assert.True(QuadaLia.Instance.CharacterController.GetComponent<Rigidbody2D>().isKinematic);
 		GameHost.RunUntil(() => false, 120);
+		Texture blur = Ui.BlurMat.mainTexture;
 		Assert.Equal(fill, Ui.TimeBar.fillAmount);
 
 		GameHost.Press("PauseManager.OnMusicButtonClicked");
@@ -78,8 +79,10 @@ public class MenuTests
 		Assert.InRange(level.GetElapsedTime() - elapsed, 0.5f, 0.6f);
 		Assert.False(QuadaLia.Instance.CharacterController.GetComponent<Rigidbody2D>().isKinematic);
 
+		// The second pause's blur replaces the first's texture, which is freed.
 		GameHost.Press("UIController.PauseButtonPressed");
 		GameHost.RunUntil(() => false, 30);
+		Assert.True(blur is RenderTexture && blur == null && Ui.BlurMat.mainTexture != null);
 		GameHost.Press("PauseManager.OnMainMenuClicked");
 		Assert.True(GameHost.RunUntil(() => Ui.CurrentPanel == Panels.Welcome));
 		Assert.True(Ui.MainMenuManager.MainMenuCanvas.gameObject.activeSelf);

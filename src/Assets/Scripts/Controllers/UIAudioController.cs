@@ -295,6 +295,7 @@ namespace Assets.Scripts.Controllers
                 AtmosphereAudioSource.volume = 0f;
                 FlutAudioSource.volume = 0f;
                 BackgroundEpisodeAudioSource.volume = 0f;
+                PopUpAudioSource.volume = 0f;
             }
         }
     }

@@ -304,7 +304,7 @@ namespace Assets.Scripts.Controllers
                         MainMenuManager.Show();
                         break;
                     case Panels.Store:
-                        StoreManager.Show();
+                        StoreManager.OnMainMenuClicked();
                         break;
                     case Panels.Info:
                         // The power-up pop-up always returns to the game panel once it has
@@ -572,7 +572,7 @@ namespace Assets.Scripts.Controllers
         {
             // The snapshot is taken at half the screen size in each direction, so a 1920x1080
             // screen gives a 960x540 render texture with a 24-bit depth buffer. A new texture is
-            // made on every call and the field holds only the latest one.
+            // made on every call; the one it replaces on the target's material is destroyed.
             var textureWidth = Mathf.RoundToInt(Screen.width/2f);
             var textureHeight = Mathf.RoundToInt(Screen.height/2f);
             _garbageTexture = new RenderTexture(textureWidth, textureHeight, 24);
@@ -622,6 +622,7 @@ namespace Assets.Scripts.Controllers
             targetCamera.targetTexture = null;
             targetBlur.enabled = false;
 
+            if (targetBlurMaterial.mainTexture is RenderTexture) Destroy(targetBlurMaterial.mainTexture);
             targetBlurMaterial.mainTexture = _garbageTexture;
             targetImage.gameObject.SetActive(true);
 
