@@ -74,14 +74,15 @@ public class PanLocManager : MonoBehaviour
 
     void Awake()
     {
-        if (_instance == null)
+        // Instance may already have found this manager in the scene before its Awake ran.
+        if (_instance == null || _instance == this)
         {
             _instance = this;
             DontDestroyOnLoad(gameObject);
 
             string lang = string.Empty;
 
-            // Detect user's language and set current language, if not found set "en-US" as the current language.
+            // Detect user's language and set current language, if not found set DefaultLanguage as the current language.
             if (PlayerPrefs.HasKey("Language"))
             {
                 // A saved choice always wins over the device language.
@@ -133,7 +134,7 @@ public class PanLocManager : MonoBehaviour
                 }
                 else
                 {
-                    lang = "en-US";
+                    lang = DefaultLanguage;
                 }
 
                 // Saving the detected code sends later launches down the saved branch, even if the
