@@ -88,11 +88,11 @@ namespace Assets.Scripts.Controllers
 
 		public void Initialize()
 		{
-			// When data is not ready or this already ran, it re-subscribes and returns; repeated
-			// calls after initialization add another subscription each time.
+			// When data is not ready it subscribes and returns; once it has run, later calls
+			// return without subscribing again.
 			if (!QuadaLia.Instance.IsGameDataFilesLoaded || _isInitialized)
 			{
-				QuadaLia.AllGameDataFileOperationsCompleted += GameDataIsLoaded;
+				if (!_isInitialized) QuadaLia.AllGameDataFileOperationsCompleted += GameDataIsLoaded;
 				return;
 			}
 			_log.Write("GameDataIsLoaded -> Initializing WardrobeManager");
