@@ -123,7 +123,7 @@ public class PanConsole : MonoBehaviour
             }
 
             GUILayout.Label(message);
-            if (autoScroll) scrollPos += new Vector2(scrollPos.x, scrollPos.y + 20);
+            if (autoScroll) scrollPos = new Vector2(scrollPos.x, scrollPos.y + 20);
         }
 
         GUI.contentColor = Color.white;

@@ -40,6 +40,6 @@ public class DebugTests
 		GameHost.Press("DebugMenuManager.OnResetPressed");
 		Assert.False(ObscuredPrefs.HasKey("MaxAchievedLevel"));
 		GameHost.Press("DebugMenuManager.OnZeroBananaPressed");
-		Assert.Equal(1, ObscuredPrefs.GetInt("Banana"));
+		Assert.Equal(0, ObscuredPrefs.GetInt("Banana", -1));
 	}
 }

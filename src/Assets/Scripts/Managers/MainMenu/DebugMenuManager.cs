@@ -34,7 +34,7 @@ namespace Assets.Scripts.Managers.MainMenu
 
         public void OnZeroBananaPressed()
         {
-            ObscuredPrefs.SetInt("Banana", 1);
+            ObscuredPrefs.SetInt("Banana", 0);
             Application.Quit();
         }
     }

@@ -237,8 +237,8 @@ namespace Assets.Scripts.Managers.MainMenu
                 // The reminder fires FreeBananaWaitTime minutes from now.
                 OneSignalController.SchedulePushNotification(string.Format("{0} free bananas are ready to pick up!",
                     Constants.FreeBananaReward), TimeSpan.FromMinutes(Constants.FreeBananaWaitTime));
-                StopCoroutine(UpdateFreeBananaTime());
-                CoroutineController.Instance.StartChildCoroutine(UpdateFreeBananaTime());
+                StopCoroutine("UpdateFreeBananaTime");
+                StartCoroutine("UpdateFreeBananaTime");
             }
             else
             {
