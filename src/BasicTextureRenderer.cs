@@ -9,6 +9,7 @@ public class BasicTextureRenderer : MonoBehaviour
 	private MeshRenderer meshRenderer;
 	private MeshFilter meshFilter;
 	private Mesh mesh;
+	private Material material;
 	public Texture2D texture;
 	public Shader shader;
 	public float width = 1f;
@@ -16,7 +17,7 @@ public class BasicTextureRenderer : MonoBehaviour
 
 	/// <summary>
 	/// Reset is also Unity's editor Reset message, and OnEnable calls it too, so it must tolerate
-	/// running many times; each run drops the old mesh before building a new one.
+	/// running many times; each run drops the old mesh and material before building new ones.
 	/// </summary>
 	public void Reset()
 	{
@@ -29,14 +30,20 @@ public class BasicTextureRenderer : MonoBehaviour
 		// Grab the mesh renderer that's on the same object as this script.
 		meshRenderer = GetComponent<MeshRenderer>();
 
-		// Delete previously created mesh
+		// Delete previously created mesh and the material created with it
 		if (mesh != null)
 		{
 			// Destroy is deferred and is used in play mode; edit mode needs DestroyImmediate.
 			if (Application.isPlaying)
+			{
 				Destroy(mesh);
+				Destroy(material);
+			}
 			else
+			{
 				DestroyImmediate(mesh);
+				DestroyImmediate(material);
+			}
 		}
 
 		// Grab the mesh filter that's on the same object as this script.
@@ -49,7 +56,8 @@ public class BasicTextureRenderer : MonoBehaviour
 			mesh = newMesh(width, height);
 
 			// Create a new material that we'll use on the mesh.
-			meshRenderer.material = new Material(shader);
+			material = new Material(shader);
+			meshRenderer.material = material;
 			// Reading meshRenderer.material makes a per-renderer instance, so the texture goes
 			// only on this object's material.
 			meshRenderer.material.mainTexture = texture;

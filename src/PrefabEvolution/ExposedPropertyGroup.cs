@@ -26,8 +26,12 @@ namespace PrefabEvolution
                 if (!this.expandedLoaded)
                 {
                     // Read only once per instance; later changes that other instances make for the
-                    // same Id are not seen here.
-                    ExposedPropertyGroup.expandedDict.TryGetValue(this.Id, out this.expanded);
+                    // same Id are not seen here. An Id never stored keeps the default, expanded.
+                    bool stored;
+                    if (ExposedPropertyGroup.expandedDict.TryGetValue(this.Id, out stored))
+                    {
+                        this.expanded = stored;
+                    }
                     this.expandedLoaded = true;
                 }
                 return this.expanded;

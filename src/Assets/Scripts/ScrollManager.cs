@@ -96,6 +96,7 @@ namespace Assets.Scripts
             _uiController.PanelOpening += PanelOpening;
             _scrollRect = GetComponent<ScrollRect>();
             _currentLevel = EnteranceScene.CurrentLevel;
+            _episode = EnteranceScene.CurrentEpisode;
 
             EpisodeColors = new Dictionary<EpisodeTypes, Color32>
             {
@@ -169,7 +170,8 @@ namespace Assets.Scripts
         }
 
         /// <summary>
-        /// This restores the container for _episode, which stays 1 until EpisodeChanged sets it.
+        /// This restores the container for _episode, the entered episode until EpisodeChanged sets
+        /// another.
         /// </summary>
         void OnLevelWasLoaded(int level)
         {
@@ -231,6 +233,8 @@ namespace Assets.Scripts
                     ScrollContainers[_levelController.Episode - 1].gameObject.SetActive(true);
 
                     CurrentContainer = _levelController.Episode - 1;
+                    CurrentEpisodeSelectItem = ScrollContainers[CurrentContainer].EpisodeItems[CurrentContainer];
+                    ArrangeEpisodesInteractable();
                 }
 
                 var anchorPoint = (_currentLevel - 9) * 23;
