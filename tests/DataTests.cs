@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Assets.Dranolio.PanAdMediation.Models;
 using Assets.Scripts;
@@ -7,6 +8,7 @@ using Assets.Scripts.Controllers;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Models;
 using UnityEngine;
+using UnityEngine.Hosting;
 using Xunit;
 
 public class DataTests
@@ -27,6 +29,34 @@ public class DataTests
 		finally
 		{
 			QuadaLia.ServerTimeReceived -= listener;
+		}
+	}
+
+	[Fact]
+	public void ANewerDataFileThatFailedToDownloadIsDownloadedOnTheNextStart()
+	{
+		// The server publishes a newer clientconstants (dated back, so a build copies the shipped file over it if left).
+		string published = Path.Combine(AppContext.BaseDirectory, "GameServerData", "www", "data", "android", "1", "versioning.bytes");
+		byte[] shipped = File.ReadAllBytes(published);
+		File.WriteAllText(published, "{\"clientconstants\": \"07-01-2016 12:00\"}");
+		File.SetLastWriteTimeUtc(published, new DateTime(2000, 1, 1));
+		try
+		{
+			// The versioning file is on its way when the server goes away: the newer file fails.
+			TestGame.Boot();
+			Engine.GameServer = "127.0.0.1:1";
+			Assert.True(GameHost.RunUntil(() => TestGame.Logged("ProcessGameDataFile > clientconstants")));
+			Assert.True(TestGame.Logged("Downloading file > clientconstants"));
+			Engine.GameServer = GameHost.Server.Address;
+
+			TestGame.Boot(freshSave: false);
+			Assert.True(GameHost.RunUntil(() => TestGame.Logged("ProcessGameDataFile > clientconstants")));
+			Assert.True(TestGame.Logged("Downloading file > clientconstants"));
+		}
+		finally
+		{
+			File.WriteAllBytes(published, shipped);
+			Engine.GameServer = GameHost.Server.Address;
 		}
 	}
 

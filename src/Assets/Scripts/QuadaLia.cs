@@ -465,6 +465,9 @@ namespace Assets.Scripts
 			_log.Write("ProcessGameDataFile > " + fileName);
 			if (buffer == null)
 			{
+				// The download failed after the new versioning file was saved: its dates are dropped,
+				// so the next start compares with the bundled ones and downloads the file again.
+				ObscuredPrefs.DeleteKey(VersioningString);
 				buffer = LoadGameDataFile(fileName);
 			}
 			var bs = new ByteStream(buffer, true);
