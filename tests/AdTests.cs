@@ -73,6 +73,8 @@ public class AdTests
 		Assert.True(GameHost.RunUntil(() => noAds.TryAgainButtonText.text == string.Format(Loc.TRYING_AGAIN_IN_SECONDS, 3)));
 		Assert.True(GameHost.RunUntil(() => noAds.TryAgainButtonText.text == string.Format(Loc.TRYING_AGAIN_IN_SECONDS, 10)));
 		Assert.Equal(bananas, QuadaLia.Instance.CharacterController.BananaCount);
+		// No ad played: the music plays on.
+		Assert.Equal(1f, ui.UiAudioController.BackgroundAudioSource.volume);
 		Advertisement.AdsAvailable = true;
 		Assert.True(GameHost.RunUntil(() => QuadaLia.Instance.CharacterController.BananaCount == bananas + 15));
 		Assert.Equal(string.Format(Loc.Earned_Banana, 15), TestGame.PopUpText(ui));

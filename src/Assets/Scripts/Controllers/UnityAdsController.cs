@@ -42,13 +42,11 @@ namespace Assets.Scripts.Controllers
 
         private void ShowAdvertisement(string location = null)
         {
-            // Background audio is muted before the ad, and the result callback restores it to 1.0.
-            QuadaLia.Instance.UiController.UiAudioController.SetBackgroundAudio(0.0f);
-            
-            // Readiness is checked without passing the placement, while Show uses the given
-            // placement.
-            if (AdvertisementIsReady())
+            // Readiness is checked for the placement that Show uses.
+            if (AdvertisementIsReady(location))
             {
+                // Background audio is muted before the ad, and the result callback restores it to 1.0.
+                QuadaLia.Instance.UiController.UiAudioController.SetBackgroundAudio(0.0f);
                 FireAdStarted(true);
                 
                 var options = new ShowOptions { resultCallback = UnityAdsController_ResultCallback };
