@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Assets.Scripts;
+using Billing;
 using Facebook.Unity;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -50,6 +52,33 @@ public class AnalyticsTests
 		finally
 		{
 			GameHost.LevelContent = null;
+		}
+	}
+
+	[Fact]
+	public void APaymentOnADeviceWithACommaDecimalSeparatorIsTrackedAtItsPrice()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			TestGame.Boot();
+			Assert.True(GameHost.RunUntil(() => TestGame.Logged("SaveGameDataFile > versioning") && TestGame.Logged("Starting level 1")));
+			int skip = GameHost.Server.Received.Count;
+			GameHost.Press("UIController.OpenStore");
+			Engine.Step(60);
+			BillingService.PayNextPurchase();
+			GameHost.Press("banana_pack_2/Button_Store_BuyItem.BuyBanana");
+			Assert.True(GameHost.RunUntil(() => QuadaLia.Instance.IsPaidUser));
+
+			Engine.SendToAll("OnApplicationPause", true);
+			Assert.True(GameHost.RunUntil(() => Packages(skip).Any(p => HasLog(p, 6))));
+			JToken payment = Packages(skip).SelectMany(p => p["Logs"]).First(log => (int)log["Type"] == 6);
+			Assert.Equal(1.99, (double)payment["Amount"], 5);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
 		}
 	}
 

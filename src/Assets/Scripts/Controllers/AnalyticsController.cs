@@ -249,10 +249,10 @@ namespace Assets.Scripts.Controllers
             // Only succeeded payments are tracked; every other PaymentResult is ignored.
             if ( result == StoreController.PaymentResult.Success )
             {
-                // The price is written out with the invariant culture and parsed back as a float,
+                // The price is written out and parsed back as a float with the invariant culture,
                 // so a device locale that uses a comma decimal separator does not change the
                 // value.
-                PanAnalytics.TrackPayment( itemId, float.Parse( paymentCompletedEventArgs.Price.ToString( System.Globalization.CultureInfo.InvariantCulture ) ), paymentCompletedEventArgs.Currency );
+                PanAnalytics.TrackPayment( itemId, float.Parse( paymentCompletedEventArgs.Price.ToString( System.Globalization.CultureInfo.InvariantCulture ), System.Globalization.CultureInfo.InvariantCulture ), paymentCompletedEventArgs.Currency );
             }
         }
         private void LevelCompleted( EpisodeTypes episodeTypes, int level, LevelResults result, int failCount )
