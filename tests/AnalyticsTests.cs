@@ -40,7 +40,10 @@ public class AnalyticsTests
 			int skip = GameHost.Server.Received.Count;
 			Assert.True(GameHost.RunUntil(() => QuadaLia.Instance.LevelController != null && QuadaLia.Instance.LevelController.FailCount == 1));
 
-			// Sending the game to the background ends the session and sends what was logged.
+			// Sending the game to the background ends the session and sends what was logged; back and away again
+			// before the server answers, the package is still sent once.
+			Engine.SendToAll("OnApplicationPause", true);
+			Engine.SendToAll("OnApplicationPause", false);
 			Engine.SendToAll("OnApplicationPause", true);
 			Assert.True(GameHost.RunUntil(() => Packages(skip).Any(p => HasLog(p, 0)) && Packages(skip).Any(p => HasLog(p, 1))));
 			JToken death = Packages(skip).SelectMany(p => p["Logs"]).First(log => (int)log["Type"] == 7);
@@ -48,6 +51,14 @@ public class AnalyticsTests
 			Assert.Equal(1, (int)death["Parameters"]["Level"]);
 			Assert.Equal("Water", (string)death["Parameters"]["Result"]);
 			Assert.Equal("R0", (string)death["Parameters"]["Region"]);
+			GameHost.RunUntil(() => false, 60);
+			Assert.Single(Packages(skip), p => HasLog(p, 7));
+
+			// Everything was sent: the next start sends nothing kept.
+			skip = GameHost.Server.Received.Count;
+			TestGame.Boot(freshSave: false);
+			Assert.True(GameHost.RunUntil(() => Packages(skip).Any(p => HasLog(p, 0))));
+			Assert.DoesNotContain(Packages(skip), p => p["COn"].Type != JTokenType.Null);
 		}
 		finally
 		{

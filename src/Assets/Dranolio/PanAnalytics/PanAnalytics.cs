@@ -104,6 +104,7 @@ namespace Assets.Dranolio.PanAnalytics
 
         private bool _isInitialized;
         private bool _isSessionStarted;
+        private bool _isSendingData;
 
         /// <summary>
         /// The last time session is ended.
@@ -498,11 +499,17 @@ namespace Assets.Dranolio.PanAnalytics
 
             _log.Write("Sending data to server");
 
-            StartCoroutine(SendData());
+            // A sender that is still running sends the new package after the queued ones, so no
+            // second sender sends the same first package again.
+            if (!_isSendingData)
+            {
+                StartCoroutine(SendData());
+            }
         }
         private IEnumerator SendData()
         {
             _log.Warning("SendData started!");
+            _isSendingData = true;
 
             int retryCount = 0;
 
@@ -578,6 +585,7 @@ namespace Assets.Dranolio.PanAnalytics
 
                 yield return new WaitForSeconds(0.5f);
             }
+            _isSendingData = false;
             
             yield return new WaitForSeconds(DataCheckInterval);
         }
@@ -586,6 +594,12 @@ namespace Assets.Dranolio.PanAnalytics
         {
             _log.Write("Remove sent log package");
             _logPackagesWillBeSent.Remove(data);
+            // Once every queued package is sent, the copy saved when the game was left holds only
+            // sent packages: it is dropped so that the next start does not send them again.
+            if (_logPackagesWillBeSent.Count == 0)
+            {
+                PlayerPrefs.DeleteKey("OffAnalytics");
+            }
         }
 
         public Dictionary<string, string> ParseDeepLink(string deepLink)
