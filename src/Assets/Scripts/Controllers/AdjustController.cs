@@ -102,6 +102,8 @@ namespace Assets.Scripts.Controllers
 
         public void AddAdjustEventListeners()
         {
+            // Every episode start adds them, so the ones added at the last start are removed first.
+            RemoveAdjustEventListeners();
             QuadaLia.Instance.LevelController.MaxAchievedLevelChanged += MaxAchievedLevelChanged;
             QuadaLia.Instance.StoreController.PaymentCompleted += PaymentCompleted;
             QuadaLia.Instance.AdController.AdFinished += UnityAdsController_AdFinished;
