@@ -71,9 +71,8 @@ public class AdColonyController : IAdvertisement
 
 				AdColony.ShowV4VC(postPopup, zoneID);
 
-				// This handler is added on every call and never removed, so each later video start
-				// fires AdStarted once per earlier call.
-				AdColony.OnVideoStarted += () => {
+				// Set, not added, as the other callbacks are, so each video start fires AdStarted once.
+				AdColony.OnVideoStarted = () => {
 					FireAdStarted(true);
 				};
 			}

@@ -56,6 +56,15 @@ public class AdTests
 		Assert.Single(AdColony.ShownZones);
 		Assert.Empty(Advertisement.ShownPlacements);
 		Assert.Equal(bananas + 30, QuadaLia.Instance.CharacterController.BananaCount);
+		TestGame.ClosePopUp();
+
+		// AdColony's second video: its start is reported once.
+		CoolDownPassed();
+		AdColony.VideosAvailable = true;
+		int reported = TestGame.Log.Count(line => line == "AdColony FireAdStarted");
+		GameHost.Press("UIController.ShowRewardedVideoFromStore");
+		Assert.Equal(string.Format(Loc.Earned_Banana, 15), TestGame.PopUpText(ui));
+		Assert.Equal(reported + 1, TestGame.Log.Count(line => line == "AdColony FireAdStarted"));
 	}
 
 	[Fact]
