@@ -250,8 +250,7 @@ namespace Assets.Scripts
 
         private void OnAllGameDataFileOperationsCompleted()
         {
-            // Unsubscribes itself, so the video download starts once even though later files raise
-            // the event again.
+            // Unsubscribes itself, so the video download starts once.
             AllGameDataFileOperationsCompleted -= OnAllGameDataFileOperationsCompleted;
             VideoAdController.IsAdVideoDownloaded = false;
             CoroutineController.Instance.StartChildCoroutine(MediaPlayerCtrl.DownloadStreamingVideoAndLoad("https://media.game.example/videos/slotExtra.mp4"));
@@ -289,6 +288,7 @@ namespace Assets.Scripts
 					{
 						UiController.OpenGeneralInformationPopUp(Loc.ERROR, Loc.Error_InternetConnection, QuadaliaGeneralInformationSubTypes.InternetConnectionError, null);
 					}
+					www.Dispose();
 					yield break;
 				}
 				yield return new WaitForSeconds(0.1f);
@@ -312,6 +312,7 @@ namespace Assets.Scripts
 					UiController.OpenGeneralInformationPopUp(Loc.ERROR, Loc.Error_InternetConnection, QuadaliaGeneralInformationSubTypes.InternetConnectionError, null);
 				}
 			}
+			www.Dispose();
 		}
 
 		#endregion // Public lass methods
@@ -354,7 +355,7 @@ namespace Assets.Scripts
 					break;
 			}
 			_processedDataCount++;
-			// Once the count reaches DataFiles.Length, every later file raises the event again.
+			// Raised once every file of this pass is processed; the versioning pass counts again from 0.
 			if (_processedDataCount >= DataFiles.Length)
 			{
 				if(AllGameDataFileOperationsCompleted!=null)
@@ -381,6 +382,8 @@ namespace Assets.Scripts
 			// comes from storage or Resources.
 			var serverVersion = buffer != null ? JSONObject.Parse(Encoding.UTF8.GetString(buffer)) : localVersion;
 			
+			// The bundled pass has counted every file already; this pass completes when it has too.
+			_processedDataCount = 0;
 			foreach (var dataFile in DataFiles)
 			{
 				// Both versioning files need an entry for each data file in MM-dd-yyyy HH:mm. Any
