@@ -58,6 +58,7 @@ public static class CouponCodeController
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             QuadaLia.Instance.UiController.OpenGeneralInformationPopUp(Loc.ERROR, Loc.Error_InternetConnection, QuadaliaGeneralInformationSubTypes.InternetConnectionError);
+            return;
         }
 
         Instance.StartCoroutine(Send(code, resultCallback));

@@ -195,6 +195,7 @@ public class PanFB
 
                 if (resultObject == null || resultObject.Count <= 0)
                 {
+                    FireLoggedInCompleted(true);
                     return;
                 }
 
@@ -206,7 +207,7 @@ public class PanFB
 
                 // The currency field may be absent or empty, in which case the previous
                 // UserCurrency (initially "USD") is kept.
-                var currency = resultObject["currency"] as Dictionary<string, object>;
+                var currency = resultObject.ContainsKey("currency") ? resultObject["currency"] as Dictionary<string, object> : null;
 
                 if (currency != null && currency.Count > 0)
                 {

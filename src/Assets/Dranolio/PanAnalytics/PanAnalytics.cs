@@ -624,7 +624,7 @@ namespace Assets.Dranolio.PanAnalytics
                 {
                     continue;
                 }
-                attributes[values[0]] = values[1];
+                attributes[values[0]] = Uri.UnescapeDataString(values[1]);
             }
 
             return attributes;
