@@ -74,8 +74,8 @@ namespace Assets.Scripts
 		public static Font ArialJapan;
 		public static Font ArialKorea;
 		/// <summary>
-		/// Counts processed data files across both the default pass and the versioning pass. It is
-		/// never reset.
+		/// Counts processed data files of the current pass: the default pass, then the versioning
+		/// pass, which starts it again from 0.
 		/// </summary>
 		private int _processedDataCount;
 		private static QuadaLia _instance;
