@@ -194,7 +194,7 @@ namespace Assets.Scripts.Controllers
                 AdjustEvent adjustEvent = new AdjustEvent(EventTokens[AdjustEventTypes.PaymentCompleted]);
                 // Price is turned into invariant-culture text and back so the decimal separator
                 // does not depend on the device locale.
-                adjustEvent.setRevenue(Convert.ToDouble(paymentCompletedEventArgs.Price.ToString(CultureInfo.InvariantCulture)), paymentCompletedEventArgs.Currency);
+                adjustEvent.setRevenue(Convert.ToDouble(paymentCompletedEventArgs.Price.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture), paymentCompletedEventArgs.Currency);
                 Adjust.trackEvent(adjustEvent);
             }
         }
