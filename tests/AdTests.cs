@@ -56,6 +56,15 @@ public class AdTests
 		Assert.Single(AdColony.ShownZones);
 		Assert.Empty(Advertisement.ShownPlacements);
 		Assert.Equal(bananas + 30, QuadaLia.Instance.CharacterController.BananaCount);
+		TestGame.ClosePopUp();
+
+		// AdColony's second video: its start is reported once.
+		CoolDownPassed();
+		AdColony.VideosAvailable = true;
+		int reported = TestGame.Log.Count(line => line == "AdColony FireAdStarted");
+		GameHost.Press("UIController.ShowRewardedVideoFromStore");
+		Assert.Equal(string.Format(Loc.Earned_Banana, 15), TestGame.PopUpText(ui));
+		Assert.Equal(reported + 1, TestGame.Log.Count(line => line == "AdColony FireAdStarted"));
 	}
 
 	[Fact]
@@ -73,6 +82,8 @@ public class AdTests
 		Assert.True(GameHost.RunUntil(() => noAds.TryAgainButtonText.text == string.Format(Loc.TRYING_AGAIN_IN_SECONDS, 3)));
 		Assert.True(GameHost.RunUntil(() => noAds.TryAgainButtonText.text == string.Format(Loc.TRYING_AGAIN_IN_SECONDS, 10)));
 		Assert.Equal(bananas, QuadaLia.Instance.CharacterController.BananaCount);
+		// No ad played: the music plays on.
+		Assert.Equal(1f, ui.UiAudioController.BackgroundAudioSource.volume);
 		Advertisement.AdsAvailable = true;
 		Assert.True(GameHost.RunUntil(() => QuadaLia.Instance.CharacterController.BananaCount == bananas + 15));
 		Assert.Equal(string.Format(Loc.Earned_Banana, 15), TestGame.PopUpText(ui));

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Assets.Scripts;
+using Billing;
 using Facebook.Unity;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -38,7 +40,10 @@ public class AnalyticsTests
 			int skip = GameHost.Server.Received.Count;
 			Assert.True(GameHost.RunUntil(() => QuadaLia.Instance.LevelController != null && QuadaLia.Instance.LevelController.FailCount == 1));
 
-			// Sending the game to the background ends the session and sends what was logged.
+			// Sending the game to the background ends the session and sends what was logged; back and away again
+			// before the server answers, the package is still sent once.
+			Engine.SendToAll("OnApplicationPause", true);
+			Engine.SendToAll("OnApplicationPause", false);
 			Engine.SendToAll("OnApplicationPause", true);
 			Assert.True(GameHost.RunUntil(() => Packages(skip).Any(p => HasLog(p, 0)) && Packages(skip).Any(p => HasLog(p, 1))));
 			JToken death = Packages(skip).SelectMany(p => p["Logs"]).First(log => (int)log["Type"] == 7);
@@ -46,10 +51,45 @@ public class AnalyticsTests
 			Assert.Equal(1, (int)death["Parameters"]["Level"]);
 			Assert.Equal("Water", (string)death["Parameters"]["Result"]);
 			Assert.Equal("R0", (string)death["Parameters"]["Region"]);
+			GameHost.RunUntil(() => false, 60);
+			Assert.Single(Packages(skip), p => HasLog(p, 7));
+
+			// Everything was sent: the next start sends nothing kept.
+			skip = GameHost.Server.Received.Count;
+			TestGame.Boot(freshSave: false);
+			Assert.True(GameHost.RunUntil(() => Packages(skip).Any(p => HasLog(p, 0))));
+			Assert.DoesNotContain(Packages(skip), p => p["COn"].Type != JTokenType.Null);
 		}
 		finally
 		{
 			GameHost.LevelContent = null;
+		}
+	}
+
+	[Fact]
+	public void APaymentOnADeviceWithACommaDecimalSeparatorIsTrackedAtItsPrice()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			TestGame.Boot();
+			Assert.True(GameHost.RunUntil(() => TestGame.Logged("SaveGameDataFile > versioning") && TestGame.Logged("Starting level 1")));
+			int skip = GameHost.Server.Received.Count;
+			GameHost.Press("UIController.OpenStore");
+			Engine.Step(60);
+			BillingService.PayNextPurchase();
+			GameHost.Press("banana_pack_2/Button_Store_BuyItem.BuyBanana");
+			Assert.True(GameHost.RunUntil(() => QuadaLia.Instance.IsPaidUser));
+
+			Engine.SendToAll("OnApplicationPause", true);
+			Assert.True(GameHost.RunUntil(() => Packages(skip).Any(p => HasLog(p, 6))));
+			JToken payment = Packages(skip).SelectMany(p => p["Logs"]).First(log => (int)log["Type"] == 6);
+			Assert.Equal(1.99, (double)payment["Amount"], 5);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
 		}
 	}
 

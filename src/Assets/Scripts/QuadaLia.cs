@@ -74,8 +74,8 @@ namespace Assets.Scripts
 		public static Font ArialJapan;
 		public static Font ArialKorea;
 		/// <summary>
-		/// Counts processed data files across both the default pass and the versioning pass. It is
-		/// never reset.
+		/// Counts processed data files of the current pass: the default pass, then the versioning
+		/// pass, which starts it again from 0.
 		/// </summary>
 		private int _processedDataCount;
 		private static QuadaLia _instance;
@@ -250,8 +250,7 @@ namespace Assets.Scripts
 
         private void OnAllGameDataFileOperationsCompleted()
         {
-            // Unsubscribes itself, so the video download starts once even though later files raise
-            // the event again.
+            // Unsubscribes itself, so the video download starts once.
             AllGameDataFileOperationsCompleted -= OnAllGameDataFileOperationsCompleted;
             VideoAdController.IsAdVideoDownloaded = false;
             CoroutineController.Instance.StartChildCoroutine(MediaPlayerCtrl.DownloadStreamingVideoAndLoad("https://media.game.example/videos/slotExtra.mp4"));
@@ -289,6 +288,7 @@ namespace Assets.Scripts
 					{
 						UiController.OpenGeneralInformationPopUp(Loc.ERROR, Loc.Error_InternetConnection, QuadaliaGeneralInformationSubTypes.InternetConnectionError, null);
 					}
+					www.Dispose();
 					yield break;
 				}
 				yield return new WaitForSeconds(0.1f);
@@ -312,6 +312,7 @@ namespace Assets.Scripts
 					UiController.OpenGeneralInformationPopUp(Loc.ERROR, Loc.Error_InternetConnection, QuadaliaGeneralInformationSubTypes.InternetConnectionError, null);
 				}
 			}
+			www.Dispose();
 		}
 
 		#endregion // Public lass methods
@@ -354,7 +355,7 @@ namespace Assets.Scripts
 					break;
 			}
 			_processedDataCount++;
-			// Once the count reaches DataFiles.Length, every later file raises the event again.
+			// Raised once every file of this pass is processed; the versioning pass counts again from 0.
 			if (_processedDataCount >= DataFiles.Length)
 			{
 				if(AllGameDataFileOperationsCompleted!=null)
@@ -381,6 +382,8 @@ namespace Assets.Scripts
 			// comes from storage or Resources.
 			var serverVersion = buffer != null ? JSONObject.Parse(Encoding.UTF8.GetString(buffer)) : localVersion;
 			
+			// The bundled pass has counted every file already; this pass completes when it has too.
+			_processedDataCount = 0;
 			foreach (var dataFile in DataFiles)
 			{
 				// Both versioning files need an entry for each data file in MM-dd-yyyy HH:mm. Any
@@ -465,6 +468,9 @@ namespace Assets.Scripts
 			_log.Write("ProcessGameDataFile > " + fileName);
 			if (buffer == null)
 			{
+				// The download failed after the new versioning file was saved: its dates are dropped,
+				// so the next start compares with the bundled ones and downloads the file again.
+				ObscuredPrefs.DeleteKey(VersioningString);
 				buffer = LoadGameDataFile(fileName);
 			}
 			var bs = new ByteStream(buffer, true);

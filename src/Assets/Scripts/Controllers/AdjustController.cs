@@ -102,6 +102,8 @@ namespace Assets.Scripts.Controllers
 
         public void AddAdjustEventListeners()
         {
+            // Every episode start adds them, so the ones added at the last start are removed first.
+            RemoveAdjustEventListeners();
             QuadaLia.Instance.LevelController.MaxAchievedLevelChanged += MaxAchievedLevelChanged;
             QuadaLia.Instance.StoreController.PaymentCompleted += PaymentCompleted;
             QuadaLia.Instance.AdController.AdFinished += UnityAdsController_AdFinished;
@@ -192,7 +194,7 @@ namespace Assets.Scripts.Controllers
                 AdjustEvent adjustEvent = new AdjustEvent(EventTokens[AdjustEventTypes.PaymentCompleted]);
                 // Price is turned into invariant-culture text and back so the decimal separator
                 // does not depend on the device locale.
-                adjustEvent.setRevenue(Convert.ToDouble(paymentCompletedEventArgs.Price.ToString(CultureInfo.InvariantCulture)), paymentCompletedEventArgs.Currency);
+                adjustEvent.setRevenue(Convert.ToDouble(paymentCompletedEventArgs.Price.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture), paymentCompletedEventArgs.Currency);
                 Adjust.trackEvent(adjustEvent);
             }
         }
