@@ -207,6 +207,36 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void AFinishReachedInTheTwoSecondsAfterTheTimeRunsOutIsWon()
+	{
+		GameHost.LevelContent = (episode, number, level) =>
+		{
+			if (episode != 1 || number != 1) return;
+			GameHost.StartAndAnchor(level);
+			// The finish lies below the swing: the player drops into it when the time takes the rope.
+			GameHost.Box(level, "FinishArea", -24f, -6f, 20f, 1f, true);
+		};
+		try
+		{
+			TestGame.Boot();
+			Assert.True(GameHost.RunUntil(() => TestGame.Logged("Starting level 1")));
+			CharacterController player = QuadaLia.Instance.CharacterController;
+			// Past the first level's tutorial, which slows the time.
+			QuadaLia.Instance.MaxAchievedLevel = 2;
+			Touch(TouchPhase.Began);
+			Assert.True(GameHost.RunUntil(() => TestGame.Logged("Time limit is reached!"), 2400));
+			Assert.True(GameHost.RunUntil(() => player.CurrentState == CharacterController.States.Walking, 120));
+			Engine.RunSeconds(3f);
+			Assert.Equal(0, QuadaLia.Instance.LevelController.FailCount);
+			Assert.Equal(CharacterController.States.Walking, player.CurrentState);
+		}
+		finally
+		{
+			GameHost.LevelContent = null;
+		}
+	}
+
+	[Fact]
 	public void DyingRestartsThePlayerInTheLevelAndTheFailsCountAtTheFinish()
 	{
 		GameHost.LevelContent = (episode, number, level) =>

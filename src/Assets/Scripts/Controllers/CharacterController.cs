@@ -163,8 +163,7 @@ namespace Assets.Scripts.Controllers
         {
             QuadaLia.EpisodeStarted += EpisodeStarted;
             QuadaLia.AllGameDataFileOperationsCompleted += OnAllGameDataFileOperationsCompleted;
-            // _ropeController comes from Awake, so this throws if Rope was not assigned. Nothing
-            // here unsubscribes from this event.
+            // _ropeController comes from Awake, so this throws if Rope was not assigned.
             _ropeController.CollideWithDanger += RopeCollidedWithDanger;
         }
 
@@ -172,6 +171,7 @@ namespace Assets.Scripts.Controllers
         {
             QuadaLia.EpisodeStarted -= EpisodeStarted;
             QuadaLia.AllGameDataFileOperationsCompleted -= OnAllGameDataFileOperationsCompleted;
+            _ropeController.CollideWithDanger -= RopeCollidedWithDanger;
             if (!InfiniteRunMode)
             {
                 // Removes the handler that EpisodeStarted added for non-infinite episodes.
@@ -697,6 +697,7 @@ namespace Assets.Scripts.Controllers
             if (episodeTypes != EpisodeTypes.InfiniteRun)
             {
                 _levelController = QuadaLia.Instance.LevelController;
+                LevelController.LevelStarted -= LevelStarted;
                 LevelController.LevelStarted += LevelStarted;
             }
             Camera = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera2DFollow>();
@@ -867,6 +868,7 @@ namespace Assets.Scripts.Controllers
                 IsMortal = false;
                 _inDragArea = false;
                 ReachedTarget();
+                StopCoroutine("DieInTime");
                 if (!InfiniteRunMode)
                 {
                     _uiController.CloseGamePanel();
@@ -874,7 +876,6 @@ namespace Assets.Scripts.Controllers
                 if (InfiniteRunMode)
                 {
                     QuadaLia.Instance.InfiniteRunnerController.ResetTimer();
-                    StopCoroutine("DieInTime");
                 }
             }
             else if (col2D.name == "Banana")
