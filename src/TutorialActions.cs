@@ -438,7 +438,7 @@ public sealed class TutorialActions : MonoBehaviour
     bool Tutorial1Success;
     bool restarted;
     /// <summary>
-    /// Stored so StopCallingDie can cancel a pending death from NewTut11Finish.
+    /// Stored so StopCallingDie can cancel a pending death from NewTut11Finish or NewTut51Finish.
     /// </summary>
     public static Coroutine DieCoroutine;
 
@@ -816,6 +816,9 @@ public sealed class TutorialActions : MonoBehaviour
         restarted           = true;
         InputReleased       = false;
 
+        // Cancels a death scheduled by the previous failed attempt, as NewTut11Start does.
+        StopCallingDie();
+
         var level = QuadaLia.Instance.LevelController;
 
         // Read from the level rather than the static flags, so bananas already taken count toward
@@ -905,10 +908,7 @@ public sealed class TutorialActions : MonoBehaviour
         {
             if (!DoNotCallDie && QuadaLia.Instance.CharacterController.BananaCount > 0)
             {
-                QuadaLia.Instance.DoAfterGivenTime(0.1f, () =>
-                {
-                    QuadaLia.Instance.CharacterController.Die(DeathReason.Tutorial);
-                });
+                DieCoroutine = QuadaLia.Instance.DoAfterGivenTime(0.1f, Die);
             }
             DoNotCallDie = true;
         }

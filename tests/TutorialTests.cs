@@ -119,6 +119,34 @@ public class TutorialTests
 	}
 
 	[Fact]
+	public void ADeathRightAfterAFailedLevelFiveTryIsTheOnlyOne()
+	{
+		// Level 5 has a ceiling and spikes just below where a throw and an early release leave the player.
+		GameHost.LevelContent = (episode, level, go) =>
+		{
+			Box("Ceiling", go.transform, new Vector3(0f, 8f, 0f), new Vector2(100f, 1f), false);
+			if (level == 5) Box("Spikes", go.transform, new Vector3(-26.6f, -1.15f, 0f), new Vector2(0.8f, 1f), true).tag = "Dead";
+		};
+		TestGame.Boot();
+		Assert.True(GameHost.RunUntil(() => TestGame.Logged("Starting level 1")));
+		QuadaLia q = QuadaLia.Instance;
+		q.MaxAchievedLevel = 5;
+		GameHost.Press("LevelController.LoadLevel", 5);
+		Assert.True(GameHost.RunUntil(() => q.UiController.CurrentPanel == Panels.Tutorial, 60));
+
+		// A tap: the try fails 0.2 s after the release, and the player falls onto the spikes before its death comes.
+		Engine.Touch(TouchPhase.Began, Finger);
+		Engine.Step(2);
+		Engine.Touch(TouchPhase.Ended, Finger);
+		Assert.True(GameHost.RunUntil(() => q.LevelController.FailCount > 0, 60));
+		Engine.Step(60);
+		Assert.Equal(1, q.LevelController.FailCount);
+		Assert.Equal(DeathReason.Block, q.CharacterController.LastDeathReason);
+		Assert.True(q.InputController.HasCustomHandler);
+		GameHost.LevelContent = null;
+	}
+
+	[Fact]
 	public void ADeathDuringAStepKillsOnceAndThreeFailsFromLevelSevenPointAtAPowerUp()
 	{
 		GameHost.LevelContent = Content;
