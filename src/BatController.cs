@@ -16,8 +16,6 @@ public class BatController : MonoBehaviour
 		{
 			_initialY = transform.position.y;
 		}
-		// This subscription is not removed in OnDisable, so each enable adds another MoveBats
-		// handler.
 		QuadaLia.Instance.LevelController.BatTriggered += MoveBats;
 		QuadaLia.StopBat += StopBat;
 		QuadaLia.StartBat += StartBat;
@@ -52,6 +50,10 @@ public class BatController : MonoBehaviour
 			_audioSource.Stop();
 		}
 		Assets.Scripts.Controllers.CharacterController.CharacterRestarted -= CharacterControllerOnCharacterRestarted;
+		if (QuadaLia.Instance != null && QuadaLia.Instance.LevelController != null)
+		{
+			QuadaLia.Instance.LevelController.BatTriggered -= MoveBats;
+		}
 		QuadaLia.StopBat -= StopBat;
 		QuadaLia.StartBat -= StartBat;
 	}
@@ -66,9 +68,9 @@ public class BatController : MonoBehaviour
 		LeanTween.cancel(gameObject);
 		// Bobs one unit above the trigger height every 0.2 s while flying.
 		LeanTween.moveY(gameObject, y + 1, 0.2f).setFrom(y).setLoopPingPong();
-		var distance = x + 50;
-		// Speed is 10 units per second: from x = 30 the distance is 80, so the flight lasts 8 s;
-		// it starts 20 units ahead of the trigger.
+		var distance = x + 70;
+		// Speed is 10 units per second: it starts 20 units ahead of the trigger, so from x = 30
+		// the distance is 100 and the flight lasts 10 s.
 		LeanTween.moveX(gameObject, -50, distance / 10).setFrom(x + 20);
 	}
 }

@@ -9,7 +9,7 @@ public class BatTrigger : MonoBehaviour
 
     private void OnEnable()
     {
-        // Re-arms the trigger on restart; the subscription is never removed.
+        // Re-arms the trigger on restart.
         Assets.Scripts.Controllers.CharacterController.CharacterRestarted += CharacterControllerOnCharacterRestarted;
     }
 
@@ -20,6 +20,7 @@ public class BatTrigger : MonoBehaviour
 
     private void OnDisable()
     {       
+        Assets.Scripts.Controllers.CharacterController.CharacterRestarted -= CharacterControllerOnCharacterRestarted;
     }
 
     // Use this for initialization

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using Assets.Scripts;
 using Assets.Scripts.Controllers;
 using UnityEngine;
 using UnityEngine.Hosting;
@@ -28,8 +30,14 @@ public static class TestGame
 				Path.Combine(Path.GetTempPath(), "rope-tests", Guid.NewGuid().ToString("N")));
 		}
 		Log.Clear();
-		// What a new process starts with: an earlier test's win into the next episode leaves this static changed.
+		// What a new process starts with: an earlier test's win into the next episode leaves this static changed, and
+		// QuadaLia's hazard switches (static delegates, which the host's boot does not clear as it does events) hold
+		// no earlier test's hazards.
 		EnteranceScene.StartInfo = EpisodeStartInfo.Free;
+		foreach (FieldInfo f in typeof(QuadaLia).GetFields(BindingFlags.Public | BindingFlags.Static))
+		{
+			if (f.FieldType == typeof(Action)) f.SetValue(null, null);
+		}
 		GameHost.Boot();
 	}
 

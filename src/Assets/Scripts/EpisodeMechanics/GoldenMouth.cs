@@ -22,6 +22,7 @@ namespace Assets.Scripts.EpisodeMechanics
 
         private Vector3 upperChinInitialPosition;
         private AudioSource _audioSource;
+        private Coroutine _closeSound;
         // Use this for initialization
         private void Start()
         {       
@@ -86,6 +87,7 @@ namespace Assets.Scripts.EpisodeMechanics
         private void StopChewing()
         {
             LeanTween.cancel(upperChin);
+            if (_closeSound != null && QuadaLia.Instance != null) QuadaLia.Instance.StopCoroutine(_closeSound);
             upperChin.transform.localPosition = upperChinInitialPosition;
         }
 
@@ -94,8 +96,8 @@ namespace Assets.Scripts.EpisodeMechanics
             Vibrate();
             // The open jaw counts as solid ground; while closing it is tagged "Dead".
             upperChin.gameObject.tag = "Block";
-            LeanTween.moveY(upperChin, upperChinInitialPosition.y, OpenMouthDuration)
-                .setEase(LeanTweenType.easeInQuad).setFrom(upperChin.transform.position.y).setOnComplete(
+            LeanTween.moveLocalY(upperChin, upperChinInitialPosition.y, OpenMouthDuration)
+                .setEase(LeanTweenType.easeInQuad).setFrom(upperChin.transform.localPosition.y).setOnComplete(
                     () => { CloseMouth(WaitAsOpenedDuration); }).setDelay(1.5f);
         }
 
@@ -107,7 +109,7 @@ namespace Assets.Scripts.EpisodeMechanics
             LeanTween.moveY(upperChin, lowerChin.position.y + 7.63f, CloseMouthDuration).setEase(LeanTweenType.easeInQuad)
                 .setDelay(delay).setFrom(upperChin.transform.position.y).setOnComplete(OpenMouth);
             // The sound is timed to the start of the closing move, not the tween itself.
-            QuadaLia.Instance.DoAfterGivenTime(delay, () =>
+            _closeSound = QuadaLia.Instance.DoAfterGivenTime(delay, () =>
             {
                 if (_audioSource != null)
                 {

@@ -48,8 +48,6 @@ namespace Assets.Scripts.EpisodeMechanics
             // off; e.g. y 2, distance 3 gives -1.
             targetPositionY = initialPosition.y + MovementDistance * (MoveDownward ?  -1 : 1);
             StartMoving();
-            // OnDisable is empty, so these subscriptions and running tweens outlive disabling, and
-            // each enable adds more.
             QuadaLia.StartSpear += StartSpearEvent;
             QuadaLia.StopSpear += StopSpearEvent;
             QuadaLia.Instance.UiController.CurrentPanelChanged += CurrentPanelChanged;
@@ -57,6 +55,12 @@ namespace Assets.Scripts.EpisodeMechanics
 
         private void OnDisable()
         {
+            QuadaLia.StartSpear -= StartSpearEvent;
+            QuadaLia.StopSpear -= StopSpearEvent;
+            if (QuadaLia.Instance != null)
+            {
+                QuadaLia.Instance.UiController.CurrentPanelChanged -= CurrentPanelChanged;
+            }
         }
 
         private void StartSpearEvent()

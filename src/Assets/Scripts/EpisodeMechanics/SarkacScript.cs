@@ -94,8 +94,7 @@ namespace Assets.Scripts.EpisodeMechanics
                 return;
             }
             LeanTween.cancel(gameObject);
-            // An all-zero quaternion is set here rather than the identity.
-            transform.localRotation = new Quaternion(0, 0, 0, 0);
+            transform.localRotation = Quaternion.identity;
         }
 
         public void StartSwing()
