@@ -56,6 +56,8 @@ public class InfiniteRunTests
 	{
 		EnterFreeRun(10);
 		Assert.True(Blocks().Max(b => b.transform.position.x) > Player.transform.position.x + 150);
+		// The only water animations in the scene are those laid on the water; the pool keeps its spares out of it.
+		Assert.All(Object.FindObjectsOfType<Transform>().Where(t => t.name == "waterAnimPrefab(Clone)"), t => Assert.True(t.position.y < -5f));
 		int bananas = Player.BananaCount;
 
 		Assert.True(SwingUntil(() => Run.CompletedMapCount == 1));

@@ -20,7 +20,10 @@ namespace Assets.Scripts.InfiniteRun
 			this.objectsInUse = new LinkedList<GameObject>();
 			
 			for (var i = 0; i < initialCount; i++)
+			{
 				this.availableObjects.AddLast((GameObject)GameObject.Instantiate(this.gameObject));
+				this.availableObjects.Last.Value.SetActive(false);
+			}
 		}
 		
 		public GameObject GetNewObject()
