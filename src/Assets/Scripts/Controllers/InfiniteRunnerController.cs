@@ -40,7 +40,7 @@ namespace Assets.Scripts.Controllers
             get
             {
                 int maxEpisode = LevelController.GetMaxAchievedEpisode();
-                if ((int)QuadaLia.Instance.MaxAchievedLevel % 15 < 10) maxEpisode--;
+                if (((int)QuadaLia.Instance.MaxAchievedLevel - 1) % 15 < 9) maxEpisode--;
                 return Mathf.Min(maxEpisode , 3);
             }
         }
@@ -102,10 +102,10 @@ namespace Assets.Scripts.Controllers
             CompletedMapCount = 0;
             completedLoopCount = 0;
             totalScore = 0f;
-            _isTimeTrackerWorking = false;
             QuadaLia.Instance.CharacterController.IsInputBlocked = false;
             _lastBananaPrize = 0;
             ResetTimer();
+            _isTimeTrackerWorking = false;
             
             QuadaLia.Instance.WardrobeController.UpdateCostumeOfQuadaLia();
 
@@ -208,7 +208,8 @@ namespace Assets.Scripts.Controllers
 
         private void ResumeTimer()
         {
-            if (timePassed > 0f) StartCoroutine("TimeTracker");
+            // Only a tracker that PauseTimer stopped with time left starts again.
+            if (!_isTimeTrackerWorking && timePassed > 0f && timePassed <= MapGenerator.CurrentTimeLimit) StartCoroutine("TimeTracker");
         }
 
         private bool _timerInDanger;

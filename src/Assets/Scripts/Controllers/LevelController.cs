@@ -231,8 +231,8 @@ namespace Assets.Scripts.Controllers
         /// </summary>
         public static int GetMaxAchievedEpisode()
         {
-            // Every 15 global levels is one episode; e.g. 31 gives 3.
-            return (Mathf.FloorToInt((QuadaLia.Instance.MaxAchievedLevel / 15.0f))) + 1;
+            // Every 15 global levels is one episode; e.g. 31 gives 3, and 30, Swamp's last level, gives 2.
+            return (Mathf.FloorToInt((((int)QuadaLia.Instance.MaxAchievedLevel - 1) / 15.0f))) + 1;
         }
 
         public static string GetLevelSaveName(EpisodeTypes episode, int level)
@@ -487,18 +487,17 @@ namespace Assets.Scripts.Controllers
             _uiController.HideLongJumpTexts();
 
             // At global max level 12 the rate-us prompt is shown once, with input blocked until it
-            // opens; returning early skips the costume check.
+            // opens.
             if ((int)QuadaLia.Instance.MaxAchievedLevel == 12)
             {
-                if (_uiController.RateUsManager.RateUsShown != 0)
+                if (_uiController.RateUsManager.RateUsShown == 0)
                 {
-                    return;
+                    _characterController.IsInputBlocked = true;
+                    QuadaLia.Instance.DoAfterGivenTime(0.7f, () =>
+                    {
+                        _uiController.RateUsManager.Show();
+                    });
                 }
-                _characterController.IsInputBlocked = true;
-                QuadaLia.Instance.DoAfterGivenTime(0.7f, () =>
-                {
-                    _uiController.RateUsManager.Show();
-                });
             }
             else if ((int)QuadaLia.Instance.MaxAchievedLevel == 3 && QuadaLia.InstallReward != -1)
             {
@@ -571,8 +570,8 @@ namespace Assets.Scripts.Controllers
             if (EnteranceScene.StartInfo == EpisodeStartInfo.OpenMaxReachedLevel)
             {
                 // Modulo 15 turns the global max level into a level inside its episode; a multiple
-                // of 15 gives 0, which makes Levels[-1] below fail.
-                targetLevel = (int)QuadaLia.Instance.MaxAchievedLevel % 15;
+                // of 15 gives 15, the episode's last level.
+                targetLevel = ((int)QuadaLia.Instance.MaxAchievedLevel - 1) % 15 + 1;
             }
             else if (EnteranceScene.StartInfo == EpisodeStartInfo.OpenFirstLevel)
             {
