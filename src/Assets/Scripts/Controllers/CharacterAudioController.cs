@@ -220,6 +220,7 @@ public class CharacterAudioController : MonoBehaviour
         if ( mute )
         {
             BananaAudioSource.volume = 0;
+            BirdAudioSource.volume = 0;
             _characterAudioSource.time = 0;
             _characterAudioSource.volume = 0;
         }

@@ -256,9 +256,7 @@ namespace Assets.Scripts.Controllers
             {
                 var distanceFromRight = (Screen.width - pos.x) * scale;
                 var index = PowerUpsInThisLevel.Count - Mathf.FloorToInt((distanceFromRight - 20f) / PowerupContainerPositionInitializer.CellWith) - 1;
-                if (index < 0 || index >= PowerUpsInThisLevel.Count) return;
-
-                if (index == pressedIndex && Time.unscaledTime - puPressTime < 0.4f)
+                if (index >= 0 && index < PowerUpsInThisLevel.Count && index == pressedIndex && Time.unscaledTime - puPressTime < 0.4f)
                 {
                     QuadaLia.Instance.PowerUpController.Activate(pressedPUItem.Type);
                     _uiController.HideReplayFailButton();
@@ -269,6 +267,7 @@ namespace Assets.Scripts.Controllers
                 pressedPUItem.Icon.CrossFadeColor(new Color32(255, 255, 255, 255), 0.2f, true, false);
 
             pressedPUItem = null;
+            puPressed = false;
         }
     }
 }
