@@ -46,7 +46,7 @@ namespace Assets.Scripts.Controllers
 
         public bool OnRope { get; private set; }
 
-        public bool IsFlaying { get; private set; }
+        public bool IsFlying { get; private set; }
 
         public bool IsStartedToPlay { get; private set; }
         public int BananaCount { get { return _bananaCount; } }
@@ -88,7 +88,7 @@ namespace Assets.Scripts.Controllers
         private bool _inFirstArea = true;
         private bool _powerUpUsed;
         private bool _die;
-        private bool _babanaDisabled;
+        private bool _bananaDisabled;
         private bool _timeWasFinished;
         private bool _gameStarted;
         private bool _isLevelEnded;
@@ -330,7 +330,7 @@ namespace Assets.Scripts.Controllers
 
         public void EatBanana()
         {
-            if (_babanaDisabled)
+            if (_bananaDisabled)
             {
                 _effectFinished = false;
                 _die = false;
@@ -521,10 +521,10 @@ namespace Assets.Scripts.Controllers
 
         public void ActivateBananaSystem()
         {
-            if (_babanaDisabled)
+            if (_bananaDisabled)
             {
                 _uiController.ShowBananaBar();
-                _babanaDisabled = false;
+                _bananaDisabled = false;
             }
         }
 
@@ -575,7 +575,7 @@ namespace Assets.Scripts.Controllers
         public float ControlJumpDistance()
         {
             float jumpDistance = 0;
-            if (!OnRope && !IsFlaying)
+            if (!OnRope && !IsFlying)
             {
                 jumpDistance = transform.position.x - _jumpStartX;
             }
@@ -889,13 +889,13 @@ namespace Assets.Scripts.Controllers
 
                 _isLevelEnded = true;
                 Banana banana = col2D.GetComponent<Banana>();
-                SpriteRenderer bananapSrenderer = col2D.GetComponent<SpriteRenderer>();
+                SpriteRenderer bananaSpriteRenderer = col2D.GetComponent<SpriteRenderer>();
 
                 // A renderer that is already disabled means the end banana was collected before.
                 // Success is still counted and raised.
-                if (bananapSrenderer.enabled)
+                if (bananaSpriteRenderer.enabled)
                 {
-                    bananapSrenderer.enabled = false;
+                    bananaSpriteRenderer.enabled = false;
                     CollectBanana(banana.Amount);
                     banana.ShowText();
                     _lastTargetTransform = col2D.transform;
@@ -1083,12 +1083,12 @@ namespace Assets.Scripts.Controllers
 
         public void StartFlying()
         {
-            IsFlaying = true;
+            IsFlying = true;
         }
 
         public void StopFlying()
         {
-            IsFlaying = false;
+            IsFlying = false;
             _jumpStartX = transform.position.x;
         }
 
@@ -1140,7 +1140,7 @@ namespace Assets.Scripts.Controllers
 
         public void DisableBananaSystem()
         {
-            _babanaDisabled = true;
+            _bananaDisabled = true;
             _uiController.HideBananaBar();
         }
     }
