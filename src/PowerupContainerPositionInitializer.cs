@@ -17,7 +17,7 @@ public class PowerupContainerPositionInitializer : MonoBehaviour {
     /// <summary>
     /// Static, so the last enabled instance sets the value every reader sees.
     /// </summary>
-    public static float CellWith = 120f;
+    public static float CellWidth = 120f;
 
     void Awake()
     {
@@ -33,8 +33,8 @@ public class PowerupContainerPositionInitializer : MonoBehaviour {
         var rat = (float)Screen.width / (float)Screen.height;
         // Example: a reference height of 1080 on a 1920x1080 screen gives 1080 * 1.778 * 0.11 ≈
         // 211.
-        CellWith = rootCanvas.referenceResolution.y * rat * containerPerWidth;
-        Reset(CellWith);
+        CellWidth = rootCanvas.referenceResolution.y * rat * containerPerWidth;
+        Reset(CellWidth);
     }
     
     void UiController_InformationWindowOpened(QuadaLiaInformationPopUpTypes quadaLiaInformationPopUpType)

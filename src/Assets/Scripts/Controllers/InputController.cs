@@ -232,10 +232,10 @@ namespace Assets.Scripts.Controllers
             if (!_uiController.ArePowerupsVisible) return false;
 
             var scale = 600f / Screen.height;
-            if (pos.y * scale < PowerupContainerPositionInitializer.CellWith)
+            if (pos.y * scale < PowerupContainerPositionInitializer.CellWidth)
             {
                 var distanceFromRight = (Screen.width - pos.x) * scale;
-                pressedIndex = PowerUpsInThisLevel.Count - Mathf.FloorToInt((distanceFromRight - 20f) / PowerupContainerPositionInitializer.CellWith) - 1;
+                pressedIndex = PowerUpsInThisLevel.Count - Mathf.FloorToInt((distanceFromRight - 20f) / PowerupContainerPositionInitializer.CellWidth) - 1;
                 if (pressedIndex < 0 || pressedIndex >= PowerUpsInThisLevel.Count) return false;
 
                 puPressed = true;
@@ -252,10 +252,10 @@ namespace Assets.Scripts.Controllers
         private void CheckPowerUpUp(Vector2 pos)
         {
             var scale = 600f / Screen.height;
-            if (pos.y * scale < PowerupContainerPositionInitializer.CellWith && puPressed)
+            if (pos.y * scale < PowerupContainerPositionInitializer.CellWidth && puPressed)
             {
                 var distanceFromRight = (Screen.width - pos.x) * scale;
-                var index = PowerUpsInThisLevel.Count - Mathf.FloorToInt((distanceFromRight - 20f) / PowerupContainerPositionInitializer.CellWith) - 1;
+                var index = PowerUpsInThisLevel.Count - Mathf.FloorToInt((distanceFromRight - 20f) / PowerupContainerPositionInitializer.CellWidth) - 1;
                 if (index >= 0 && index < PowerUpsInThisLevel.Count && index == pressedIndex && Time.unscaledTime - puPressTime < 0.4f)
                 {
                     QuadaLia.Instance.PowerUpController.Activate(pressedPUItem.Type);

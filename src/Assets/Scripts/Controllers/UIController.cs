@@ -1472,7 +1472,7 @@ namespace Assets.Scripts.Controllers
             {
                 powerUpEntry.gameObject.SetActive(types.Contains(powerUpEntry.Type));
             }
-            PowerUpHorizontal.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, (types.Count + 1)*PowerupContainerPositionInitializer.CellWith);
+            PowerUpHorizontal.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, (types.Count + 1)*PowerupContainerPositionInitializer.CellWidth);
 
             ArePowerupsVisible = true;
             PowerUpButtons.gameObject.SetActive(true);
@@ -1511,7 +1511,7 @@ namespace Assets.Scripts.Controllers
             {
                 powerUpEntry.gameObject.SetActive(types.Contains(powerUpEntry.Type));
             }
-            PowerUpHorizontal.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, (types.Count + 1)*PowerupContainerPositionInitializer.CellWith);
+            PowerUpHorizontal.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, (types.Count + 1)*PowerupContainerPositionInitializer.CellWidth);
             ArePowerupsVisible = true;
             PowerUpButtons.gameObject.SetActive(true);
         }
