@@ -123,7 +123,7 @@ namespace Assets.Scripts.Controllers
             }
         }
 
-        private string banaDat = string.Empty;
+        private string _levelBananaData = string.Empty;
 
         /// <summary>
         /// Current level number if we consider every level as a seperate level.
@@ -763,9 +763,9 @@ namespace Assets.Scripts.Controllers
             var bananaData = str.Split(';');
             // An empty buffer means no level has been read yet, so the stored string is written
             // back unchanged.
-            if (banaDat != string.Empty)
+            if (_levelBananaData != string.Empty)
             {
-                bananaData[lvl - 1] = banaDat;
+                bananaData[lvl - 1] = _levelBananaData;
             }
             ObscuredPrefs.SetString(s, string.Join(";", bananaData));
         }
@@ -778,7 +778,7 @@ namespace Assets.Scripts.Controllers
             var bananaData = str.Split(';');
             // Copies this level's group into a working buffer; Take and Release edit only the
             // buffer until SetBananaData stores it.
-            banaDat = bananaData[CurrentLevel - 1];
+            _levelBananaData = bananaData[CurrentLevel - 1];
         }
 
         public int GetBananaIndexOnThisLevel(Transform banana)
@@ -793,40 +793,40 @@ namespace Assets.Scripts.Controllers
             {
                 return;
             }
-            var thse = new StringBuilder(banaDat);
+            var sb = new StringBuilder(_levelBananaData);
 
-            if (thse.Length < 0 || index >= thse.Length)
+            if (sb.Length < 0 || index >= sb.Length)
             {
                 return;
             }
 
-            thse[index] = '1';
+            sb[index] = '1';
 
-            banaDat = thse.ToString();
+            _levelBananaData = sb.ToString();
         }
 
         public bool IsBananaTaken(int index)
         {
-            if (index < 0 || index >= banaDat.Length)
+            if (index < 0 || index >= _levelBananaData.Length)
             {
                 return false;
             }
             
-            return banaDat[index] == '1';
+            return _levelBananaData[index] == '1';
         }
 
         public void ReleaseBanana(int index)
         {
-            if (index < 0 || index >= banaDat.Length)
+            if (index < 0 || index >= _levelBananaData.Length)
             {
                 return;
             }
 
-            var sb = new StringBuilder(banaDat);
+            var sb = new StringBuilder(_levelBananaData);
 
             sb[index] = '0';
 
-            banaDat = sb.ToString();
+            _levelBananaData = sb.ToString();
         }
 
         /// <summary>
