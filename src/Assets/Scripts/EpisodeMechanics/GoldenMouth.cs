@@ -67,9 +67,9 @@ namespace Assets.Scripts.EpisodeMechanics
             }         
         }
 
-        private void CurrentPanelChanged(Panels panels, Panels panels1)
+        private void CurrentPanelChanged(Panels currentPanel, Panels previousPanel)
         {
-            if (panels == Panels.MainPanel)
+            if (currentPanel == Panels.MainPanel)
             {
                 _audioSource.volume = 1;               
             }

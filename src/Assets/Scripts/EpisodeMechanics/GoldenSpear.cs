@@ -74,13 +74,13 @@ namespace Assets.Scripts.EpisodeMechanics
             StopMoving();
         }
 
-        private void CurrentPanelChanged(Panels panels, Panels panels1)
+        private void CurrentPanelChanged(Panels currentPanel, Panels previousPanel)
         {
             if (_audioSource == null)
             {
                 return;
             }
-            if (panels == Panels.MainPanel)
+            if (currentPanel == Panels.MainPanel)
             {
                 _audioSource.volume = 1;               
             }

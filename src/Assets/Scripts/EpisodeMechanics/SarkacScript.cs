@@ -43,13 +43,13 @@ namespace Assets.Scripts.EpisodeMechanics
            
         }
 
-        private void CurrentPanelChanged(Panels panels, Panels panels1)
+        private void CurrentPanelChanged(Panels currentPanel, Panels previousPanel)
         {
             if (PendulumAudioSource == null)
             {
                 return;
             }
-            if (panels == Panels.MainPanel)
+            if (currentPanel == Panels.MainPanel)
             {
                 PendulumAudioSource.volume = 1;           
             }
