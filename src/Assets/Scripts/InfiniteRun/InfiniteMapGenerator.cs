@@ -431,10 +431,10 @@ namespace Assets.Scripts.InfiniteRun
 		{
 			while (this.generatedBackgroundLastPosition < this.generatedBlockLastPosition)
 			{
-				var obstacle = backgroundProvider.GetNewObject();
-				obstacle.transform.position = new Vector3(this.generatedBackgroundLastPosition, 0);
-				this.generatedBackgrounds.AddLast(obstacle);
-				obstacle.SetActive(true);
+				var background = backgroundProvider.GetNewObject();
+				background.transform.position = new Vector3(this.generatedBackgroundLastPosition, 0);
+				this.generatedBackgrounds.AddLast(background);
+				background.SetActive(true);
 				
 				this.generatedBackgroundLastPosition += BackgroundLength;
 			}
