@@ -699,7 +699,7 @@ public sealed class TutorialActions : MonoBehaviour
         // Bottom edge at 1080x1920: half height 711, so the finger bobs between -561 and -586.
         float max = (800 * (Screen.height / (float)Screen.width)) * -0.5f + 150;
         float min = (800 * (Screen.height / (float)Screen.width)) * -0.5f + 125;
-        powerTimeParmak = LeanTween.moveLocalY(ui.Tut7Parmak.gameObject,min , 0.4f).setFrom(max).setLoopPingPong();
+        movePowerUpParmak = LeanTween.moveLocalY(ui.Tut7Parmak.gameObject,min , 0.4f).setFrom(max).setLoopPingPong();
         
         entry.SetState(TutorialState.Success);
 
@@ -721,7 +721,7 @@ public sealed class TutorialActions : MonoBehaviour
         PowerUpTutorialEnd();
     }
 
-    void OnLevelChanged_7(int episode, int level)
+    void OnLevelChanged_7(int previousLevel, int level)
     {
         PowerUpTutorialEnd();
     }
@@ -744,7 +744,7 @@ public sealed class TutorialActions : MonoBehaviour
         LevelController.LevelChanged                -= OnLevelChanged_7;
         QuadaLia.EpisodeStarted                         -= Instance_EpisodeStarted;
         PowerUpController.PowerUpActivated -= OnPowerUpActivated;
-        powerTimeParmak.cancel();
+        movePowerUpParmak.cancel();
         _tut7ParmakImage.enabled    = false;
         ui.Tut7Text.enabled         = false;
     }
@@ -943,7 +943,7 @@ public sealed class TutorialActions : MonoBehaviour
     #region HELPERS
     LTDescr moveBananaParmak;
     LTDescr moveTimeParmak;
-    LTDescr powerTimeParmak;
+    LTDescr movePowerUpParmak;
 
     private void HideTutorialsCanvas()
     {
