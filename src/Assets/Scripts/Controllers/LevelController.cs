@@ -400,7 +400,7 @@ namespace Assets.Scripts.Controllers
                 Episode = (EpisodeTypes)((int)Episode + 1);
 
                 // Past the last episode the player stays in Temple and replays its first level.
-                if ((int)Episode > 5)
+                if (Episode > EpisodeTypes.Temple)
                 {
                     Episode = EpisodeTypes.Temple;
                     _uiController.OpenGeneralInformationPopUp(

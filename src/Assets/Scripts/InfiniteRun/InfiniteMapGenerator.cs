@@ -32,8 +32,7 @@ namespace Assets.Scripts.InfiniteRun
 		private const float WaterAnimScaleYMin = 0.6657457f;
 
 		/// <summary>
-		/// Seconds of time limit per unit of section length. The enqueue in GenerateMap uses the
-		/// literal 0.13f rather than this constant, so change both together.
+		/// Seconds of time limit per unit of section length.
 		/// </summary>
 		private const float TimeConstant = 0.13f;
 		
@@ -348,7 +347,7 @@ namespace Assets.Scripts.InfiniteRun
 
 			        // The queued limit belongs to the next section. Example: 210 * 0.13 = 27.3
 			        // seconds.
-			        this.mapTimeLimits.Enqueue(this.expectedBlockAreaLength * 0.13f);
+			        this.mapTimeLimits.Enqueue(this.expectedBlockAreaLength * TimeConstant);
 			            
 			        // After the first section, the first limit is applied at once. Later limits
 			        // are applied by external calls to UpdateTimeLimit.
