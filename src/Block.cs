@@ -53,11 +53,10 @@ public class Block : MonoBehaviour
     {
         var resultCorner = (Vector2)corners[0].position;
         var smallestDifference = 0f;
-        var comparingLocation = location;
         foreach (var corner in corners)
         {
             var cornerLocation = (Vector2) corner.position;
-            float difference = Vector2.Distance(comparingLocation, cornerLocation);
+            float difference = Vector2.Distance(location, cornerLocation);
             if (smallestDifference == 0 || difference < smallestDifference)
             {
                 smallestDifference = difference;
@@ -71,7 +70,6 @@ public class Block : MonoBehaviour
     {
         var resultCorner = (Vector2)corners[0].position;
         var smallestDifference = 0f;
-        var comparingLocation = location;
         foreach (var corner in corners)
         {
             var cornerLocation = (Vector2)corner.position;

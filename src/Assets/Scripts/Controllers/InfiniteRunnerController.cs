@@ -49,8 +49,7 @@ namespace Assets.Scripts.Controllers
         {
             get
             {
-                int ep = (CompletedMapCount + EpisodeCount) % EpisodeCount + 1;
-                return ep;
+                return (CompletedMapCount + EpisodeCount) % EpisodeCount + 1;
             }
         }
 

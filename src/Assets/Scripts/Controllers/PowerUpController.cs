@@ -84,8 +84,7 @@ namespace Assets.Scripts.Controllers
             var basePrice = Constants.PowerUpFees[powerUpType];
             // Price scales with the episode's enum value, e.g. a base fee of 5 in episode value 3
             // costs 15. An episode with value 0 makes every power-up free.
-            var price = basePrice*(int) QuadaLia.Instance.CurrentEpisode;
-            return price;
+            return basePrice*(int) QuadaLia.Instance.CurrentEpisode;
         }
 
         public void FlyWithTutanBird()
