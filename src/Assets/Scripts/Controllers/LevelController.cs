@@ -339,7 +339,7 @@ namespace Assets.Scripts.Controllers
             var remained = _currentLevelTime - elapsed;
 
             var totalScore = CalculatePlayerScoreForLevel(CurrentLevel, Episode, _currentLevelTime, remained);
-            CurrentScore = (ObscuredInt)totalScore;
+            CurrentScore = totalScore;
 
             // Only the best remaining time is stored per level; when it improves, only the
             // difference between new and old score is added to the running total, so replays never
@@ -352,7 +352,7 @@ namespace Assets.Scripts.Controllers
 
                 if (remained > old)
                 {
-                    _characterController.TotalScore = (ObscuredInt)(_characterController.TotalScore + (CurrentScore - oldScore));
+                    _characterController.TotalScore = _characterController.TotalScore + (CurrentScore - oldScore);
                     ObscuredPrefs.SetFloat(sn, remained);
                     CurrentHighScore = CurrentScore;
                 }
@@ -364,7 +364,7 @@ namespace Assets.Scripts.Controllers
             else
             {
                 ObscuredPrefs.SetFloat(sn, remained);
-                _characterController.TotalScore = (ObscuredInt)(_characterController.TotalScore + CurrentScore);
+                _characterController.TotalScore = _characterController.TotalScore + CurrentScore;
                 CurrentHighScore = CurrentScore;
             }
 
@@ -378,7 +378,7 @@ namespace Assets.Scripts.Controllers
 
             // Fails of this level are added to the lifetime death count only when it is completed.
             curDeathCount += FailCount;
-            _characterController.DeathCount = (ObscuredInt)curDeathCount;
+            _characterController.DeathCount = curDeathCount;
 
             ObscuredPrefs.SetInt("DeathCount", curDeathCount);
 
