@@ -86,7 +86,7 @@ public sealed class TutorialActions : MonoBehaviour
     public void Tutorial11Start(TutorialEntry entry)
     {
         QuadaLia quadalia = QuadaLia.Instance;
-        if( (int) quadalia.MaxAchievedLevel > 1)
+        if( quadalia.MaxAchievedLevel > 1)
         {
             entry.SetState(TutorialState.Success);
             return;
@@ -162,7 +162,7 @@ public sealed class TutorialActions : MonoBehaviour
 
         // Also skipped when a touch is already in progress, so the press hint never appears under
         // a held finger.
-        if ( (int)quadalia.MaxAchievedLevel > 1 || quadalia.InputController.TouchStarted)
+        if ( quadalia.MaxAchievedLevel > 1 || quadalia.InputController.TouchStarted)
         { 
             entry.SetState(TutorialState.Success);
             return;
@@ -187,7 +187,7 @@ public sealed class TutorialActions : MonoBehaviour
     {
         QuadaLia quadalia = QuadaLia.Instance;
         // Matches the level skip in Tutorial12Start.
-        if ((int)quadalia.MaxAchievedLevel > 1)
+        if (quadalia.MaxAchievedLevel > 1)
             return;
         TutorialEntry temp = forHold;
         forHold = null;
@@ -326,7 +326,7 @@ public sealed class TutorialActions : MonoBehaviour
 
         // Past level 2 the step is passed and the tutorial bananas are disabled, so they do not
         // show in regular play.
-        if ((int)QuadaLia.Instance.MaxAchievedLevel > 2)
+        if (QuadaLia.Instance.MaxAchievedLevel > 2)
         {
             entry.SetState(TutorialState.Success);
             level.CurrentLevelData.EnableBananas(new[] { false, false });
@@ -511,7 +511,7 @@ public sealed class TutorialActions : MonoBehaviour
     #region Tutorial 3
     public void Tutorial3BananaStart(TutorialEntry entry)
     {
-        if ((int)QuadaLia.Instance.MaxAchievedLevel > 3)
+        if (QuadaLia.Instance.MaxAchievedLevel > 3)
         { 
             entry.SetState(TutorialState.Success);
             return;
@@ -573,7 +573,7 @@ public sealed class TutorialActions : MonoBehaviour
     #region Tutorial 4 time bar
     public void Tutorial4TimeStart(TutorialEntry entry)
     {
-        if (LevelController.GetMaxAchievedEpisode() > 1 || (int)QuadaLia.Instance.MaxAchievedLevel > 4)
+        if (LevelController.GetMaxAchievedEpisode() > 1 || QuadaLia.Instance.MaxAchievedLevel > 4)
         {
             entry.SetState(TutorialState.Success);
             return;
@@ -632,7 +632,7 @@ public sealed class TutorialActions : MonoBehaviour
     /// </summary>
     public void TutorialCheckForEveryLevel(TutorialEntry entry)
     {
-        if ((int)QuadaLia.Instance.MaxAchievedLevel > 6)
+        if (QuadaLia.Instance.MaxAchievedLevel > 6)
             PowerUpTutorialStart(entry);
     }
 

@@ -27,8 +27,8 @@ namespace Assets.Scripts
                     // Outside the infinite run, the banana shows only when the achieved level for
                     // this level and episode equals MaxAchievedLevel.
                     gameObject.GetComponent<SpriteRenderer>().enabled =
-                        (int) QuadaLia.Instance.MaxAchievedLevel ==
-                        LevelController.GetAchievedLevel((int) QuadaLia.Instance.CurrentLevel, QuadaLia.Instance.CurrentEpisode);
+                        QuadaLia.Instance.MaxAchievedLevel ==
+                        LevelController.GetAchievedLevel(QuadaLia.Instance.CurrentLevel, QuadaLia.Instance.CurrentEpisode);
                 }
             }
         }

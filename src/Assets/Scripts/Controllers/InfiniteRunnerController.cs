@@ -40,7 +40,7 @@ namespace Assets.Scripts.Controllers
             get
             {
                 int maxEpisode = LevelController.GetMaxAchievedEpisode();
-                if (((int)QuadaLia.Instance.MaxAchievedLevel - 1) % 15 < 9) maxEpisode--;
+                if ((QuadaLia.Instance.MaxAchievedLevel - 1) % 15 < 9) maxEpisode--;
                 return Mathf.Min(maxEpisode , 3);
             }
         }

@@ -68,7 +68,7 @@ namespace Assets.Scripts.Controllers
 
         public void UpdatePowerUpsInThisLevel(PowerUpTypes type)
         {
-            PowerUpsInThisLevel = QuadaLia.Instance.PowerUpController.GetAvailableTypesOnLevel(QuadaLia.Instance.CurrentEpisode, (int)QuadaLia.Instance.CurrentLevel);
+            PowerUpsInThisLevel = QuadaLia.Instance.PowerUpController.GetAvailableTypesOnLevel(QuadaLia.Instance.CurrentEpisode, QuadaLia.Instance.CurrentLevel);
         }
 
         public void RegisterCustomInputHandler(InputHandler handler)

@@ -172,7 +172,7 @@ namespace Assets.Scripts.Controllers
                     WelcomeLevel();
                     // Players who have not passed level 2 skip the welcome screen and go straight
                     // into play.
-                    if (((int)QuadaLia.Instance.MaxAchievedLevel) < 3)
+                    if (QuadaLia.Instance.MaxAchievedLevel < 3)
                     {
                         _characterController.DisableBananaSystem();
                         _characterController.PassWelcomeScreen();
@@ -232,7 +232,7 @@ namespace Assets.Scripts.Controllers
         public static int GetMaxAchievedEpisode()
         {
             // Every 15 global levels is one episode; e.g. 31 gives 3, and 30, Swamp's last level, gives 2.
-            return (Mathf.FloorToInt((((int)QuadaLia.Instance.MaxAchievedLevel - 1) / 15.0f))) + 1;
+            return (Mathf.FloorToInt(((QuadaLia.Instance.MaxAchievedLevel - 1) / 15.0f))) + 1;
         }
 
         public static string GetLevelSaveName(EpisodeTypes episode, int level)
@@ -270,7 +270,7 @@ namespace Assets.Scripts.Controllers
         private void CharacterSucceeded()
         {
             // Unlocks advance only when the level just beaten is the furthest one reached so far.
-            if (CurrentLevelAchievement + 1 > (int)QuadaLia.Instance.MaxAchievedLevel)
+            if (CurrentLevelAchievement + 1 > QuadaLia.Instance.MaxAchievedLevel)
             {
                 QuadaLia.Instance.MaxAchievedLevel = CurrentLevelAchievement + 1;
             }
@@ -488,7 +488,7 @@ namespace Assets.Scripts.Controllers
 
             // At global max level 12 the rate-us prompt is shown once, with input blocked until it
             // opens.
-            if ((int)QuadaLia.Instance.MaxAchievedLevel == 12)
+            if (QuadaLia.Instance.MaxAchievedLevel == 12)
             {
                 if (_uiController.RateUsManager.RateUsShown == 0)
                 {
@@ -499,7 +499,7 @@ namespace Assets.Scripts.Controllers
                     });
                 }
             }
-            else if ((int)QuadaLia.Instance.MaxAchievedLevel == 3 && QuadaLia.InstallReward != -1)
+            else if (QuadaLia.Instance.MaxAchievedLevel == 3 && QuadaLia.InstallReward != -1)
             {
                 QuadaLia.Instance.CharacterController.CollectBanana(QuadaLia.InstallReward, true);
                 QuadaLia.Instance.UiController.OpenGeneralInformationPopUp(
@@ -509,21 +509,21 @@ namespace Assets.Scripts.Controllers
 
                 QuadaLia.InstallReward = -1;
             }
-            else if ((int)QuadaLia.Instance.MaxAchievedLevel == 10 && !PlayerPrefs.HasKey("FreeRunPopUpShown1"))
+            else if (QuadaLia.Instance.MaxAchievedLevel == 10 && !PlayerPrefs.HasKey("FreeRunPopUpShown1"))
             {
                 PlayerPrefs.SetInt("FreeRunPopUpShown1", 1);
                 _uiController.OpenGeneralInformationPopUp(
                   Loc.CONGRATZ, string.Format(Loc.Episode_Unlocked_In_InfiniteRun, Loc.Episode_1, Loc.Episode_Infinite) + "\n" + Loc.Check_It_Now_For_More_Bananas,
                   QuadaliaGeneralInformationSubTypes.FreeRun);
             }
-            else if ((int)QuadaLia.Instance.MaxAchievedLevel == 25 && !PlayerPrefs.HasKey("FreeRunPopUpShown2"))
+            else if (QuadaLia.Instance.MaxAchievedLevel == 25 && !PlayerPrefs.HasKey("FreeRunPopUpShown2"))
             {
                 PlayerPrefs.SetInt("FreeRunPopUpShown2", 1);
                 _uiController.OpenGeneralInformationPopUp(
                   Loc.CONGRATZ, string.Format(Loc.Episode_Unlocked_In_InfiniteRun, Loc.Episode_2, Loc.Episode_Infinite) + "\n" + Loc.Check_It_Now_For_More_Bananas,
                   QuadaliaGeneralInformationSubTypes.FreeRun);
             }
-            else if ((int)QuadaLia.Instance.MaxAchievedLevel == 40 && !PlayerPrefs.HasKey("FreeRunPopUpShown3"))
+            else if (QuadaLia.Instance.MaxAchievedLevel == 40 && !PlayerPrefs.HasKey("FreeRunPopUpShown3"))
             {
                 PlayerPrefs.SetInt("FreeRunPopUpShown3", 1);
                 _uiController.OpenGeneralInformationPopUp(
@@ -571,7 +571,7 @@ namespace Assets.Scripts.Controllers
             {
                 // Modulo 15 turns the global max level into a level inside its episode; a multiple
                 // of 15 gives 15, the episode's last level.
-                targetLevel = ((int)QuadaLia.Instance.MaxAchievedLevel - 1) % 15 + 1;
+                targetLevel = (QuadaLia.Instance.MaxAchievedLevel - 1) % 15 + 1;
             }
             else if (EnteranceScene.StartInfo == EpisodeStartInfo.OpenFirstLevel)
             {
