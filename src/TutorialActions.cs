@@ -86,7 +86,7 @@ public sealed class TutorialActions : MonoBehaviour
     public void Tutorial11Start(TutorialEntry entry)
     {
         QuadaLia quadalia = QuadaLia.Instance;
-        if( (int) quadalia.MaxAchievedLevel > 1)
+        if( quadalia.MaxAchievedLevel > 1)
         {
             entry.SetState(TutorialState.Success);
             return;
@@ -162,7 +162,7 @@ public sealed class TutorialActions : MonoBehaviour
 
         // Also skipped when a touch is already in progress, so the press hint never appears under
         // a held finger.
-        if ( (int)quadalia.MaxAchievedLevel > 1 || quadalia.InputController.TouchStarted)
+        if ( quadalia.MaxAchievedLevel > 1 || quadalia.InputController.TouchStarted)
         { 
             entry.SetState(TutorialState.Success);
             return;
@@ -187,7 +187,7 @@ public sealed class TutorialActions : MonoBehaviour
     {
         QuadaLia quadalia = QuadaLia.Instance;
         // Matches the level skip in Tutorial12Start.
-        if ((int)quadalia.MaxAchievedLevel > 1)
+        if (quadalia.MaxAchievedLevel > 1)
             return;
         TutorialEntry temp = forHold;
         forHold = null;
@@ -326,7 +326,7 @@ public sealed class TutorialActions : MonoBehaviour
 
         // Past level 2 the step is passed and the tutorial bananas are disabled, so they do not
         // show in regular play.
-        if ((int)QuadaLia.Instance.MaxAchievedLevel > 2)
+        if (QuadaLia.Instance.MaxAchievedLevel > 2)
         {
             entry.SetState(TutorialState.Success);
             level.CurrentLevelData.EnableBananas(new[] { false, false });
@@ -511,7 +511,7 @@ public sealed class TutorialActions : MonoBehaviour
     #region Tutorial 3
     public void Tutorial3BananaStart(TutorialEntry entry)
     {
-        if ((int)QuadaLia.Instance.MaxAchievedLevel > 3)
+        if (QuadaLia.Instance.MaxAchievedLevel > 3)
         { 
             entry.SetState(TutorialState.Success);
             return;
@@ -573,7 +573,7 @@ public sealed class TutorialActions : MonoBehaviour
     #region Tutorial 4 time bar
     public void Tutorial4TimeStart(TutorialEntry entry)
     {
-        if (LevelController.GetMaxAchievedEpisode() > 1 || (int)QuadaLia.Instance.MaxAchievedLevel > 4)
+        if (LevelController.GetMaxAchievedEpisode() > 1 || QuadaLia.Instance.MaxAchievedLevel > 4)
         {
             entry.SetState(TutorialState.Success);
             return;
@@ -632,7 +632,7 @@ public sealed class TutorialActions : MonoBehaviour
     /// </summary>
     public void TutorialCheckForEveryLevel(TutorialEntry entry)
     {
-        if ((int)QuadaLia.Instance.MaxAchievedLevel > 6)
+        if (QuadaLia.Instance.MaxAchievedLevel > 6)
             PowerUpTutorialStart(entry);
     }
 
@@ -699,7 +699,7 @@ public sealed class TutorialActions : MonoBehaviour
         // Bottom edge at 1080x1920: half height 711, so the finger bobs between -561 and -586.
         float max = (800 * (Screen.height / (float)Screen.width)) * -0.5f + 150;
         float min = (800 * (Screen.height / (float)Screen.width)) * -0.5f + 125;
-        powerTimeParmak = LeanTween.moveLocalY(ui.Tut7Parmak.gameObject,min , 0.4f).setFrom(max).setLoopPingPong();
+        movePowerUpParmak = LeanTween.moveLocalY(ui.Tut7Parmak.gameObject,min , 0.4f).setFrom(max).setLoopPingPong();
         
         entry.SetState(TutorialState.Success);
 
@@ -721,7 +721,7 @@ public sealed class TutorialActions : MonoBehaviour
         PowerUpTutorialEnd();
     }
 
-    void OnLevelChanged_7(int episode, int level)
+    void OnLevelChanged_7(int previousLevel, int level)
     {
         PowerUpTutorialEnd();
     }
@@ -744,7 +744,7 @@ public sealed class TutorialActions : MonoBehaviour
         LevelController.LevelChanged                -= OnLevelChanged_7;
         QuadaLia.EpisodeStarted                         -= Instance_EpisodeStarted;
         PowerUpController.PowerUpActivated -= OnPowerUpActivated;
-        powerTimeParmak.cancel();
+        movePowerUpParmak.cancel();
         _tut7ParmakImage.enabled    = false;
         ui.Tut7Text.enabled         = false;
     }
@@ -943,7 +943,7 @@ public sealed class TutorialActions : MonoBehaviour
     #region HELPERS
     LTDescr moveBananaParmak;
     LTDescr moveTimeParmak;
-    LTDescr powerTimeParmak;
+    LTDescr movePowerUpParmak;
 
     private void HideTutorialsCanvas()
     {

@@ -123,7 +123,7 @@ namespace Assets.Scripts.Controllers
             }
         }
 
-        private string banaDat = string.Empty;
+        private string _levelBananaData = string.Empty;
 
         /// <summary>
         /// Current level number if we consider every level as a seperate level.
@@ -172,7 +172,7 @@ namespace Assets.Scripts.Controllers
                     WelcomeLevel();
                     // Players who have not passed level 2 skip the welcome screen and go straight
                     // into play.
-                    if (((int)QuadaLia.Instance.MaxAchievedLevel) < 3)
+                    if (QuadaLia.Instance.MaxAchievedLevel < 3)
                     {
                         _characterController.DisableBananaSystem();
                         _characterController.PassWelcomeScreen();
@@ -232,7 +232,7 @@ namespace Assets.Scripts.Controllers
         public static int GetMaxAchievedEpisode()
         {
             // Every 15 global levels is one episode; e.g. 31 gives 3, and 30, Swamp's last level, gives 2.
-            return (Mathf.FloorToInt((((int)QuadaLia.Instance.MaxAchievedLevel - 1) / 15.0f))) + 1;
+            return (Mathf.FloorToInt(((QuadaLia.Instance.MaxAchievedLevel - 1) / 15.0f))) + 1;
         }
 
         public static string GetLevelSaveName(EpisodeTypes episode, int level)
@@ -270,7 +270,7 @@ namespace Assets.Scripts.Controllers
         private void CharacterSucceeded()
         {
             // Unlocks advance only when the level just beaten is the furthest one reached so far.
-            if (CurrentLevelAchievement + 1 > (int)QuadaLia.Instance.MaxAchievedLevel)
+            if (CurrentLevelAchievement + 1 > QuadaLia.Instance.MaxAchievedLevel)
             {
                 QuadaLia.Instance.MaxAchievedLevel = CurrentLevelAchievement + 1;
             }
@@ -339,7 +339,7 @@ namespace Assets.Scripts.Controllers
             var remained = _currentLevelTime - elapsed;
 
             var totalScore = CalculatePlayerScoreForLevel(CurrentLevel, Episode, _currentLevelTime, remained);
-            CurrentScore = (ObscuredInt)totalScore;
+            CurrentScore = totalScore;
 
             // Only the best remaining time is stored per level; when it improves, only the
             // difference between new and old score is added to the running total, so replays never
@@ -352,7 +352,7 @@ namespace Assets.Scripts.Controllers
 
                 if (remained > old)
                 {
-                    _characterController.TotalScore = (ObscuredInt)(_characterController.TotalScore + (CurrentScore - oldScore));
+                    _characterController.TotalScore = _characterController.TotalScore + (CurrentScore - oldScore);
                     ObscuredPrefs.SetFloat(sn, remained);
                     CurrentHighScore = CurrentScore;
                 }
@@ -364,7 +364,7 @@ namespace Assets.Scripts.Controllers
             else
             {
                 ObscuredPrefs.SetFloat(sn, remained);
-                _characterController.TotalScore = (ObscuredInt)(_characterController.TotalScore + CurrentScore);
+                _characterController.TotalScore = _characterController.TotalScore + CurrentScore;
                 CurrentHighScore = CurrentScore;
             }
 
@@ -378,7 +378,7 @@ namespace Assets.Scripts.Controllers
 
             // Fails of this level are added to the lifetime death count only when it is completed.
             curDeathCount += FailCount;
-            _characterController.DeathCount = (ObscuredInt)curDeathCount;
+            _characterController.DeathCount = curDeathCount;
 
             ObscuredPrefs.SetInt("DeathCount", curDeathCount);
 
@@ -400,7 +400,7 @@ namespace Assets.Scripts.Controllers
                 Episode = (EpisodeTypes)((int)Episode + 1);
 
                 // Past the last episode the player stays in Temple and replays its first level.
-                if ((int)Episode > 5)
+                if (Episode > EpisodeTypes.Temple)
                 {
                     Episode = EpisodeTypes.Temple;
                     _uiController.OpenGeneralInformationPopUp(
@@ -488,7 +488,7 @@ namespace Assets.Scripts.Controllers
 
             // At global max level 12 the rate-us prompt is shown once, with input blocked until it
             // opens.
-            if ((int)QuadaLia.Instance.MaxAchievedLevel == 12)
+            if (QuadaLia.Instance.MaxAchievedLevel == 12)
             {
                 if (_uiController.RateUsManager.RateUsShown == 0)
                 {
@@ -499,7 +499,7 @@ namespace Assets.Scripts.Controllers
                     });
                 }
             }
-            else if ((int)QuadaLia.Instance.MaxAchievedLevel == 3 && QuadaLia.InstallReward != -1)
+            else if (QuadaLia.Instance.MaxAchievedLevel == 3 && QuadaLia.InstallReward != -1)
             {
                 QuadaLia.Instance.CharacterController.CollectBanana(QuadaLia.InstallReward, true);
                 QuadaLia.Instance.UiController.OpenGeneralInformationPopUp(
@@ -509,21 +509,21 @@ namespace Assets.Scripts.Controllers
 
                 QuadaLia.InstallReward = -1;
             }
-            else if ((int)QuadaLia.Instance.MaxAchievedLevel == 10 && !PlayerPrefs.HasKey("FreeRunPopUpShown1"))
+            else if (QuadaLia.Instance.MaxAchievedLevel == 10 && !PlayerPrefs.HasKey("FreeRunPopUpShown1"))
             {
                 PlayerPrefs.SetInt("FreeRunPopUpShown1", 1);
                 _uiController.OpenGeneralInformationPopUp(
                   Loc.CONGRATZ, string.Format(Loc.Episode_Unlocked_In_InfiniteRun, Loc.Episode_1, Loc.Episode_Infinite) + "\n" + Loc.Check_It_Now_For_More_Bananas,
                   QuadaliaGeneralInformationSubTypes.FreeRun);
             }
-            else if ((int)QuadaLia.Instance.MaxAchievedLevel == 25 && !PlayerPrefs.HasKey("FreeRunPopUpShown2"))
+            else if (QuadaLia.Instance.MaxAchievedLevel == 25 && !PlayerPrefs.HasKey("FreeRunPopUpShown2"))
             {
                 PlayerPrefs.SetInt("FreeRunPopUpShown2", 1);
                 _uiController.OpenGeneralInformationPopUp(
                   Loc.CONGRATZ, string.Format(Loc.Episode_Unlocked_In_InfiniteRun, Loc.Episode_2, Loc.Episode_Infinite) + "\n" + Loc.Check_It_Now_For_More_Bananas,
                   QuadaliaGeneralInformationSubTypes.FreeRun);
             }
-            else if ((int)QuadaLia.Instance.MaxAchievedLevel == 40 && !PlayerPrefs.HasKey("FreeRunPopUpShown3"))
+            else if (QuadaLia.Instance.MaxAchievedLevel == 40 && !PlayerPrefs.HasKey("FreeRunPopUpShown3"))
             {
                 PlayerPrefs.SetInt("FreeRunPopUpShown3", 1);
                 _uiController.OpenGeneralInformationPopUp(
@@ -571,7 +571,7 @@ namespace Assets.Scripts.Controllers
             {
                 // Modulo 15 turns the global max level into a level inside its episode; a multiple
                 // of 15 gives 15, the episode's last level.
-                targetLevel = ((int)QuadaLia.Instance.MaxAchievedLevel - 1) % 15 + 1;
+                targetLevel = (QuadaLia.Instance.MaxAchievedLevel - 1) % 15 + 1;
             }
             else if (EnteranceScene.StartInfo == EpisodeStartInfo.OpenFirstLevel)
             {
@@ -763,9 +763,9 @@ namespace Assets.Scripts.Controllers
             var bananaData = str.Split(';');
             // An empty buffer means no level has been read yet, so the stored string is written
             // back unchanged.
-            if (banaDat != string.Empty)
+            if (_levelBananaData != string.Empty)
             {
-                bananaData[lvl - 1] = banaDat;
+                bananaData[lvl - 1] = _levelBananaData;
             }
             ObscuredPrefs.SetString(s, string.Join(";", bananaData));
         }
@@ -778,7 +778,7 @@ namespace Assets.Scripts.Controllers
             var bananaData = str.Split(';');
             // Copies this level's group into a working buffer; Take and Release edit only the
             // buffer until SetBananaData stores it.
-            banaDat = bananaData[CurrentLevel - 1];
+            _levelBananaData = bananaData[CurrentLevel - 1];
         }
 
         public int GetBananaIndexOnThisLevel(Transform banana)
@@ -793,40 +793,40 @@ namespace Assets.Scripts.Controllers
             {
                 return;
             }
-            var thse = new StringBuilder(banaDat);
+            var sb = new StringBuilder(_levelBananaData);
 
-            if (thse.Length < 0 || index >= thse.Length)
+            if (sb.Length < 0 || index >= sb.Length)
             {
                 return;
             }
 
-            thse[index] = '1';
+            sb[index] = '1';
 
-            banaDat = thse.ToString();
+            _levelBananaData = sb.ToString();
         }
 
         public bool IsBananaTaken(int index)
         {
-            if (index < 0 || index >= banaDat.Length)
+            if (index < 0 || index >= _levelBananaData.Length)
             {
                 return false;
             }
             
-            return banaDat[index] == '1';
+            return _levelBananaData[index] == '1';
         }
 
         public void ReleaseBanana(int index)
         {
-            if (index < 0 || index >= banaDat.Length)
+            if (index < 0 || index >= _levelBananaData.Length)
             {
                 return;
             }
 
-            var sb = new StringBuilder(banaDat);
+            var sb = new StringBuilder(_levelBananaData);
 
             sb[index] = '0';
 
-            banaDat = sb.ToString();
+            _levelBananaData = sb.ToString();
         }
 
         /// <summary>
