@@ -36,10 +36,10 @@ namespace Assets.Scripts.Controllers
       LevelController.LevelChanged -= LevelControllerOnLevelChanged;
     }
 
-    private void LevelControllerOnLevelChanged(int i, int i1)
+    private void LevelControllerOnLevelChanged(int previousLevel, int level)
     {
       // Keeps the picker on the newly loaded level inside the episode it already shows.
-      LevelSelectorManager.SelectLevelOfEpisode(i1, LevelSelectorManager.CurrentEpisode, 0.1f, false);
+      LevelSelectorManager.SelectLevelOfEpisode(level, LevelSelectorManager.CurrentEpisode, 0.1f, false);
     }
 
     public void Start()
