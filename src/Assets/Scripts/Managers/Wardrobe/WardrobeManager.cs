@@ -93,7 +93,7 @@ namespace Assets.Scripts.Managers.Wardrobe
 
 			// This runs every frame, so the texts refresh as soon as a different item passes the
 			// centre, even during a drag or a tween.
-			int orderOfItem = SetOnOrder();
+			int orderOfItem = GetOrderOfCenteredItem();
 			if (_orderOfCenteredItem != orderOfItem)
 			{
 				_orderOfCenteredItem = orderOfItem;
@@ -278,7 +278,7 @@ namespace Assets.Scripts.Managers.Wardrobe
 			}
 		}
 
-		private int SetOnOrder()
+		private int GetOrderOfCenteredItem()
 		{
 			float position = ContentRectTransform.localPosition.x;
 			int count = _costumeItems.Count;
