@@ -77,7 +77,7 @@ namespace Assets.Scripts.Controllers
       // one.
       if (level % 15 == 0)
       {
-        episode = (EpisodeTypes) episode + 1;
+        episode = episode + 1;
         if ((int) episode > 5)
         {
           episode = EpisodeTypes.Temple;

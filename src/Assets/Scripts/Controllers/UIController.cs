@@ -1364,7 +1364,7 @@ namespace Assets.Scripts.Controllers
 
             // On the first scene after level 3, the game is blurred behind the main menu. In every
             // other case the welcome screen is skipped and the game panel opened.
-            if ((int) QuadaLia.Instance.MaxAchievedLevel > 3 && _firstScene)
+            if (QuadaLia.Instance.MaxAchievedLevel > 3 && _firstScene)
             {
                 QuadaLia.Instance.DoAfterFixedUpdate(() =>
                 {

@@ -152,7 +152,7 @@ namespace Assets.Scripts.Controllers
 				ActiveCostumeChanged(costumeItem.Costume.CostumeType);
             
 			if (CostumeBought != null)
-				CostumeBought(costumeItem.Costume, (int)_costumes[costumeItem.Costume.CostumeType].Price);
+				CostumeBought(costumeItem.Costume, _costumes[costumeItem.Costume.CostumeType].Price);
 		}
 
 		public void AddBoughtCostume(CostumeTypes costumeType)

@@ -79,7 +79,7 @@ namespace Assets.Scripts.Managers.LevelSelector
             // The episode-local number is converted by LevelController before comparing. Levels up
             // to and including MaxAchievedLevel are unlocked.
             var achievedLevel = LevelController.GetAchievedLevel(level, episodeItem.EpisodeType);
-            IsUnlocked = achievedLevel <= (int)QuadaLia.Instance.MaxAchievedLevel;
+            IsUnlocked = achievedLevel <= QuadaLia.Instance.MaxAchievedLevel;
         }
 
         public void OnLevelClicked()

@@ -349,7 +349,7 @@ namespace Assets.Scripts.Managers.LevelSelector
             {
                 // Treats episodes as 15 levels each: 30 gives 15, 31 gives 1. In other episodes
                 // lastLevel stays 0, so there is no auto-scroll or auto-select.
-                lastLevel = (int) QuadaLia.Instance.MaxAchievedLevel%15;
+                lastLevel = QuadaLia.Instance.MaxAchievedLevel%15;
                 if (lastLevel == 0) lastLevel = 15;
             }
 

@@ -118,7 +118,7 @@ namespace Assets.Scripts.Managers.Wardrobe
 			// This stores the level at which the wardrobe was last opened.
 			// CheckForUnlockedCostumes reads it and shows no unlock popup for a level the player
 			// has already seen here.
-			ObscuredPrefs.SetInt("WardropeOpened", (int) QuadaLia.Instance.MaxAchievedLevel);
+			ObscuredPrefs.SetInt("WardropeOpened", QuadaLia.Instance.MaxAchievedLevel);
 			_uiController.FirePanelOpened(Panels.Wardrobe);
 		}
 
@@ -150,7 +150,7 @@ namespace Assets.Scripts.Managers.Wardrobe
 					continue;
 				}
 
-				if (costume.LevelRequirement > (int) QuadaLia.Instance.MaxAchievedLevel)
+				if (costume.LevelRequirement > QuadaLia.Instance.MaxAchievedLevel)
 				{
 					_costumesWithLevelRequirements.Add(costume);
 				}
@@ -159,7 +159,7 @@ namespace Assets.Scripts.Managers.Wardrobe
 				// A costume whose level requirement is met counts as bought even if it was never
 				// purchased. A requirement of 0 means it has no level gate.
 				if (!isBought && costume.LevelRequirement > 0 &&
-					costume.LevelRequirement <= (int) QuadaLia.Instance.MaxAchievedLevel)
+					costume.LevelRequirement <= QuadaLia.Instance.MaxAchievedLevel)
 				{
 					isBought = true;
 				}
@@ -211,7 +211,7 @@ namespace Assets.Scripts.Managers.Wardrobe
 				{
 					_uiController = QuadaLia.Instance.UiController;
 				}
-				if (costume.LevelRequirement != (int) QuadaLia.Instance.MaxAchievedLevel)
+				if (costume.LevelRequirement != QuadaLia.Instance.MaxAchievedLevel)
 				{
 					continue;
 				}
@@ -245,12 +245,12 @@ namespace Assets.Scripts.Managers.Wardrobe
 				{
 					_uiController = QuadaLia.Instance.UiController;
 				}
-				if (costume.LevelRequirement != (int) QuadaLia.Instance.MaxAchievedLevel ||
-					ObscuredPrefs.GetInt("WardropeOpened", 0) >= (int) QuadaLia.Instance.MaxAchievedLevel)
+				if (costume.LevelRequirement != QuadaLia.Instance.MaxAchievedLevel ||
+					ObscuredPrefs.GetInt("WardropeOpened", 0) >= QuadaLia.Instance.MaxAchievedLevel)
 				{
 					continue;
 				}
-				ObscuredPrefs.SetInt("WardropeOpened", (int) QuadaLia.Instance.MaxAchievedLevel);
+				ObscuredPrefs.SetInt("WardropeOpened", QuadaLia.Instance.MaxAchievedLevel);
 				CostumeTypes costumeType = costume.CostumeType;
 				foreach (CostumeItem costumeItem in _costumeItems)
 				{
@@ -432,7 +432,7 @@ namespace Assets.Scripts.Managers.Wardrobe
 				CostumeStatusText.text = Loc.CURRENT_COSTUME;
 			}
 			else if (_centeredCostumeItem.Costume.LevelRequirement > 0 &&
-				(int) QuadaLia.Instance.MaxAchievedLevel < _centeredCostumeItem.Costume.LevelRequirement)
+				QuadaLia.Instance.MaxAchievedLevel < _centeredCostumeItem.Costume.LevelRequirement)
 			{
 				ActionButton.gameObject.SetActive(false);
 				CostumeStatusText.gameObject.SetActive(true);
@@ -456,7 +456,7 @@ namespace Assets.Scripts.Managers.Wardrobe
 				if (_centeredCostumeItem.IsBought ||
 					_centeredCostumeItem.Costume.CostumeType == CostumeTypes.WardrobeStandard ||
 					_centeredCostumeItem.Costume.LevelRequirement > 0 &&
-					_centeredCostumeItem.Costume.LevelRequirement <= (int) QuadaLia.Instance.MaxAchievedLevel)
+					_centeredCostumeItem.Costume.LevelRequirement <= QuadaLia.Instance.MaxAchievedLevel)
 				{
 					CostumeActionText.text = Loc.USE;
 					CostumePriceText.enabled = false;
