@@ -192,8 +192,7 @@ namespace Assets.Scripts.GeneralInformation
                     case QuadaliaGeneralInformationSubTypes.Fail:
                         // Fail flips the icon vertically. Subtypes not listed in this switch keep
                         // whatever scale the previous call left.
-                        Vector3 scale = new Vector3(1f, -1f, 1f);
-                        ImageGeneralInformationIcon.transform.localScale = scale;
+                        ImageGeneralInformationIcon.transform.localScale = new Vector3(1f, -1f, 1f);
 
                         break;
                     case QuadaliaGeneralInformationSubTypes.Successful:

@@ -197,8 +197,7 @@ namespace Assets.Scripts.Managers.MainMenu
             while (timeLeft.TotalSeconds > 0)
             {
                 // Shows minutes and seconds only; timeLeft is under an hour here.
-                var formatted = string.Format("{0:00}:{1:00}", timeLeft.Minutes, timeLeft.Seconds);
-                FreeBananaText.text = formatted;
+                FreeBananaText.text = string.Format("{0:00}:{1:00}", timeLeft.Minutes, timeLeft.Seconds);
 
                 // Each tick re-hides the finger and disables the button, so the ready state is set
                 // only after the countdown ends.
