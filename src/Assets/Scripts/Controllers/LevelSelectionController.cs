@@ -78,7 +78,7 @@ namespace Assets.Scripts.Controllers
       if (level % 15 == 0)
       {
         episode = episode + 1;
-        if ((int) episode > 5)
+        if (episode > EpisodeTypes.Temple)
         {
           episode = EpisodeTypes.Temple;
         }
