@@ -115,7 +115,7 @@ namespace Assets.Scripts
 				ObscuredPrefs.SetInt("MaxAchievedLevel", _maxAchievedLevel);
 
 				if(MaxAchievedLevelChanged!=null)
-					MaxAchievedLevelChanged((int)_maxAchievedLevel);
+					MaxAchievedLevelChanged(_maxAchievedLevel);
 			} 
 		}
 

@@ -204,7 +204,7 @@ namespace Assets.Scripts.Controllers
                 new Dictionary<string, object>
                 {
                     { "Reason",  deathReason.ToString() },
-                    { "Score", CategoriseData((int)score, 500f )}
+                    { "Score", CategoriseData(score, 500f )}
                 }
             );
         }
@@ -289,7 +289,7 @@ namespace Assets.Scripts.Controllers
             // Deaths are reported under the same LevelPlayed code as completed levels, with the
             // death reason as the Result and the region added as "R" followed by the region
             // number.
-            var realLevel = LevelController.GetAchievedLevel( (int)QuadaLia.Instance.CurrentLevel, QuadaLia.Instance.CurrentEpisode ); //We also have level.
+            var realLevel = LevelController.GetAchievedLevel( QuadaLia.Instance.CurrentLevel, QuadaLia.Instance.CurrentEpisode ); //We also have level.
             PanAnalytics.TrackGameEvent(
                 _gameEventCodes[GameEvents.LevelPlayed],
                 new Dictionary<string, object>

@@ -56,7 +56,7 @@ namespace Assets.Scripts.Helpers
         {
             get
             {
-                return Mathf.RoundToInt((ObscuredInt)_advertisementRewardBananaCount * (1+(ObscuredInt)(int)QuadaLia.Instance.MaxAchievedEpisode*0.5f));
+                return Mathf.RoundToInt(_advertisementRewardBananaCount * (1+(int)QuadaLia.Instance.MaxAchievedEpisode*0.5f));
             }
 
             set
