@@ -347,11 +347,11 @@ namespace Assets.Scripts
 		private void ProcessDefaultGameDataFile(string fileName, byte[] buffer)
 		{
 			_log.Write("ProcessDefaultGameDataFile > " + fileName);
-			var bsTwo = new ByteStream(buffer, true);
+			var bs = new ByteStream(buffer, true);
 			switch (fileName)
 			{
 				case "clientconstants":
-					Constants.DeserializeAll(bsTwo);
+					Constants.DeserializeAll(bs);
 					break;
 			}
 			_processedDataCount++;

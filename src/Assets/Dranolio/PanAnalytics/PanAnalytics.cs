@@ -233,20 +233,20 @@ namespace Assets.Dranolio.PanAnalytics
                 // Set referrer action
                 case "install":
 
-                    var referref = "Organic";
-                    var referrefSub = "na";
+                    var referrer = "Organic";
+                    var referrerSub = "na";
 
                     if (attributes.ContainsKey("ref"))
                     {
-                        referref = attributes["ref"];
+                        referrer = attributes["ref"];
                     }
 
                     if (attributes.ContainsKey("refSub"))
                     {
-                        referrefSub = attributes["refSub"];
+                        referrerSub = attributes["refSub"];
                     }
 
-                    SetReferrer(referref, referrefSub);
+                    SetReferrer(referrer, referrerSub);
 
                     break;
 

@@ -11,7 +11,7 @@ namespace Assets.Scripts.Controllers
     public class AdController : MonoBehaviour
     {
         private readonly PanLog _log = new PanLog("AdController", DebugLevels.Log);
-        private int _instertitialRequestCount;
+        private int _interstitialRequestCount;
         private bool _isFirstNoAdsRemainingError = true;
         public bool IsInitialized;
         public PanAdMediation PanAdMediation;
@@ -42,14 +42,14 @@ namespace Assets.Scripts.Controllers
             if (QuadaLia.Instance.IsPaidUser)
                 return;
 
-            _instertitialRequestCount++;
+            _interstitialRequestCount++;
             // Interstitials start at request number InterstitialStartLimit and then show on each
             // multiple of InterstitialFrequency; a limit of 3 and frequency of 2 show on requests
             // 4, 6, 8.
-            if (_instertitialRequestCount < Constants.InterstitialStartLimit)
+            if (_interstitialRequestCount < Constants.InterstitialStartLimit)
                 return;
 
-            if (_instertitialRequestCount % Constants.InterstitialFrequency == 0)
+            if (_interstitialRequestCount % Constants.InterstitialFrequency == 0)
             {
                 ShowAdvertisement(AdTypes.Interstitial, AdProviderSettings.ZoneInsFreeRun);
             }
