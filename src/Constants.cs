@@ -99,7 +99,7 @@ public class Constants : MonoBehaviour
     {
         AdvertisementRewardBananaCount = bs.GetInt32();
         AdvertisementCooldown = bs.GetInt32();
-        AdvertisementPriorities = DeserializeSerializeAdvertisementPrioritiesArray(bs);
+        AdvertisementPriorities = DeserializeAdvertisementPrioritiesArray(bs);
     }
 
     private static byte[] SerializeAdvertisementPrioritiesArray(float[] array)
@@ -115,7 +115,7 @@ public class Constants : MonoBehaviour
         return serializedObject.ToArray();
     }
 
-    private static float[] DeserializeSerializeAdvertisementPrioritiesArray(ByteStream bs)
+    private static float[] DeserializeAdvertisementPrioritiesArray(ByteStream bs)
     {
         // The array is sized from the stored count, so a count of 0 produces an empty array.
         var array = new float[bs.GetInt32()];

@@ -148,7 +148,7 @@ namespace Assets.Scripts.Helpers
             // Goes through the property setter, so the raw, unscaled count is what gets stored.
             AdvertisementRewardBananaCount = bs.GetInt32();
             AdvertisementCooldown = bs.GetInt32();
-            AdvertisementPriorities = DeserializeSerializeAdvertisementPrioritiesArray(bs);
+            AdvertisementPriorities = DeserializeAdvertisementPriorities(bs);
         }
 
         private static byte[] SerializeAdvertisementPriorities(Dictionary<Platforms, Dictionary<AdTypes, List<Providers>>> advertisementPriorities)
@@ -193,7 +193,7 @@ namespace Assets.Scripts.Helpers
             return bs.ToArray();
         }
 
-        private static Dictionary<Platforms, Dictionary<AdTypes, List<Providers>>> DeserializeSerializeAdvertisementPrioritiesArray(ByteStream bs)
+        private static Dictionary<Platforms, Dictionary<AdTypes, List<Providers>>> DeserializeAdvertisementPriorities(ByteStream bs)
         {
             Dictionary<Platforms, Dictionary<AdTypes, List<Providers>>> result = new Dictionary<Platforms, Dictionary<AdTypes, List<Providers>>>();
 
