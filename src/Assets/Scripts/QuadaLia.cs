@@ -340,8 +340,7 @@ namespace Assets.Scripts
 		private byte[] LoadDefaultGameDataFile(string fileName)
 		{
 			_log.Write("LoadDefaultGameDataFile > " + fileName);
-			var wwwBytesTwo = ((TextAsset) Resources.Load(string.Format("Data/Android/{0}", fileName))).bytes;
-			return wwwBytesTwo;
+			return ((TextAsset) Resources.Load(string.Format("Data/Android/{0}", fileName))).bytes;
 		}
 
 		private void ProcessDefaultGameDataFile(string fileName, byte[] buffer)
@@ -408,10 +407,9 @@ namespace Assets.Scripts
 		{
 			_log.Write("LoadGameDataFile > " + fileName + " Has Key > " + ObscuredPrefs.HasKey(fileName));
 			// A downloaded copy in ObscuredPrefs takes precedence over the bundled resource.
-			var dataBytes = ObscuredPrefs.HasKey(fileName) ?
+			return ObscuredPrefs.HasKey(fileName) ?
 				Convert.FromBase64String(ObscuredPrefs.GetString(fileName)) :
 				((TextAsset)Resources.Load(string.Format("Data/Android/{0}", fileName))).bytes;
-			return dataBytes;
 		}
 
 		private void SaveGameDataFile(string fileName, byte[] buffer)

@@ -535,8 +535,7 @@ namespace Assets.Dranolio.PanAnalytics
                 }
 
                 // Create json for analyticsLogPackage
-                var currentAnalyticsData = currentAnalyticsLogPackage;
-                var encodedData = Json.encode(currentAnalyticsData);
+                var encodedData = Json.encode(currentAnalyticsLogPackage);
                 _log.Write("Trying to send analyticsData: \n" + encodedData);
 
                 // Start sending data to the server
