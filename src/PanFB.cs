@@ -176,9 +176,9 @@ public class PanFB
         GetUserProfileInformations(CompletionHandlerForUserInformations);
     }
 
-    public void GetUserProfileInformations(FacebookDelegate<IGraphResult> complationHandler)
+    public void GetUserProfileInformations(FacebookDelegate<IGraphResult> completionHandler)
     {
-		Api("{0}me?fields=id,name,email,currency,third_party_id".F(FacebookGraphApiVersion), HttpMethod.GET, complationHandler);
+		Api("{0}me?fields=id,name,email,currency,third_party_id".F(FacebookGraphApiVersion), HttpMethod.GET, completionHandler);
     }
 
     public void CompletionHandlerForUserInformations(IGraphResult result)
@@ -302,11 +302,11 @@ public class PanFB
         FireReauthorizedCompleted(HasPublishPermission);
     }
 
-    public void GetProfileImageForUserId(string userId, FacebookDelegate<IGraphResult> complationHandler, int width, int height)
+    public void GetProfileImageForUserId(string userId, FacebookDelegate<IGraphResult> completionHandler, int width, int height)
     {
         // Both size values go into the query string; for example width 50 and height 100 give
         // "/v2.4/{id}/picture?height=100&width=50".
-        Api("{0}{1}/picture?height={2}&width={3}".F(FacebookGraphApiVersion, userId, height, width), HttpMethod.GET, complationHandler);
+        Api("{0}{1}/picture?height={2}&width={3}".F(FacebookGraphApiVersion, userId, height, width), HttpMethod.GET, completionHandler);
     }
 
     public bool IsLoggedIn()
@@ -411,10 +411,10 @@ public class PanFB
             );
     }
 
-    public void Api(string query, HttpMethod method, FacebookDelegate<IGraphResult> complationHandler = null,
+    public void Api(string query, HttpMethod method, FacebookDelegate<IGraphResult> completionHandler = null,
         Dictionary<string, string> parameters = null)
     {
-        FB.API(query: query, method: method, callback: complationHandler, formData: parameters);
+        FB.API(query: query, method: method, callback: completionHandler, formData: parameters);
     }
 
     public void ShareAction(string actionType, Dictionary<string, string> parameters, FacebookDelegate<IGraphResult> callback = null)
