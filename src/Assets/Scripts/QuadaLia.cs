@@ -115,7 +115,7 @@ namespace Assets.Scripts
 				ObscuredPrefs.SetInt("MaxAchievedLevel", _maxAchievedLevel);
 
 				if(MaxAchievedLevelChanged!=null)
-					MaxAchievedLevelChanged((int)_maxAchievedLevel);
+					MaxAchievedLevelChanged(_maxAchievedLevel);
 			} 
 		}
 
@@ -340,18 +340,17 @@ namespace Assets.Scripts
 		private byte[] LoadDefaultGameDataFile(string fileName)
 		{
 			_log.Write("LoadDefaultGameDataFile > " + fileName);
-			var wwwBytesTwo = ((TextAsset) Resources.Load(string.Format("Data/Android/{0}", fileName))).bytes;
-			return wwwBytesTwo;
+			return ((TextAsset) Resources.Load(string.Format("Data/Android/{0}", fileName))).bytes;
 		}
 
 		private void ProcessDefaultGameDataFile(string fileName, byte[] buffer)
 		{
 			_log.Write("ProcessDefaultGameDataFile > " + fileName);
-			var bsTwo = new ByteStream(buffer, true);
+			var bs = new ByteStream(buffer, true);
 			switch (fileName)
 			{
 				case "clientconstants":
-					Constants.DeserializeAll(bsTwo);
+					Constants.DeserializeAll(bs);
 					break;
 			}
 			_processedDataCount++;
@@ -408,10 +407,9 @@ namespace Assets.Scripts
 		{
 			_log.Write("LoadGameDataFile > " + fileName + " Has Key > " + ObscuredPrefs.HasKey(fileName));
 			// A downloaded copy in ObscuredPrefs takes precedence over the bundled resource.
-			var dataBytes = ObscuredPrefs.HasKey(fileName) ?
+			return ObscuredPrefs.HasKey(fileName) ?
 				Convert.FromBase64String(ObscuredPrefs.GetString(fileName)) :
 				((TextAsset)Resources.Load(string.Format("Data/Android/{0}", fileName))).bytes;
-			return dataBytes;
 		}
 
 		private void SaveGameDataFile(string fileName, byte[] buffer)

@@ -233,20 +233,20 @@ namespace Assets.Dranolio.PanAnalytics
                 // Set referrer action
                 case "install":
 
-                    var referref = "Organic";
-                    var referrefSub = "na";
+                    var referrer = "Organic";
+                    var referrerSub = "na";
 
                     if (attributes.ContainsKey("ref"))
                     {
-                        referref = attributes["ref"];
+                        referrer = attributes["ref"];
                     }
 
                     if (attributes.ContainsKey("refSub"))
                     {
-                        referrefSub = attributes["refSub"];
+                        referrerSub = attributes["refSub"];
                     }
 
-                    SetReferrer(referref, referrefSub);
+                    SetReferrer(referrer, referrerSub);
 
                     break;
 
@@ -535,8 +535,7 @@ namespace Assets.Dranolio.PanAnalytics
                 }
 
                 // Create json for analyticsLogPackage
-                var currentAnalyticsData = currentAnalyticsLogPackage;
-                var encodedData = Json.encode(currentAnalyticsData);
+                var encodedData = Json.encode(currentAnalyticsLogPackage);
                 _log.Write("Trying to send analyticsData: \n" + encodedData);
 
                 // Start sending data to the server
